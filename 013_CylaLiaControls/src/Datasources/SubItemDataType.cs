@@ -1,0 +1,7 @@
+namespace CylaLia.Controls.Datasources
+{
+    public enum SubItemDataType
+    {
+        Item, Batches, Serials
+    }
+}
