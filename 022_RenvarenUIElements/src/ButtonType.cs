@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using Renvaren.Controls;
 using Renvaren.Controls.CommonControls;
-using Renvaren.UIStyles;
 
 namespace Renvaren.UIElements
 {

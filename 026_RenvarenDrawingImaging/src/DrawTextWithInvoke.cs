@@ -23,7 +23,7 @@ namespace Renvaren.Drawing.Imaging
             this.shadowBrush = shadowBrsh;
         }
 
-        public void DrawText(Brush brush, string line, int x, int y, int width, int height, int textIndex)
+        public void DrawText(Brush brush, string line, float x, float y, float width, float height, int textIndex)
         {
             // With a shadow brush set, the line is first drawn offset by ShadowOffset in the
             // shadow colour, so the normal pass that follows paints on top of it.

@@ -245,7 +245,7 @@ namespace Renvaren.Location
         /// </summary>
         public override string ToString()
         {
-            if (ServiceSettings.Instance.DefaultUnitSystem == eUnitSystem.Metric)
+            if (ServiceSettings.Instance.DefaultUnitSystem == eUnitSystems.Metric)
             {
                 if (_Meters < 1000.0)
                     return String.Format("{0} m", Meters);

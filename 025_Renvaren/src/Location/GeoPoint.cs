@@ -288,7 +288,7 @@ namespace Renvaren.Location
             {
                 return String.Format(CultureInfo.InvariantCulture, "{0} {1}{2}{3}{4} {5}{6}", ilatd, ((float)(lats - 3600 * ilatd) / 60d), latSign, delimiter, ilond, ((float)(lons - 3600 * ilond) / 60d), lonSign);
             }
-            if (fmt == eGPSFormat.DDMMSS)
+            if (fmt == eGPSFormat.DDMMSS1)
             {
                 return String.Format(CultureInfo.InvariantCulture, "{0}:{1:00}:{2:00}{3}{4}{5}:{6:00}:{7:00}{8}", ilatd, (lats - 3600 * ilatd) / 60, lats - 60 * (lats / 60), latSign, delimiter, ilond, (lons - 3600 * ilond) / 60, lons - 60 * (lons / 60), lonSign);
             }

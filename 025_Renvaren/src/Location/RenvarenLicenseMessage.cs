@@ -1,4 +1,3 @@
-#if WPF || WINDOWS_PHONE
 
 
 #if WPF
@@ -23,4 +22,3 @@ namespace Renvaren.Location
 		}
 	}
 }
-#endif

@@ -15,7 +15,7 @@ namespace Renvaren.Drawing.Imaging
             shadowBrush = shadowBrsh;
         }
 
-        public void DrawText(Brush brush, string line, int x, int y, int width, int height, int textIndex)
+        public void DrawText(Brush brush, string line, float x, float y, float width, float height, int textIndex)
         {
             // Shadow is optional: a null brush skips it, and drawing it first keeps it beneath the
             // main text, offset by ShadowOffset on both axes.

@@ -1,4 +1,5 @@
 using CylaLia.Tools.Config;
+using PelvoTec;
 using System.IO;
 
 namespace CylaLia.Tools.CF.Configuration

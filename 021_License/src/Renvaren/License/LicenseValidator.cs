@@ -1,4 +1,5 @@
 using Renvaren.License;
+using Native = Module1;
 
 
 namespace Renvaren.License
