@@ -527,16 +527,16 @@ namespace CylaLia.Controls
                     {
                         Renvaren.Controls.AdvancedList.Cell cellStandard = null, cellSelected = null, cellError = null, cellCopy = null, cellNoStock = null, cellLowStock = null, cellAvailable = null, cellDeleted = null;
 
-                        if (_columns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Text)
+                        if (_columns[i].ColumnType == 0) //TEXT
                         {
                             cellStandard = new Renvaren.Controls.AdvancedList.TextCell();
                             ((Renvaren.Controls.AdvancedList.TextCell)cellStandard).Alignment = Renvaren.Controls.AdvancedList.Alignment.Right;
-                            if (_columns[i].ContentAlignment == CylaLia.WebAPI.Model.UI.AppDescription.ContentAlignment.Center)
+                            if (_columns[i].ContentAlignment == 1) //CENTER
                             {
                                 ((Renvaren.Controls.AdvancedList.TextCell)cellStandard).Alignment = Renvaren.Controls.AdvancedList.Alignment.Center;
                             }
                         }
-                        else if (_columns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Image)
+                        else if (_columns[i].ColumnType == 1) //IMAGE
                         {
                             cellStandard = new Renvaren.Controls.AdvancedList.ImageCell();
                             ((Renvaren.Controls.AdvancedList.ImageCell)cellStandard).ImageListIndex = 0;
@@ -550,7 +550,7 @@ namespace CylaLia.Controls
                         cellStandard.Bounds = CylaLia.WebAPI.Model.RectangleTools.GetRectangle(_columns[i].Bounds, appDescription.WidthFactor, appDescription.HeightFactor);
                         rt_standard.CellTemplates.Add(cellStandard);
 
-                        if (_columns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Text)
+                        if (_columns[i].ColumnType == 0) //TEXT
                         {
                             // The other templates get copies of the standard cell. They share its
                             // source column, bounds and alignment and differ only in the row
@@ -563,7 +563,7 @@ namespace CylaLia.Controls
                             cellAvailable = new Renvaren.Controls.AdvancedList.TextCell((Renvaren.Controls.AdvancedList.TextCell)cellStandard);
                             cellDeleted = new Renvaren.Controls.AdvancedList.TextCell((Renvaren.Controls.AdvancedList.TextCell)cellStandard);
                         }
-                        else if (_columns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Image)
+                        else if (_columns[i].ColumnType == 1) //IMAGE
                         {
                             cellSelected = new Renvaren.Controls.AdvancedList.ImageCell((Renvaren.Controls.AdvancedList.ImageCell)cellStandard);
                             cellError = new Renvaren.Controls.AdvancedList.ImageCell((Renvaren.Controls.AdvancedList.ImageCell)cellStandard);
@@ -680,16 +680,16 @@ namespace CylaLia.Controls
                         if (t.DisplayColumns[i].Visible == true && t.DisplayColumns[i].HideOnOldClient == false)
                         {
                             Renvaren.Controls.AdvancedList.Cell cell = null;
-                            if (t.DisplayColumns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Text)
+                            if (t.DisplayColumns[i].ColumnType == 0) //TEXT
                             {
                                 cell = new Renvaren.Controls.AdvancedList.TextCell();
                                 ((Renvaren.Controls.AdvancedList.TextCell)cell).Alignment = Renvaren.Controls.AdvancedList.Alignment.Right;
-                                if (t.DisplayColumns[i].ContentAlignment == CylaLia.WebAPI.Model.UI.AppDescription.ContentAlignment.Center)
+                                if (t.DisplayColumns[i].ContentAlignment == 1) //CENTER
                                 {
                                     ((Renvaren.Controls.AdvancedList.TextCell)cell).Alignment = Renvaren.Controls.AdvancedList.Alignment.Center;
                                 }
                             }
-                            else if (t.DisplayColumns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Image)
+                            else if (t.DisplayColumns[i].ColumnType == 1) //IMAGE
                             {
                                 cell = new Renvaren.Controls.AdvancedList.ImageCell();
                                 ((Renvaren.Controls.AdvancedList.ImageCell)cell).ImageListIndex = 0;
@@ -698,7 +698,7 @@ namespace CylaLia.Controls
                                 ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cell).AutoTransparent = false;
                                 ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cell).Alignment = Renvaren.Controls.AdvancedList.Alignment.Left;
                             }
-                            else if (t.DisplayColumns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Button)
+                            else if (t.DisplayColumns[i].ColumnType == 2) //BUTTON
                             {
                                 cell = new Renvaren.Controls.AdvancedList.ButtonCell();
                                 ((Renvaren.Controls.AdvancedList.ButtonCell)cell).Text = CylaLia.Tools.CF.Translator.CurrentTranslator.Translate(t.DisplayColumns[i].Header);

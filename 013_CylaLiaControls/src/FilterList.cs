@@ -431,7 +431,7 @@ namespace CylaLia.Controls
                     ct.Bounds = new Rectangle(0, offsetY, cellWidth, cellHeight);
 
                     // Set text alignment
-                    ct.Alignment = Alignment.CenterLeft;
+                    ct.Alignment = Renvaren.Controls.AdvancedList.Alignment.CenterLeft;
 
                     // Add cell template to row template
                     rt.CellTemplates.Add(ct);

@@ -78,13 +78,13 @@ namespace CylaLia.Controls.Forms
             cellImgEmpty.AutoResize = false;
             cellImgEmpty.AutoHeight = false;
             cellImgEmpty.AutoTransparent = false;
-            cellImgEmpty.Alignment = Alignment.Default;
+            cellImgEmpty.Alignment = Renvaren.Controls.AdvancedList.Alignment.Default;
             TextCell cellTextEmpty = new TextCell();
             cellTextEmpty.CellSource.SourceType = CellSourceType.DataField;
             cellTextEmpty.CellSource.ColumnName = "Key";
             // The text starts at x=40, just past the 32-pixel image cell of the selected template.
             cellTextEmpty.Bounds = new Rectangle(40, 0, -1, -1);
-            cellTextEmpty.Alignment = Alignment.MiddleCenter;
+            cellTextEmpty.Alignment = Renvaren.Controls.AdvancedList.Alignment.MiddleCenter;
 
             // The bottom 70 pixels stay free for the buttons. They sit at Height-60 and are 30
             // high, so they end 30 pixels above the bottom.
