@@ -454,7 +454,7 @@ namespace CylaLia.Controls
             rt_MouseDown.BackColor = Color.DarkGray;
 
             // Create a gradient color for the selected template
-            rt_Selected.GradientBackColor = new GradientColor(Color.WhiteSmoke, Color.Gainsboro, Color.Silver, Color.Gray, FillDirection.TopToBottom);
+            rt_Selected.GradientBackColor = new Renvaren.Drawing.GradientColor(Color.WhiteSmoke, Color.Gainsboro, Color.Silver, Color.Gray, Renvaren.Drawing.FillDirection.TopToBottom);
 
             // Set row template height
             rt.Height = offsetY;

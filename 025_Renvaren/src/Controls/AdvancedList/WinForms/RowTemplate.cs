@@ -7,9 +7,9 @@ namespace Renvaren.Controls.AdvancedList
 {
     /// <summary>
     /// How a row looks: its height, colours and the cells drawn in it, in drawing order. Cell
-    /// bounds are relative to the row.
+    /// bounds are relative to the row. GradientBackColor is in RowTemplate.Gradient.cs.
     /// </summary>
-    public class RowTemplate
+    public partial class RowTemplate
     {
         private readonly List<Cell> _cellTemplates = new List<Cell>();
 
@@ -39,6 +39,16 @@ namespace Renvaren.Controls.AdvancedList
         /// Text colour; Color.Empty leaves the list's ForeColor.
         /// </summary>
         public Color ForeColor { get; set; }
+
+        /// <summary>
+        /// Paints the row's gradient over its BackColor, where it has one.
+        /// </summary>
+        partial void PaintGradient(Graphics g, Rectangle bounds);
+
+        internal void PaintBackground(Graphics g, Rectangle bounds)
+        {
+            PaintGradient(g, bounds);
+        }
     }
 
     /// <summary>
