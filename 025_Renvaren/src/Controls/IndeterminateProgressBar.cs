@@ -357,7 +357,7 @@ namespace Renvaren.Controls
 		private static bool GetActiveTheme()
 		{
 			// The designer has no phone theme resources, so the dark theme is assumed there.
-			if (System.ComponentModel.DesignerProperties.IsInDesignTool)
+			if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(new DependencyObject()))
 				return false;
 			else
 				return ((Application.Current.Resources["PhoneBackgroundColor"] as Color?).Value.R == 0xff);				

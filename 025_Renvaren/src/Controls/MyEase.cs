@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Media.Animation;
 
 namespace Renvaren.Controls
@@ -27,6 +28,11 @@ namespace Renvaren.Controls
 			// The line runs from the curve value at 0.2 to the value at 0.8, so both joins are
 			// continuous.
 			return t1 + (t2 - t1) * (normalizedTime - 0.2) / (0.8 - 0.2);
+		}
+
+		protected override Freezable CreateInstanceCore()
+		{
+			return new MyEase();
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using FontSource = System.Windows.Media.FontFamily;
 
 namespace Renvaren.Controls
 {
@@ -45,11 +46,11 @@ namespace Renvaren.Controls
         {
             // Until the template is applied, this returns null even when a value is waiting in
             // m_delayedFontSource.
-            get { return m_passwordBox == null ? null : m_passwordBox.FontSource; }
+            get { return m_passwordBox == null ? null : m_passwordBox.FontFamily; }
             set
             {
                 if (m_passwordBox != null)
-                    m_passwordBox.FontSource = value;
+                    m_passwordBox.FontFamily = value;
 				else
 					m_delayedFontSource = value;
             }
@@ -265,7 +266,7 @@ namespace Renvaren.Controls
 			
 			if (m_delayedFontSource != null)
 			{
-				m_passwordBox.FontSource = m_delayedFontSource;
+				m_passwordBox.FontFamily = m_delayedFontSource;
 				m_delayedFontSource = null;
 			}
 			

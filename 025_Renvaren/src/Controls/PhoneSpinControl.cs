@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Microsoft.Phone.Controls;
 using System.Windows.Input;
 
 namespace Renvaren.Controls

@@ -71,7 +71,7 @@ namespace Renvaren.Controls.Internal
 			if (e.IsInertial)
 				return;
 
-			Point translation = e.TotalManipulation.Translation;
+			Vector translation = e.TotalManipulation.Translation;
 			// Movement under 5 pixels on both axes counts as a tap; taps during an animation are
 			// ignored.
 			if (Math.Abs(translation.X) < 5 && Math.Abs(e.TotalManipulation.Translation.Y) < 5 && e.OriginalSource is FrameworkElement && !IsAnimating)
@@ -86,7 +86,7 @@ namespace Renvaren.Controls.Internal
 			base.OnLostFocus(e);
 			if (IsExpanded)
 			{
-				DependencyObject element = FocusManager.GetFocusedElement() as DependencyObject;
+				DependencyObject element = Keyboard.FocusedElement as DependencyObject;
 				// Walks up from the focused element; focus still inside this list keeps it open.
 				while (element != null)
 				{
@@ -165,7 +165,7 @@ namespace Renvaren.Controls.Internal
 				ElementHeightAnimator animator = new ElementHeightAnimator();
 				// OnDropDownClosed is queued on the dispatcher so it runs after the final height
 				// is set.
-				animator.Completed += (sender, e) => Dispatcher.BeginInvoke(() => OnDropDownClosed());
+				animator.Completed += (sender, e) => Dispatcher.BeginInvoke((Action)(() => OnDropDownClosed()));
 				// Timer animation over 300 ms, with roughly one step per row removed.
 				animator.BeginAnimation(this, CalculateListHeight(1), 300, itemsVisible - 1);
 			}
