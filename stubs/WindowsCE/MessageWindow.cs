@@ -74,7 +74,7 @@ namespace Microsoft.WindowsCE.Forms
         private static readonly IntPtr s_procPtr = Marshal.GetFunctionPointerForDelegate(s_proc);
         private static readonly Dictionary<IntPtr, MessageWindow> s_windows = new Dictionary<IntPtr, MessageWindow>();
 
-        private IntPtr m_hwnd;
+        private readonly IntPtr m_hwnd;
 
         public MessageWindow()
         {

@@ -18,9 +18,9 @@ static inline intptr_t SendToMessageWindow(void *hwnd, int32_t msg, intptr_t wPa
 }
 
 /* The Windows CE DLLs take and fill UTF-16 strings (the Compact Framework passes a string as a pointer to
-   its UTF-16 characters). Copies text into such a buffer of `chars` characters, with its terminator. Mono
-   passes a string without CharSet as a one-byte-per-character copy of `chars` + 1 bytes, so at most half
-   the buffer is written. */
+   its UTF-16 characters). Copies text into such a buffer of `chars` characters, with its terminator. Where
+   Mono marshals the string as CharSet.Ansi it passes a one-byte copy of `chars` + 1 bytes instead, so at
+   most half the buffer is written. */
 static inline void CopyToWideBuffer(uint16_t *buffer, uint32_t chars, const char *text)
 {
 	uint32_t n = 0;
