@@ -531,7 +531,7 @@ namespace CylaLia.Controls
                         {
                             cellStandard = new Renvaren.Controls.AdvancedList.TextCell();
                             ((Renvaren.Controls.AdvancedList.TextCell)cellStandard).Alignment = Renvaren.Controls.AdvancedList.Alignment.Right;
-                            if (_columns[i].ContentAlignment == CylaLia.WebAPI.Model.UI.AppDescription.ContentAlignment.Center)
+                            if (_columns[i].ContentAlignment == 1)
                             {
                                 ((Renvaren.Controls.AdvancedList.TextCell)cellStandard).Alignment = Renvaren.Controls.AdvancedList.Alignment.Center;
                             }
@@ -684,7 +684,7 @@ namespace CylaLia.Controls
                             {
                                 cell = new Renvaren.Controls.AdvancedList.TextCell();
                                 ((Renvaren.Controls.AdvancedList.TextCell)cell).Alignment = Renvaren.Controls.AdvancedList.Alignment.Right;
-                                if (t.DisplayColumns[i].ContentAlignment == CylaLia.WebAPI.Model.UI.AppDescription.ContentAlignment.Center)
+                                if (t.DisplayColumns[i].ContentAlignment == 1)
                                 {
                                     ((Renvaren.Controls.AdvancedList.TextCell)cell).Alignment = Renvaren.Controls.AdvancedList.Alignment.Center;
                                 }

@@ -241,7 +241,7 @@ namespace CylaLia.Controls.Forms
                 if (_list == null)
                 {
                     var ServerConnection = OpenNETCF.IoC.RootWorkItem.Services.Get<global::CylaLia.Connection.ServerConnection>();
-                    var apiResult = ServerConnection.Get(string.Format("api/items/uoms/?itemCode={0}&amp;uomType={1}", ItemCode, UomType));
+                    var apiResult = ServerConnection.Get(string.Format("api/items/uoms/?itemCode={0}&uomType={1}", ItemCode, UomType));
                     if (apiResult.StatusCode == global::CylaLia.Connection.ConnectionResultCode.Ok)
                     {
                         var res = Newtonsoft.Json.JsonConvert.DeserializeObject<SimpleBusinessItem[]>(apiResult.ResponseContent);

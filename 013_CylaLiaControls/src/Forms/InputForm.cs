@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CylaLia.WebAPI.Model.BusinessItem;
 using CylaLia.WebAPI.Model.UI.AppDescription;
-using CylaLia.WebAPI.Model.UI.AppDescription.Forms.RefreshDates;
 using OpenNETCF.IoC;
 using System.Linq;
 using Renvaren.Controls.MessageBox;

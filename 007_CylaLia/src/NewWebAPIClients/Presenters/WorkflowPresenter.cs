@@ -749,7 +749,7 @@ namespace NewWebAPIClients.Presenters
                         // A remote action with any non-NoError status, including Break and the
                         // client cancel codes, stops the remaining actions. A message is shown
                         // only if one is set.
-                        if (response.Code != ErrorCode.NoError)
+                        if (response.Code != ErrorCode.None)
                         {
                             if (!string.IsNullOrEmpty(response.Message))
                                 MessageBoxEx.Show(response.Message);
@@ -852,7 +852,7 @@ namespace NewWebAPIClients.Presenters
                         remoteWatcher.AddParameters(action.Url);
                         Status response = HandleRemoteAction(sender, ref viewLoaded, action);
                         remoteWatcher.LogTime();
-                        if (response.Code != ErrorCode.NoError)
+                        if (response.Code != ErrorCode.None)
                         {
                             if (!string.IsNullOrEmpty(response.Message))
                                 MessageBoxEx.Show(response.Message);
@@ -1202,7 +1202,7 @@ namespace NewWebAPIClients.Presenters
                     {
                         ActionResponse ar = Newtonsoft.Json.JsonConvert.DeserializeObject<ActionResponse>(content);
 
-                        if (ar.Status == ActionStatus.SUCCESS)
+                        if (ar.Status == ActionStatus.Success)
                         {
                             if (ar.ShowMessage)
                             {

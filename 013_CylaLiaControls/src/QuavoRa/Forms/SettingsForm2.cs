@@ -1745,7 +1745,7 @@ namespace QuavoRa.Forms
             try
             {
                 var callback = con.Get("api/Printer/getallprintername");
-                if (callback.StatusCode == 200)
+                if ((int)callback.StatusCode == 200)
                 {
                     printers = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(callback.ResponseContent);
 

@@ -12,6 +12,8 @@ using System.Reflection;
 
 namespace CylaLia.WebAPI.Client.Presenters
 {
+	using PropertyDataType = CylaLia.WebAPI.Model.BusinessItem.BusinessProperty.PropertyDataType;
+
 	public class PresenterTools
 	{
 		public static void ProcessActionParameters(object sender, ActionDescription a)
