@@ -746,7 +746,7 @@ namespace NewWebAPIClients.Presenters
                         remoteWatcher.AddParameters(action.Url);
                         Status response = HandleRemoteAction(sender, ref viewLoaded, action);
                         remoteWatcher.LogTime();
-                        // A remote action with any non-NoError status, including Break and the
+                        // A remote action with any status but None, including Break and the
                         // client cancel codes, stops the remaining actions. A message is shown
                         // only if one is set.
                         if (response.Code != ErrorCode.None)

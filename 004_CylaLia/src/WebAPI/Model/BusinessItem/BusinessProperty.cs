@@ -31,18 +31,25 @@ namespace CylaLia.WebAPI.Model.BusinessItem
         public bool Required { get; set; }
 
         /// <summary>
-        /// JSON gives whole numbers as Int64; Int values are turned into Int32 (and Double values
-        /// into Double) once the property is read, so callers can unbox them as their type.
+        /// JSON gives whole numbers as Int64; Int values are turned into Int32 (and Double values,
+        /// also "1,5" text, into Double) once the property is read, so callers can unbox them as
+        /// their type. Text that is no number stays as it came.
         /// </summary>
         [OnDeserialized]
         internal void OnDeserialized(StreamingContext context)
         {
-            if (Value == null)
-                return;
-            if (DataType == PropertyDataType.Int && !(Value is int))
-                Value = Convert.ToInt32(Value, CultureInfo.InvariantCulture);
-            else if (DataType == PropertyDataType.Double && !(Value is double))
-                Value = Convert.ToDouble(Value, CultureInfo.InvariantCulture);
+            try
+            {
+                if (DataType == PropertyDataType.Int && Value != null && !(Value is int))
+                    Value = Convert.ToInt32(Value, CultureInfo.InvariantCulture);
+                else if (DataType == PropertyDataType.Double && Value is string)
+                    Value = NumberParser.ParseToDouble((string)Value);
+                else if (DataType == PropertyDataType.Double && Value != null && !(Value is double))
+                    Value = Convert.ToDouble(Value, CultureInfo.InvariantCulture);
+            }
+            catch (FormatException)
+            {
+            }
         }
 
         /// <summary>
