@@ -527,16 +527,16 @@ namespace CylaLia.Controls
                     {
                         Renvaren.Controls.AdvancedList.Cell cellStandard = null, cellSelected = null, cellError = null, cellCopy = null, cellNoStock = null, cellLowStock = null, cellAvailable = null, cellDeleted = null;
 
-                        if (_columns[i].ColumnType == 0) //TEXT
+                        if (_columns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Text)
                         {
                             cellStandard = new Renvaren.Controls.AdvancedList.TextCell();
                             ((Renvaren.Controls.AdvancedList.TextCell)cellStandard).Alignment = Renvaren.Controls.AdvancedList.Alignment.Right;
-                            if (_columns[i].ContentAlignment == 1) //CENTER
+                            if (_columns[i].ContentAlignment == 1)
                             {
                                 ((Renvaren.Controls.AdvancedList.TextCell)cellStandard).Alignment = Renvaren.Controls.AdvancedList.Alignment.Center;
                             }
                         }
-                        else if (_columns[i].ColumnType == 1) //IMAGE
+                        else if (_columns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Image)
                         {
                             cellStandard = new Renvaren.Controls.AdvancedList.ImageCell();
                             ((Renvaren.Controls.AdvancedList.ImageCell)cellStandard).ImageListIndex = 0;
@@ -550,7 +550,7 @@ namespace CylaLia.Controls
                         cellStandard.Bounds = CylaLia.WebAPI.Model.RectangleTools.GetRectangle(_columns[i].Bounds, appDescription.WidthFactor, appDescription.HeightFactor);
                         rt_standard.CellTemplates.Add(cellStandard);
 
-                        if (_columns[i].ColumnType == 0) //TEXT
+                        if (_columns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Text)
                         {
                             // The other templates get copies of the standard cell. They share its
                             // source column, bounds and alignment and differ only in the row
@@ -563,7 +563,7 @@ namespace CylaLia.Controls
                             cellAvailable = new Renvaren.Controls.AdvancedList.TextCell((Renvaren.Controls.AdvancedList.TextCell)cellStandard);
                             cellDeleted = new Renvaren.Controls.AdvancedList.TextCell((Renvaren.Controls.AdvancedList.TextCell)cellStandard);
                         }
-                        else if (_columns[i].ColumnType == 1) //IMAGE
+                        else if (_columns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Image)
                         {
                             cellSelected = new Renvaren.Controls.AdvancedList.ImageCell((Renvaren.Controls.AdvancedList.ImageCell)cellStandard);
                             cellError = new Renvaren.Controls.AdvancedList.ImageCell((Renvaren.Controls.AdvancedList.ImageCell)cellStandard);
@@ -680,16 +680,16 @@ namespace CylaLia.Controls
                         if (t.DisplayColumns[i].Visible == true && t.DisplayColumns[i].HideOnOldClient == false)
                         {
                             Renvaren.Controls.AdvancedList.Cell cell = null;
-                            if (t.DisplayColumns[i].ColumnType == 0) //TEXT
+                            if (t.DisplayColumns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Text)
                             {
                                 cell = new Renvaren.Controls.AdvancedList.TextCell();
                                 ((Renvaren.Controls.AdvancedList.TextCell)cell).Alignment = Renvaren.Controls.AdvancedList.Alignment.Right;
-                                if (t.DisplayColumns[i].ContentAlignment == 1) //CENTER
+                                if (t.DisplayColumns[i].ContentAlignment == 1)
                                 {
                                     ((Renvaren.Controls.AdvancedList.TextCell)cell).Alignment = Renvaren.Controls.AdvancedList.Alignment.Center;
                                 }
                             }
-                            else if (t.DisplayColumns[i].ColumnType == 1) //IMAGE
+                            else if (t.DisplayColumns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Image)
                             {
                                 cell = new Renvaren.Controls.AdvancedList.ImageCell();
                                 ((Renvaren.Controls.AdvancedList.ImageCell)cell).ImageListIndex = 0;
@@ -698,7 +698,7 @@ namespace CylaLia.Controls
                                 ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cell).AutoTransparent = false;
                                 ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cell).Alignment = Renvaren.Controls.AdvancedList.Alignment.Left;
                             }
-                            else if (t.DisplayColumns[i].ColumnType == 2) //BUTTON
+                            else if (t.DisplayColumns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Button)
                             {
                                 cell = new Renvaren.Controls.AdvancedList.ButtonCell();
                                 ((Renvaren.Controls.AdvancedList.ButtonCell)cell).Text = CylaLia.Tools.CF.Translator.CurrentTranslator.Translate(t.DisplayColumns[i].Header);

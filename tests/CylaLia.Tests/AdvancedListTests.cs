@@ -2,6 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using CylaLia.WebAPI.Client.Datasources;
+using CylaLia.WebAPI.Model.BusinessItem;
 using Renvaren.Controls.AdvancedList;
 using Xunit;
 
@@ -10,10 +12,17 @@ namespace CylaLia.Tests
     public class AdvancedListTests
     {
         [Fact]
-        public void RowsFromConnectorLoadAndTappedRowIsSelected()
+        public void LocalDataSourceRowsLoadAndTappedRowIsSelected()
         {
+            var items = new SubBusinessItem { Properties = new SubBusinessItemContainers() };
+            foreach (var code in new[] { "A1", "B2", "C3" })
+            {
+                var row = new BusinessProperties();
+                row.Add(new BusinessProperty { Name = "ItemCode", Value = code });
+                items.Properties.Add(new SubBusinessItemContainer { Properties = row });
+            }
             var list = NewList();
-            list.DataConnector = new TestConnector(3);
+            list.DataConnector = new LocalDataSource(items, new[] { "ItemCode" }, new string[0]);
             var selected = new List<int>();
             list.RowSelect += (s, e) => selected.Add(e.RowIndex);
 
@@ -22,7 +31,7 @@ namespace CylaLia.Tests
 
             Assert.Equal(3, list.DataRows.Count);
             Assert.Equal(new[] { 1 }, selected);
-            Assert.Equal("Item1", list.SelectedRow["Name"]);
+            Assert.Equal("B2", list.SelectedRow["ItemCode"]);
             Assert.Equal(1, list.SelectedRow.Index);
         }
 
