@@ -36,11 +36,11 @@ namespace CylaLia.Controls
             if (_showKeyboard)
             {
 
-                Tools.CF.Windows.SipShowIM(Tools.CF.Windows.SIPFlags.Show);
+                CylaLia.Tools.CF.Windows.SipShowIM(CylaLia.Tools.CF.Windows.SIPFlags.Show);
             }  
             else
             {
-                Tools.CF.Windows.SipShowIM(Tools.CF.Windows.SIPFlags.Hide);
+                CylaLia.Tools.CF.Windows.SipShowIM(CylaLia.Tools.CF.Windows.SIPFlags.Hide);
             }
             _showKeyboard = !_showKeyboard;
             

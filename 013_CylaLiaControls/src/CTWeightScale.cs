@@ -13,6 +13,7 @@ using CylaLia.WebAPI.Model.UI.AppDescription;
 using CylaLia.Gateway.Plugin.Interfaces.Models.Composites.Base;
 using CylaLia.Gateway.Plugin.Interfaces.Models.Weight;
 using CylaLia.Controls.Datasources;
+using CylaLia.Scanner;
 using Renvaren.Controls.MessageBox;
 
 namespace CylaLia.Controls
@@ -277,7 +278,7 @@ namespace CylaLia.Controls
                     WeightScaleManager.Manager.WeightScaleService.StopRead();
                     WeightScaleSettings.Manager.SetWeightScaleID(_cmbPickerDeviceList.Value, _cmbPickerDeviceList.TextBox.Text);
                     WeightScaleManager.Manager.WeightScaleService.StartRead();
-                    MessageBoxEx.Show(Tools.CF.Translator.CurrentTranslator.Translate("Weight Scale was change to " + _cmbPickerDeviceList.TextBox.Text));
+                    MessageBoxEx.Show(CylaLia.Tools.CF.Translator.CurrentTranslator.Translate("Weight Scale was change to " + _cmbPickerDeviceList.TextBox.Text));
                 }
             }
             if (_barcodeScanner != null)

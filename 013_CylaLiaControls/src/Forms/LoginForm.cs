@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using CylaLia.Connection;
 using CylaLia.Connection.DTO;
 using CylaLia.Controls.Properties;
+using CylaLia.Scanner;
 using CylaLia.Tools;
 using CylaLia.Tools.CF;
 using CylaLia.Tools.Common.Tools;

@@ -10,7 +10,6 @@ namespace NewWebAPIClients.Presenters
     using CylaLia.Connection;
     using CylaLia.Controls;
     using CylaLia.Controls.UIElements;
-    using CylaLia.ExceptionManager;
     using CylaLia.Gateway.Plugin.Interfaces.Models.Weight;
     using CylaLia.NewWebAPI;
     using CylaLia.Tools.Common.WeightScale;
@@ -35,7 +34,7 @@ namespace NewWebAPIClients.Presenters
     using OpenNETCF.IoC.UI;
     using Renvaren.Controls.MessageBox;
     using NewWebAPIClients.WorkItems;
-    using CylaLia.Tools.CF.Windows;
+    using static CylaLia.Tools.CF.Windows;
     using CylaLia.Controls.Controls;
     using Renvaren.Controls.OutlookControls;
     using Renvaren.Controls.NumericUpDown;

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using CylaLia.Connection;
+using CylaLia.NewWebAPI;
 using CylaLia.WebAPI.Client.Actions;
 using CylaLia.WebAPI.Client.Presenters;
 using CylaLia.WebAPI.Model.BusinessItem;

@@ -4,6 +4,8 @@ using System.Threading;
 using System.Windows.Forms;
 using CylaLia.Connection;
 using CylaLia.Controls.Forms;
+using CylaLia.NewWebAPI;
+using CylaLia.Scanner;
 using CylaLia.Tools.Desktop;
 using Newtonsoft.Json;
 using NLog;
@@ -310,11 +312,5 @@ namespace CylaLia.CF.Client
             base.AfterShellCreated();
            
         }
-    }
-
-    public class Constants
-    {
-        public const string AppDescription = "App:description";
-        public static string MainWorkspace = "WS:MainWorkspace";
     }
 }
