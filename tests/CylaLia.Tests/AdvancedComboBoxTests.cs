@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using CylaLia.Controls;
 using Renvaren.Controls.AdvancedComboBox;
 using Xunit;
 
@@ -8,18 +9,18 @@ namespace CylaLia.Tests
     public class AdvancedComboBoxTests
     {
         [Fact]
-        public void ChosenItemRaisesSelectedValueChangedWithValueMember()
+        public void CTComboChosenItemRaisesSelectedValueChangedWithValueMember()
         {
-            var combo = new AdvancedComboBox { ValueMember = "Code", DataConnector = new TestConnector(5) };
-            var values = new List<object>();
-            combo.SelectedValueChanged += (s, e) => values.Add(combo.SelectedValue);
+            var combo = new CTCombo { ValueMember = "Code", DelayLoad = false, DataConnector = new TestConnector(5) };
+            var values = new List<string>();
+            combo.SelectedValueChanged += (s, e) => values.Add(combo.Value);
 
             combo.LoadData();
             combo.ChooseItem(2);
 
             Assert.Equal(5, combo.Items.Count);
-            Assert.Equal(new object[] { "C2" }, values);
-            Assert.Equal("Name2", combo.Items[2].StringData[1]);
+            Assert.Equal(new[] { "C2" }, values);
+            Assert.True(combo.HasValue("name3"));
         }
 
         [Fact]

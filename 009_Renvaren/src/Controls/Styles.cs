@@ -7,7 +7,8 @@ namespace Renvaren.Controls
 	{
 		None = 0,
 		FixedSingle = 1,		
-		Rounded = 3
+		Rounded = 3,
+		Standard = 11
 	}
 
 	/// <summary>
