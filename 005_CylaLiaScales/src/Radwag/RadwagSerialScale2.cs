@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.IO.Ports;
+using CylaLia.Scales.Events;
 using CylaLia.Scales.Exceptions;
 using CylaLia.Tools.CF;
 using CylaLia.WebAPI.Model;

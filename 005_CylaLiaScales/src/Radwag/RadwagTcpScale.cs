@@ -157,8 +157,20 @@ namespace CylaLia.Scales.Radwag
         private void ReadCallback(IAsyncResult result)
         {
             var buffer = result.AsyncState as byte[];
-            // EndRead returns 0 when the peer closes, which yields an empty list and another read.
-            var count = ns.EndRead(result);
+            // EndRead returns 0 when the peer closes and throws once Dispose has closed the stream
+            // or the connection breaks; the read chain ends in each case.
+            int count;
+            try
+            {
+                count = ns.EndRead(result);
+            }
+            catch (Exception e)
+            {
+                Log.Debug("Read from scale ended: {0}", e.Message);
+                return;
+            }
+            if (count == 0)
+                return;
             var data = Encoding.UTF8.GetString(buffer, 0, count);
             // data LOOK LIKE :
             //SI -0.0000\r\n    SI -0.0000\r\n    SI -0.0000\r\n 
