@@ -29,6 +29,9 @@ namespace WmsServer
         /// <summary>The address the server listens on, e.g. "http://127.0.0.1:5080/".</summary>
         public string Address { get; private set; }
 
+        /// <summary>Where each request is logged (method, address, status); TextWriter.Null keeps quiet.</summary>
+        public TextWriter Log = Console.Out;
+
         public Server(int port, string dataFolder)
         {
             Address = string.Format("http://127.0.0.1:{0}/", port);
@@ -77,16 +80,25 @@ namespace WmsServer
         void Serve(HttpListenerContext context)
         {
             Reply reply;
+            var request = context.Request;
+            // The listener itself refuses a PUT or POST that has neither a length nor chunks (411
+            // Length Required): a client must send "Content-Length: 0" with an empty body.
+            if ((request.HttpMethod == "PUT" || request.HttpMethod == "POST") && request.ContentLength64 < 0
+                && !string.Equals(request.Headers["Transfer-Encoding"], "chunked", StringComparison.OrdinalIgnoreCase))
+            {
+                Log.WriteLine("{0} {1} -> 411 (no Content-Length)", request.HttpMethod, request.RawUrl);
+                return;
+            }
             try
             {
-                var call = Call.From(context.Request);
+                var call = Call.From(request);
                 lock (_lock)
                     reply = Dispatch(call);
-                Console.WriteLine("{0} {1} -> {2}", context.Request.HttpMethod, context.Request.RawUrl, reply.Status);
+                Log.WriteLine("{0} {1} -> {2}", context.Request.HttpMethod, context.Request.RawUrl, reply.Status);
             }
             catch (Exception ex)
             {
-                Console.Error.WriteLine(ex);
+                Log.WriteLine(ex);
                 reply = Reply.Error("Server error: " + ex.Message);
             }
             try
@@ -95,7 +107,7 @@ namespace WmsServer
             }
             catch (Exception ex)
             {
-                Console.Error.WriteLine(ex.Message);
+                Log.WriteLine(ex.Message);
             }
         }
 
