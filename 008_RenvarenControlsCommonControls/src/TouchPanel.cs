@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Windows.Forms;
 
 using Renvaren.Controls.CommonControls.Design;
+using Renvaren.Drawing;
 
 #endregion Imports
 

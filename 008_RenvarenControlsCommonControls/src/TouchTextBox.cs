@@ -1693,7 +1693,7 @@ namespace Renvaren.Controls.CommonControls
 					// right, each followed by m_buttonSpace, and each is centered vertically.
 					int offY = (noButtonsBounds.Height - button.Size.Height) / 2;
 					Rectangle curButtonBounds;
-					if (button.Alignment == HorizontalAlignment.Left)
+					if (button.Alignment == TouchTextBoxButtonAlignment.Left)
 					{
 						curButtonBounds = new Rectangle(noButtonsBounds.X, noButtonsBounds.Y + offY, button.Size.Width, button.Size.Height);
 						int offX = curButtonBounds.Width + m_buttonSpace;
@@ -1729,7 +1729,7 @@ namespace Renvaren.Controls.CommonControls
 				{
 					int offY = (noButtonsBounds.Height - button.Size.Height) / 2;
 					Rectangle curButtonBounds;
-					if (button.Alignment == HorizontalAlignment.Left)
+					if (button.Alignment == TouchTextBoxButtonAlignment.Left)
 					{
 						curButtonBounds = new Rectangle(noButtonsBounds.X, noButtonsBounds.Y + offY, button.Size.Width, button.Size.Height);
 						int offX = curButtonBounds.Width + m_buttonSpace;

@@ -886,12 +886,6 @@ namespace Renvaren.Controls.CommonControls
 
 	#region TouchTextBoxButtonEventArgs
 	/// <summary>
-	/// Represents the method that will handle events raised by the <see cref="TouchTextBoxButtonCollection">TouchTextBoxButtonCollection</see>.
-	/// </summary>
-	public delegate void TouchTextBoxButtonEventHandler(object sender, TouchTextBoxButtonEventArgs e);
-
-
-	/// <summary>
 	/// Provides data for the <see cref="TouchTextBoxButtonCollection">TouchTextBoxButtonCollection</see> events.
 	/// </summary>
 	public class TouchTextBoxButtonEventArgs

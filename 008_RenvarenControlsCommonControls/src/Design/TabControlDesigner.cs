@@ -62,7 +62,7 @@ namespace Renvaren.Controls.CommonControls.Design
 		public override void Initialize(IComponent component)
 		{
             base.Initialize(component);
-            License lic = null;
+            System.ComponentModel.License lic = null;
             try
             {
                 // this should throw ArgumentException if the designer license is not present

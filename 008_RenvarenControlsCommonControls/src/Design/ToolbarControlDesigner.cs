@@ -30,7 +30,7 @@ namespace Renvaren.Controls.CommonControls.Design
         {
             base.Initialize(component);
 
-            License license = null;
+            System.ComponentModel.License license = null;
             try
             {
                 // A missing provider shows up as ArgumentException and is treated like an absent

@@ -13,6 +13,7 @@ namespace Renvaren.Controls.CommonControls.Design
 	using System.Windows.Forms.Design;
 	using System.Windows.Forms.Design.Behavior;
 	using Renvaren.CommonControls.Design;
+	using Renvaren.Drawing;
 
 	[LicenseProvider("Renvaren.License.RenvarenLicenseProvider, Renvaren.License, Version=1.0.0.0, Culture=neutral, PublicKeyToken=7444f602060105f9")]
 	internal class TouchPanelDesigner : ParentControlDesigner
@@ -818,7 +819,7 @@ namespace Renvaren.Controls.CommonControls.Design
 			{
 				object collection = field.GetValue(control);
 
-				object properties = Renvaren.CommonControls.Design.ReflectionHelper.GetPropertyValue(control, "Properties", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+				object properties = Renvaren.Controls.CommonControls.Design.ReflectionHelper.GetPropertyValue(control, "Properties", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				if (collection != null && properties != null)
 				{
 					properties.GetType().InvokeMember("SetObject",

@@ -21,7 +21,7 @@ namespace Renvaren.Controls.CommonControls.Design
 		{
 			base.Initialize (component);
 			
-			License license = null;
+			System.ComponentModel.License license = null;
 			try
 			{
 				license = LicenseManager.Validate (this.GetType (), this.Component);

@@ -11,7 +11,6 @@ using System.Drawing.Imaging;
 using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
 using System.CodeDom;
-using Renvaren.Controls.CommonControls.Internal;
 
 namespace Renvaren.Controls.CommonControls.Design
 {
@@ -26,7 +25,7 @@ namespace Renvaren.Controls.CommonControls.Design
 			base.Initialize(component);
 
 			//validate license
-			License lic = null;
+			System.ComponentModel.License lic = null;
 			try
 			{
 				// Validation runs after base initialization so that Component is already set.

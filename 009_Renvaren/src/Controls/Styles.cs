@@ -7,7 +7,17 @@ namespace Renvaren.Controls
 	{
 		None = 0,
 		FixedSingle = 1,		
-		Rounded = 3
+		Rounded = 3,
+		Fixed3D = 4,
+		Flat = 5,
+		RoundedFlat = 6,
+		RoundedEx = 7,
+		Shadow = 8,
+		Raised = 9,
+		SingleLine = 10,
+		Standard = 11,
+		Gray3D = 12,
+		Black3D = 13
 	}
 
 	/// <summary>
@@ -16,6 +26,7 @@ namespace Renvaren.Controls
 	public enum ToolTipType
 	{
 		Triangle,
-		Dots
+		Dots,
+		Balloon
 	}
 }

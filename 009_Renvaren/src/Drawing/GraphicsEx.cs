@@ -1349,7 +1349,7 @@ namespace Renvaren.Drawing
                     IntPtr color_hdc = image.GetHdc();
                     // SRCCOPY is the raster operation that copies source pixels straight to the
                     // destination, so any alpha is ignored.
-                    const uint SRCCOPY = 0x00CC0020;
+                    const int SRCCOPY = 0x00CC0020;
                     VirtualBitmap.StretchBlt(hdc, destRect.Left, destRect.Top, destRect.Width, destRect.Height, color_hdc, srcRect.Left, srcRect.Top, srcRect.Width, srcRect.Height, SRCCOPY);
                 }
                 finally { if (hdc != IntPtr.Zero) gr.ReleaseHdc(hdc); }
@@ -1370,7 +1370,7 @@ namespace Renvaren.Drawing
             try
             {
                 IntPtr color_hdc = image.GetHdc();
-                const uint SRCCOPY = 0x00CC0020;
+                const int SRCCOPY = 0x00CC0020;
                 VirtualBitmap.BitBlt(hdc, x, y, srcRect.Width, srcRect.Height, color_hdc, srcRect.Left, srcRect.Top, SRCCOPY);
             }
             finally { if (hdc != IntPtr.Zero) gr.ReleaseHdc(hdc); }

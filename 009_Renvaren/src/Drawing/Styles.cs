@@ -17,7 +17,13 @@ namespace Renvaren.Drawing
 		BottomLeft = 6,
 		TopCenter = 8,
 		TopRight = 9,
-		TopLeft = 10
+		TopLeft = 10,
+		// Edge names for the bits the values above are made of; TransparentLabel combines them.
+		None = 0,
+		East = 1,
+		West = 2,
+		South = 4,
+		North = 8
 	}
 
 	/// <summary>
@@ -51,12 +57,19 @@ namespace Renvaren.Drawing
 
 		DrawEllipsis = 8,
 		RestrictSelectedTextToStart = 16,
+		EnsureEllipsis = 32,
+		SingleLine = 64,
+		NoCropOut = 128,
+		IncludeTrailingSpaces = 256,
+		NoSolidWrap = 512,
 	}
 
 	public enum FillDirection
 	{
 		Horizontal,
-		Vertical
+		Vertical,
+		None,
+		TopToBottom = Vertical
 	}
 
 	public interface IDrawBackground
@@ -110,5 +123,6 @@ namespace Renvaren.Drawing
 		BottomLeft = 4,
 		BottomRight = 8,
 		All = TopLeft | TopRight | BottomLeft | BottomRight,
+		AllCorners = All,
 	}
 }

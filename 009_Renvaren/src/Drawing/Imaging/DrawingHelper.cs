@@ -14,6 +14,15 @@ namespace Renvaren.Drawing.Imaging
 		public const int LOGPIXELSX = 88;
 		public const int LOGPIXELSY = 90;
 
+		/// <summary>
+		/// GetDeviceCaps indexes.
+		/// </summary>
+		public enum DeviceCap
+		{
+			LOGPIXELSX = 88,
+			LOGPIXELSY = 90
+		}
+
 		[System.Runtime.InteropServices.DllImport("gdi32.dll", SetLastError = true)]
 		public extern static IntPtr CreateCompatibleDC(IntPtr hdc); 
 
@@ -116,7 +125,7 @@ namespace Renvaren.Drawing.Imaging
 			}
 			else
 			{
-				ImageRepeatMask.Draw(new Renvaren.Drawing.Imaging.Extended.NormaiAttrImagePrimitives(gr, image, imageAttr), ref maskV, ref maskH);
+				ImageRepeatMask.Draw(new Renvaren.Drawing.Imaging.NormaiAttrImagePrimitives(gr, image, imageAttr), ref maskV, ref maskH);
 			}			
 		}
 		public static unsafe void DrawImage(Graphics gr, System.Drawing.Image image, Rectangle destRect, Rectangle srcRect, int opacity)
