@@ -304,7 +304,7 @@ namespace Renvaren.Controls.CommonControls.Design
 				}
 				catch (Exception ex)
 				{
-					MessageBox.Show(ex.Message, "TabControl Design-Time Support");
+					System.Windows.Forms.MessageBox.Show(ex.Message, "TabControl Design-Time Support");
 				}
 			}
 		}

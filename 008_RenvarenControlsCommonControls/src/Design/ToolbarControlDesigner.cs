@@ -157,7 +157,7 @@ namespace Renvaren.Controls.CommonControls.Design
                 }
                 catch (Exception e)
                 {
-                    MessageBox.Show(e.Message, "ToolbarItem Design-Time Support");
+                    System.Windows.Forms.MessageBox.Show(e.Message, "ToolbarItem Design-Time Support");
                 }
             }        
         }

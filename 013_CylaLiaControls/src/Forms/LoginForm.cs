@@ -225,7 +225,7 @@ namespace CylaLia.Controls.Forms
             tempPanel.Size = new System.Drawing.Size(240, 320);
             tempPanel.Location = new System.Drawing.Point(0, 0);
             tempPanel.BackgroundImage = Resources.WMSsplash;
-            tempPanel.BackgroundImageLayout = Renvaren.Controls.CommonControls.ImageLayout.Stretch;
+            tempPanel.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
             tempPanel.Controls.Add(btnCancel);
             tempPanel.Controls.Add(btnAccept);
             tempPanel.Controls.Add(this.btnSettings);

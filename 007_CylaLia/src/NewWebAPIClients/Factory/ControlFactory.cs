@@ -270,13 +270,13 @@ namespace NewWebAPIClients.Factory
                     num.MinusButton.AdornmentType = AdornmentType.ImageOnly;
                     num.MinusButton.ImageDefault = new Bitmap(img);
                     num.MinusButton.ImageVgaDefault = new Bitmap(img);
-                    num.MinusButton.BorderStyle = RenvarenBorderStyle.Gray3D;
+                    num.MinusButton.BorderStyle = Renvaren.Controls.RenvarenBorderStyle.Gray3D;
                     img = Path.Combine(imgsDirectory, "minus_rectagle_grey.png");
                     num.MinusButton.ImagePressed = new Bitmap(img);
                     num.MinusButton.ImageVgaPressed = new Bitmap(img);
                     num.PlusButton.VisualStyle = VisualStyle.Vista;
                     num.PlusButton.AdornmentType = AdornmentType.ImageOnly;
-                    num.PlusButton.BorderStyle = RenvarenBorderStyle.Black3D;
+                    num.PlusButton.BorderStyle = Renvaren.Controls.RenvarenBorderStyle.Black3D;
                     img = Path.Combine(imgsDirectory, "plus_rectagle.png");
                     num.PlusButton.ImageDefault = new Bitmap(img);
                     num.PlusButton.ImageVgaDefault = new Bitmap(img);
