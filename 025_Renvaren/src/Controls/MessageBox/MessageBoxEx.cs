@@ -245,6 +245,19 @@ namespace Renvaren.Controls.MessageBox
             int y = Gap;
             int x = Gap;
 
+            // The title is shown inside the box as well, since a handheld shell (or no window
+            // manager) may not draw the caption.
+            if (!string.IsNullOrEmpty(Text))
+            {
+                Label title = new Label();
+                title.Text = Text;
+                title.Font = new Font(Font, FontStyle.Bold);
+                title.Location = new Point(Gap, y);
+                title.Size = new Size(inner, title.PreferredHeight);
+                Controls.Add(title);
+                y = title.Bottom + Gap;
+            }
+
             Icon icon = GetIcon(m_icon);
             if (icon != null)
             {
