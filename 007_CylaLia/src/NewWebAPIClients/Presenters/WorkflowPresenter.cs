@@ -10,7 +10,6 @@ namespace NewWebAPIClients.Presenters
     using CylaLia.Connection;
     using CylaLia.Controls;
     using CylaLia.Controls.UIElements;
-    using CylaLia.ExceptionManager;
     using CylaLia.Gateway.Plugin.Interfaces.Models.Weight;
     using CylaLia.NewWebAPI;
     using CylaLia.Tools.Common.WeightScale;
@@ -35,7 +34,7 @@ namespace NewWebAPIClients.Presenters
     using OpenNETCF.IoC.UI;
     using Renvaren.Controls.MessageBox;
     using NewWebAPIClients.WorkItems;
-    using CylaLia.Tools.CF.Windows;
+    using static CylaLia.Tools.CF.Windows;
     using CylaLia.Controls.Controls;
     using Renvaren.Controls.OutlookControls;
     using Renvaren.Controls.NumericUpDown;
@@ -746,10 +745,10 @@ namespace NewWebAPIClients.Presenters
                         remoteWatcher.AddParameters(action.Url);
                         Status response = HandleRemoteAction(sender, ref viewLoaded, action);
                         remoteWatcher.LogTime();
-                        // A remote action with any non-NoError status, including Break and the
+                        // A remote action with any status but None, including Break and the
                         // client cancel codes, stops the remaining actions. A message is shown
                         // only if one is set.
-                        if (response.Code != ErrorCode.NoError)
+                        if (response.Code != ErrorCode.None)
                         {
                             if (!string.IsNullOrEmpty(response.Message))
                                 MessageBoxEx.Show(response.Message);
@@ -852,7 +851,7 @@ namespace NewWebAPIClients.Presenters
                         remoteWatcher.AddParameters(action.Url);
                         Status response = HandleRemoteAction(sender, ref viewLoaded, action);
                         remoteWatcher.LogTime();
-                        if (response.Code != ErrorCode.NoError)
+                        if (response.Code != ErrorCode.None)
                         {
                             if (!string.IsNullOrEmpty(response.Message))
                                 MessageBoxEx.Show(response.Message);
@@ -1202,7 +1201,7 @@ namespace NewWebAPIClients.Presenters
                     {
                         ActionResponse ar = Newtonsoft.Json.JsonConvert.DeserializeObject<ActionResponse>(content);
 
-                        if (ar.Status == ActionStatus.SUCCESS)
+                        if (ar.Status == ActionStatus.Success)
                         {
                             if (ar.ShowMessage)
                             {
