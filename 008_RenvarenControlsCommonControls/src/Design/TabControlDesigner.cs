@@ -62,7 +62,7 @@ namespace Renvaren.Controls.CommonControls.Design
 		public override void Initialize(IComponent component)
 		{
             base.Initialize(component);
-            License lic = null;
+            System.ComponentModel.License lic = null;
             try
             {
                 // this should throw ArgumentException if the designer license is not present
@@ -304,7 +304,7 @@ namespace Renvaren.Controls.CommonControls.Design
 				}
 				catch (Exception ex)
 				{
-					MessageBox.Show(ex.Message, "TabControl Design-Time Support");
+					System.Windows.Forms.MessageBox.Show(ex.Message, "TabControl Design-Time Support");
 				}
 			}
 		}
