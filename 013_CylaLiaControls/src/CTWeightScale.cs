@@ -10,7 +10,6 @@ using CylaLia.Tools.Common.WeightScale;
 using Renvaren.Controls.NumericUpDown;
 using CylaLia.WebAPI.Model.BusinessItem;
 using CylaLia.WebAPI.Model.UI.AppDescription;
-using CylaLia.Gateway.Plugin.Interfaces.Models.Composites.Base;
 using CylaLia.Gateway.Plugin.Interfaces.Models.Weight;
 using CylaLia.Controls.Datasources;
 using CylaLia.Scanner;

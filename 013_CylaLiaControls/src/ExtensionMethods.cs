@@ -35,5 +35,17 @@ namespace CylaLia.Controls
             }
             return null;
         }
+
+        /// <summary>
+        /// Runs the action on the control's UI thread: through Invoke when called from another
+        /// thread, directly otherwise.
+        /// </summary>
+        public static void InvokeIfRequired<T>(this T control, Action<T> action) where T : Control
+        {
+            if (control.InvokeRequired)
+                control.Invoke(new MethodInvoker(() => action(control)));
+            else
+                action(control);
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace OpenNETCF.IoC.UI
     /// <summary>
     /// A screen that a workspace shows.
     /// </summary>
-    public interface ISmartPart
+    public interface ISmartPart : IDisposable
     {
         string Name { get; set; }
 

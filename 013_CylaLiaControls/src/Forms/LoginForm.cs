@@ -576,6 +576,8 @@ namespace CylaLia.Controls.Forms
             ControlBox = false;
             FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             Name = "LoginForm";
+            // At the screen's corner, where the device shows it, not where a desktop cascades windows.
+            StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             Text = "Form1";
             KeyPreview = true;
             ResumeLayout(false);

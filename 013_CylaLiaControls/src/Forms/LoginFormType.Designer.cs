@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using CylaLia.Controls.Colors;
-using CylaLia.Controls.UIControls;
 using CylaLia.Controls;
 
 
@@ -10,6 +8,23 @@ namespace CylaLia.Controls.Forms
     { 
         Startup,
         Logout,
-        Confirmation
+        Confirmation,
+        /// <summary>
+        /// The first sign-in at program start.
+        /// </summary>
+        Master,
+        /// <summary>
+        /// Signing in again when the session was lost.
+        /// </summary>
+        Single,
+        /// <summary>
+        /// Signing in after a log out from the menu.
+        /// </summary>
+        Login,
+        /// <summary>
+        /// Only the named person's password is asked, as for a confirmation.
+        /// </summary>
+        OnlyPassword = Confirmation,
+        QuickPassword = Confirmation
     }
 }

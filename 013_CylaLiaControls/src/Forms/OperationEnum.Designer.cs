@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using CylaLia.Controls.Colors;
 using CylaLia.Tools.Desktop;
 using OSInUse = CylaLia.Tools.Desktop.OperatingSystem;
 

@@ -38,17 +38,14 @@ namespace NewWebAPIClients.Presenters
     using CylaLia.Controls.Controls;
     using Renvaren.Controls.OutlookControls;
     using Renvaren.Controls.NumericUpDown;
-    using CylaLia.Controls.Enum;
     using CylaLia.Scanner;
     using System.IO;
     using System.Net;
-    using CylaLia.Controls.UIElements.Events;
     using CylaLia.Controls.Forms;
     using System.Threading;
     using Renvaren.Controls.AdvancedList;
     using Renvaren.Controls.CommonControls;
     using CylaLia.WebAPI.Model.Actions;
-    using DataModel;
     using NLog;
 
     public partial class WorkflowPresenter : INotifyPropertyChanged

@@ -53,6 +53,8 @@ namespace CylaLia.CF.Client
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "MainForm";
+            // At the screen's corner, where the device shows it, not where a desktop cascades windows.
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "Form1";
             this.Load += new System.EventHandler(this.MainForm_Load);
             this.ResumeLayout(false);
@@ -73,7 +75,7 @@ namespace CylaLia.CF.Client
             RootWorkItem.Services.Remove<WebAPI.Client.Actions.KeyboardShortcutService>();
             RootWorkItem.Services.AddNew<WebAPI.Client.Actions.KeyboardShortcutService>();
             var ctApp = RootWorkItem.Items.Get<CylaLia.WebAPI.Model.UI.AppDescription.CT_Application>(Constants.AppDescription);
-            var mainForm = ctApp.Forms.First(fr => fr.Startup = true);
+            var mainForm = ctApp.Forms.First(fr => fr.Startup);
             Text = mainForm.Title;
             if (SystemSettings.Platform == WinCEPlatform.PocketPC)
             {
@@ -142,7 +144,7 @@ namespace CylaLia.CF.Client
                     control.Click += (sender, e) =>
                                           {
                                               var actionService = RootWorkItem.Services.Get<ActionsService>();
-                                              var itmToHandleEvents = ctApp.Forms[0].Items.First(itm=>itm.Uid==((sender as Control).Name));
+                                              var itmToHandleEvents = mainForm.Items.First(itm=>itm.Uid==((sender as Control).Name));
                                               foreach (var action in itmToHandleEvents.Specyfic.Actions)
                                               {
                                                   var cloned = action.Clone() as ActionDescription;

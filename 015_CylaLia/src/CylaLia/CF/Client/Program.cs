@@ -47,6 +47,9 @@ namespace CylaLia.CF.Client
             // Subscribed before anything else so that crashes anywhere later are logged and the
             // scanner is released.
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
+            // As on the device, an exception in an event handler leaves Application.Run and is
+            // reported by the catch blocks below; Mono's message loop would end the program silently.
+            Application.ThreadException += (sender, e) => System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.Exception).Throw();
 
 
             var logger = LogManager.GetLogger("CF");
