@@ -46,6 +46,7 @@ namespace CylaLia.Tests
 
         public void Dispose()
         {
+            ProgramState.Reset();
             _server.Dispose();
             if (_savedConfig != null)
                 File.WriteAllBytes(ConfigFile, _savedConfig);
