@@ -61,7 +61,9 @@ namespace CylaLia.Controls.Controls
 
         public override Font Font
         {
-            get { return _tbx.Font; }
+            // Until the inner box exists (Mono reads the font while the button is added), the
+            // control's own font is the answer.
+            get { return _tbx == null ? base.Font : _tbx.Font; }
             set { _tbx.Font = value; }
         }
 
@@ -127,6 +129,8 @@ namespace CylaLia.Controls.Controls
             _multiline = multiline;
 
             _tbx.Location = new Point(0, 0);
+            // An own font keeps the inner box from asking this control, whose Font asks the box.
+            _tbx.Font = base.Font;
             _tbx.TextChanged += new EventHandler(textBox1_TextChanged);
             // Forwarded so that subscribers to this control's Click also see clicks on the inner
             // box.
