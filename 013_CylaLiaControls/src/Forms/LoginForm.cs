@@ -290,8 +290,8 @@ namespace CylaLia.Controls.Forms
             try
             {
                 // The first form to get here registers and starts the scanner. Later calls reuse
-                // the registered instance, subscribe and call Initialize again, but do not call
-                // Start.
+                // the registered instance, subscribe, call Initialize again and start it again, as
+                // a workflow that ended may have stopped it.
                 if (!RootWorkItem.Services.Contains<BarcodeScanner>())
                 {
                     RootWorkItem.Services.Add<BarcodeScanner>(Scanner);
@@ -304,6 +304,7 @@ namespace CylaLia.Controls.Forms
                     Scanner = RootWorkItem.Services.Get<BarcodeScanner>();
                     Scanner.BarcodeScan += Scanner_BarcodeScan;
                     Scanner.Initialize();
+                    Scanner.Start();
                 }
             }
             catch (Exception ex)

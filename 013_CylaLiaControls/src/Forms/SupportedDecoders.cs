@@ -39,6 +39,8 @@ namespace CylaLia.Controls.Forms
             this.AutoScroll = true;
             this.ClientSize = new System.Drawing.Size(240, 294);
             this.Name = "SupportedDecoders";
+            // At the Bounds the caller sets, where the device shows it, not where a desktop cascades windows.
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "SupportedDecoders";
             this.ResumeLayout(false);
         }

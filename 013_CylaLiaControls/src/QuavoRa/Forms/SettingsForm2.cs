@@ -1373,13 +1373,14 @@ namespace QuavoRa.Forms
             }
             else
             {
-                // The registered scanner is reused when it exists. A temporary one is created
-                // otherwise, and only that temporary one is disposed afterwards.
+                // The registered scanner (of the saved vendor) is reused when it is the chosen
+                // vendor's. A temporary one is created otherwise, and only that temporary one is
+                // disposed afterwards.
                 BarcodeScanner barcodeScanner = OpenNETCF.IoC.RootWorkItem.Services.Get<BarcodeScanner>();
 
                 bool scannerInitialized = false;
 
-                if (barcodeScanner == null)
+                if (barcodeScanner == null || !selectedScanner.Equals(new ConfigurationManager().GetAppSetting("scannerVendor"), StringComparison.InvariantCultureIgnoreCase))
                 {
                     barcodeScanner = BarcodeScannerFacade.GetBarcodeScanner(selectedScanner, false);
                     scannerInitialized = true;
@@ -1438,13 +1439,13 @@ namespace QuavoRa.Forms
                 return;
             }
 
-            // Device enumeration follows the same rule: reuse the registered scanner, and create
-            // and dispose one only if none is registered.
+            // Device enumeration follows the same rule: reuse the registered scanner when it is
+            // the chosen vendor's, and create and dispose one otherwise.
             BarcodeScanner barcodeScanner = OpenNETCF.IoC.RootWorkItem.Services.Get<BarcodeScanner>();
 
             bool scannerInitialized = false;
 
-            if (barcodeScanner == null)
+            if (barcodeScanner == null || !selectedScanner.Equals(new ConfigurationManager().GetAppSetting("scannerVendor"), StringComparison.InvariantCultureIgnoreCase))
             {
                 barcodeScanner = BarcodeScannerFacade.GetBarcodeScanner(selectedScanner, false);
                 scannerInitialized = true;
