@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Windows.Forms;
+using CylaLia.CF.Client;
+using CylaLia.Connection;
+using CylaLia.Controls.Forms;
+using CylaLia.Scanner;
+using CylaLia.Tools.Config;
+using OpenNETCF.IoC;
+using OpenNETCF.IoC.UI;
+using QuavoRa.Forms;
+using Renvaren.Controls.AdvancedComboBox;
+using Renvaren.Controls.AdvancedList;
+using Renvaren.Controls.OutlookControls;
+using Xunit;
+
+namespace CylaLia.Tests
+{
+    /// <summary>
+    /// Scanning jobs: a barcode sent to a vendor's scanner stand-in reaches the sign-in, a workflow
+    /// step and the settings' scanner tab as the program joins them.
+    /// </summary>
+    public class ScanJobTests : ProgramHost, IDisposable
+    {
+        public new void Dispose()
+        {
+            // As the program does when it ends: the scanner it registered is stopped and let go.
+            BarcodeScanner scanner = RootWorkItem.Services.Get<BarcodeScanner>();
+            if (scanner != null)
+            {
+                scanner.Stop();
+                scanner.Terminate();
+            }
+            base.Dispose();
+        }
+
+        [Fact]
+        public void ScanningABadgeSignsItsUserIn()
+        {
+            RootWorkItem.Services.Remove<ConnectionToken>();
+            int port = UseScanner("Motorola", "barcode2ScanPort");
+
+            Assert.Equal(DialogResult.OK, SignInByBadge(LoginFormType.Master, port, "B1002"));
+
+            Assert.Empty(_messages);
+            Assert.Equal("marek", RootWorkItem.Services.Get<ConnectionUser>().UserNameWMS);
+        }
+
+        [Fact]
+        public void ABadgeSignsInAgainOnceAWorkflowHasStoppedTheScanner()
+        {
+            int port = UseScanner("Omnii", "psionScanPort");
+            // The start's sign-in registers and starts the scanner; a workflow's Quit stops it.
+            new LoginForm().Dispose();
+            RootWorkItem.Services.Get<BarcodeScanner>().Stop();
+
+            Assert.Equal(DialogResult.OK, SignInByBadge(LoginFormType.Login, port, "B1003"));
+
+            Assert.Equal("supervisor", RootWorkItem.Services.Get<ConnectionUser>().UserNameWMS);
+        }
+
+        [Fact]
+        public void AScanInTheReceiptStepRunsItsScanActionAndShowsTheItem()
+        {
+            int port = UseScanner("Intermec", "intermecScanPort");
+            bool opened = false, scanned = false;
+            string scanBox = null, itemName = null;
+
+            Drive(RunProgram, () =>
+            {
+                LoginForm login = Application.OpenForms.OfType<LoginForm>().FirstOrDefault(f => f.Visible);
+                if (login != null)
+                {
+                    SignIn(login, "anna", "anna123");
+                    return false;
+                }
+                MainForm main = Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible);
+                if (main == null)
+                    return false;
+                Control step = RootWorkItem.Workspaces.Get<Workspace>(CylaLia.NewWebAPI.Constants.MainWorkspace).ActiveSmartPart as Control;
+                if (!opened)
+                {
+                    opened = true;
+                    ImageButtons(main).Single(b => b.Name == "btnReceipt").PerformClick();
+                    return false;
+                }
+                if (step == null || step.Name != "receiptScan")
+                    return false;
+                if (!scanned)
+                {
+                    scanned = true;
+                    Scan(port, "5901234123457");
+                    return false;
+                }
+                if (step.Controls["lblItemCode"].Text != "A100")
+                    return false;
+                scanBox = step.Controls["tbScan"].Text;
+                itemName = step.Controls["lblItemName"].Text;
+                main.Close();
+                return true;
+            });
+
+            Assert.Empty(_messages);
+            Assert.Equal("5901234123457", scanBox);
+            Assert.Equal("Screw M6x20, zinc", itemName);
+        }
+
+        [Fact]
+        public void TheScannerTabListsTheChosenVendorsDevicesAndDecodersAndSavesThem()
+        {
+            // The Motorola scanner of the saved settings is registered when the form opens.
+            UseScanner("Motorola", "barcode2ScanPort");
+            UseScanPort("intermecScanPort");
+            List<string> devices = null, decoders = null;
+
+            using (var settings = new SettingsForm2(false, "", ""))
+            {
+                Drive(() => settings.ShowDialog(), () =>
+                {
+                    if (!settings.Visible)
+                        return false;
+                    var tabs = AllControls(settings).OfType<Renvaren.Controls.CommonControls.TabControl>().Single();
+                    var combos = AllControls(settings).OfType<AdvancedComboBox>().Where(c => c.Name == "acbScannerList").ToList();
+                    tabs.SelectedTab = (Renvaren.Controls.CommonControls.TabPage)combos[0].Parent;
+                    combos[0].SelectedItem = "Intermec";
+                    devices = combos[1].Items.Select(i => i.ToString()).ToList();
+                    combos[1].SelectedItem = "Scanner0";
+                    WhenShown<SupportedDecoders>(form =>
+                    {
+                        var list = AllControls(form).OfType<AdvancedList>().Single();
+                        decoders = list.DataRows.Select(r => r[0].ToString()).ToList();
+                        foreach (Row row in list.DataRows.Where(r => r[0].ToString() == "Enable QR Code"))
+                            row.Selected = true;
+                        ImageButtons(form).Single(b => b.Text == "Save").PerformClick();
+                    });
+                    ImageButtons(combos[0].Parent).Single().PerformClick();
+                    tabs.SelectedIndex = 0;
+                    ImageButtons(settings).Single(b => b.Text == "Save").PerformClick();
+                    return true;
+                });
+            }
+
+            Assert.Equal(new[] { "Default", "Scanner0" }, devices);
+            Assert.Contains("Enable QR Code", decoders);
+            Assert.DoesNotContain("QRCODE", decoders);
+            var config = new ConfigReader();
+            Assert.Equal("Intermec", config.ReadValue("scannerVendor"));
+            Assert.Equal("Scanner0", config.ReadValue("scannerPort"));
+            Assert.Contains("Enable QR Code", config.ReadValue("scannerDecoders").Split(';'));
+        }
+
+        /// <summary>
+        /// Shows the sign-in form and scans the badge once it is up; the form's result.
+        /// </summary>
+        private DialogResult SignInByBadge(LoginFormType type, int port, string badge)
+        {
+            DialogResult result = DialogResult.None;
+            using (var form = new LoginForm())
+            {
+                form.FormType = type;
+                Drive(() => result = form.ShowDialog(), () =>
+                {
+                    if (!form.Visible)
+                        return false;
+                    Scan(port, badge);
+                    return true;
+                });
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Switches the built-in scanner of the vendor on, its stand-in on a free port of this
+        /// machine; the port.
+        /// </summary>
+        private static int UseScanner(string vendor, string portKey)
+        {
+            var config = new ConfigReader();
+            config.SetValue("builtinScanner", "True");
+            config.SetValue("scannerVendor", vendor);
+            config.SetValue("scannerPort", "Default");
+            config.SetValue("scannerDecoders", "");
+            return UseScanPort(portKey);
+        }
+
+        private static int UseScanPort(string portKey)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            new ConfigReader().SetValue(portKey, port.ToString());
+            return port;
+        }
+
+        /// <summary>
+        /// Scans the barcode as the README says: one line to the stand-in's port.
+        /// </summary>
+        private static void Scan(int port, string barcode)
+        {
+            using (var client = new TcpClient("127.0.0.1", port))
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(barcode + "\n");
+                client.GetStream().Write(bytes, 0, bytes.Length);
+            }
+        }
+
+        /// <summary>
+        /// Runs the action once on the first visible form of the type, from a timer of this
+        /// thread's message loop (so also inside a modal dialog the next call opens).
+        /// </summary>
+        private static void WhenShown<T>(Action<T> action) where T : Form
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                timer.Dispose();
+                action(form);
+            };
+            timer.Start();
+        }
+    }
+}
