@@ -60,6 +60,8 @@ namespace Renvaren.Controls.CommonControls
 			this.m_parent = null;
 			this.m_parentBackgroundInvalidated = null;
 			base.TabStop = false;
+			// A label takes no focus when pressed, so the control that had it keeps it.
+			this.SetStyle(ControlStyles.Selectable, false);
 			this.Size = new System.Drawing.Size(100, 20);
 		}
 

@@ -355,11 +355,11 @@ namespace CylaLia.Controls
 
         /// <summary>
         /// Depth-first search returning the first focused control in the tree below parent, or null
-        /// when none has focus.
+        /// when none has focus; a numeric box counts as focused while its own edit box has the focus.
         /// </summary>
         private Control GetFocusedControl(Control parent)
         {
-            if (parent.Focused)
+            if (parent.Focused || (parent is Renvaren.Controls.NumericUpDown.NumericUpDown && parent.ContainsFocus))
             {
                 return parent;
             }

@@ -7,15 +7,19 @@ using NLog;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.Text;
+using System.Threading;
 
 namespace CylaLia.Tools.CF.WeightScale
 {
     /// <summary>
     /// Talks to a weighing scale through the gateway's ProxyPlugin/WeightService HTTP endpoints;
-    /// construction performs a network call.
+    /// construction performs a network call. Readings come back through the events, from a worker thread.
     /// </summary>
-    public class ConnectionWeightScaleCE
+    public class ConnectionWeightScaleCE : IWeightScaleService
     {
+        public event WeightMeasurmentReaded WeightReaded;
+        public event WeightMeasurmentReaded WeightStableReaded;
+
         Logger _log = LogManager.GetLogger("ConnectionWeightScaleCE");
 
         public ConnectionWeightScaleCE()
@@ -23,7 +27,7 @@ namespace CylaLia.Tools.CF.WeightScale
             Connect();
         }
 
-        public bool Connected { get; private set; }
+        public bool Connected { get; set; }
 
         public void Connect()
         {
@@ -45,12 +49,37 @@ namespace CylaLia.Tools.CF.WeightScale
 
         public void GetStableWeight()
         {
-            Get<string>(WeightScaleSettings.Manager.ServiceAdressIP + string.Format(@"/api/ProxyPlugin/WeightService/GetStableWeight?weightId={0}", WeightScaleSettings.Manager.WeightScaleId));
+            // The gateway answers a JSON string holding the reading; it is raised as the shown reading and
+            // as the stable one. Nothing is raised when no reading comes back.
+            string weightScaleId = WeightScaleSettings.Manager.WeightScaleId;
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                try
+                {
+                    var reading = Get<string>(WeightScaleSettings.Manager.ServiceAdressIP + string.Format(@"/api/ProxyPlugin/WeightService/GetStableWeight?weightId={0}", weightScaleId));
+                    if (string.IsNullOrEmpty(reading))
+                        return;
+                    var measurement = JsonConvert.DeserializeObject<WeightMeasurement>(reading);
+                    if (WeightReaded != null)
+                        WeightReaded(weightScaleId, measurement);
+                    if (WeightStableReaded != null)
+                        WeightStableReaded(weightScaleId, measurement);
+                }
+                catch (Exception ex)
+                {
+                    _log.Error(ex);
+                }
+            });
         }
 
-        public void StartReading()
+        public void StartRead()
         {
             Get<string>(string.Format(WeightScaleSettings.Manager.ServiceAdressIP + @"/api/ProxyPlugin/WeightService/SendControlInstruction?weightId={0}&controlInstruction=StartContinous", WeightScaleSettings.Manager.WeightScaleId));
+        }
+
+        public void StopRead()
+        {
+            StopReading(WeightScaleSettings.Manager.WeightScaleId);
         }
 
         public void StopReading(string weightScaleId)

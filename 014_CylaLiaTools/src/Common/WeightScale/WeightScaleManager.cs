@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using CylaLia.Gateway.Plugin.Interfaces.Models.Weight;
+using CylaLia.Tools.CF.WeightScale;
 
 namespace CylaLia.Tools.Common.WeightScale
 {
@@ -15,24 +16,35 @@ namespace CylaLia.Tools.Common.WeightScale
             get { return _manager; }
         }
 
-        /// <summary>
-        /// The service that reads the chosen scale; none until the weight gateway is connected.
-        /// </summary>
-        public IWeightScaleService WeightScaleService { get; private set; }
+        private IWeightScaleService _weightScaleService;
 
         /// <summary>
-        /// Drops the service of the old settings; the service follows WeightScaleSettings.
+        /// The service that reads the chosen scale: the weight gateway client, made (and connected) at
+        /// first use with the address of WeightScaleSettings.
+        /// </summary>
+        public IWeightScaleService WeightScaleService
+        {
+            get
+            {
+                if (_weightScaleService == null)
+                    _weightScaleService = new ConnectionWeightScaleCE();
+                return _weightScaleService;
+            }
+        }
+
+        /// <summary>
+        /// Drops the service of the old settings; the next use makes one for the present settings.
         /// </summary>
         public void RefreshManager()
         {
             Disconnect();
-            WeightScaleService = null;
+            _weightScaleService = null;
         }
 
         public void Disconnect()
         {
-            if (WeightScaleService != null && WeightScaleService.Connected)
-                WeightScaleService.Disconnect();
+            if (_weightScaleService != null && _weightScaleService.Connected)
+                _weightScaleService.Disconnect();
         }
 
         /// <summary>
