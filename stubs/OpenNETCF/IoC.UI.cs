@@ -137,6 +137,10 @@ namespace OpenNETCF.IoC.UI
             }
             control.Visible = true;
             control.BringToFront();
+            // The part shown takes the keyboard when the focus was on a part now hidden (Mono then
+            // leaves no control focused, and the form's keys would go nowhere).
+            if (!control.ContainsFocus)
+                control.Focus();
         }
 
         protected override void OnSmartPartClosed(ISmartPart smartPart)

@@ -33,6 +33,12 @@ namespace CylaLia.Tests
         readonly WmsServer.Server _server;
         protected readonly List<string> _messages = new List<string>();
 
+        /// <summary>
+        /// The button Drive presses in a message box, from the box's text: the first by default; -1
+        /// closes the box without a choice.
+        /// </summary>
+        protected Func<string, int> Choice = text => 0;
+
         protected ProgramHost()
         {
             _savedConfig = File.Exists(ConfigFile) ? File.ReadAllBytes(ConfigFile) : null;
@@ -78,8 +84,13 @@ namespace CylaLia.Tests
                     MessageBoxForm box = Application.OpenForms.OfType<MessageBoxForm>().FirstOrDefault(f => f.Visible);
                     if (box != null)
                     {
-                        _messages.Add(string.Join(" ", box.Controls.OfType<Label>().Select(l => l.Text)));
-                        box.Choose(0);
+                        string text = string.Join(" ", box.Controls.OfType<Label>().Select(l => l.Text));
+                        _messages.Add(text);
+                        int choice = Choice(text);
+                        if (choice < 0)
+                            box.Close();
+                        else
+                            box.Choose(choice);
                     }
                     else if (DateTime.Now > deadline)
                     {

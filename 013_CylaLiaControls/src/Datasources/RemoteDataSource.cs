@@ -30,10 +30,9 @@ namespace CylaLia.Controls.Datasources
         String _namesQueryParam;
         Boolean _finished;
         /// <summary>
-        /// Static, so it is read once when the type is first used. "App:description" must already
-        /// be registered in RootWorkItem by then.
+        /// Read on each use, so a reloaded description is the one used.
         /// </summary>
-        static CT_Application ctApp = RootWorkItem.Items.Get<CT_Application>("App:description");
+        static CT_Application ctApp { get { return RootWorkItem.Items.Get<CT_Application>("App:description"); } }
 
         public RemoteDataSource(String url, String[] columns, String[] filter, String bindField)
         {

@@ -182,6 +182,8 @@ namespace CylaLia.Controls.Forms
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.ClientSize = new System.Drawing.Size(284, 261);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
+            // Where the caller puts it (over the workspace), not where a desktop cascades windows.
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Name = "InputForm";
             this.Text = "InputForm";
             this.ResumeLayout(false);

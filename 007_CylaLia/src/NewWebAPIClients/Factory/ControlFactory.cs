@@ -26,7 +26,8 @@ namespace NewWebAPIClients.Factory
 {
     public class ControlFactory
     {
-        public static CT_Application CTApp = RootWorkItem.Items.Get<CT_Application>("App:description");
+        // Read on each use: a reload of the main menu stores a new description with its own factors.
+        public static CT_Application CTApp { get { return RootWorkItem.Items.Get<CT_Application>("App:description"); } }
 
         public static Control CreateControl(Item itm,
                                             BusinessItem bi)

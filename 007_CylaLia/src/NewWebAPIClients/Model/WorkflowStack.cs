@@ -15,6 +15,8 @@ namespace NewWebAPIClients.Model
         public WorkflowStack()
         {
             Stack = new List<Workflow>();
+            // Empty: no current workflow yet.
+            CurrentPosition = -1;
         }
 
         public void Push(Workflow w)

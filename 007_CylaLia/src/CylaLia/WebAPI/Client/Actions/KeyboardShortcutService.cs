@@ -57,7 +57,7 @@ namespace CylaLia.WebAPI.Client.Actions
 
         /// <summary>
         /// Returns true only when a matching button was found on the active smart part and clicked;
-        /// any other key, or a step that is not on screen, returns false.
+        /// a key with no button there, or a step that is not on screen, returns false.
         /// </summary>
         public bool HandleShourtcut(int keyCode)
         {
@@ -110,6 +110,9 @@ namespace CylaLia.WebAPI.Client.Actions
                     }
                     break;
                 default:
+                    // Another key presses the control the description binds to it on the screen shown.
+                    if (_registeredShourtcutforSteps.ContainsKey(mainSmartPart.Name) && _registeredShourtcutforSteps[mainSmartPart.Name].ContainsKey(keyCode))
+                        button = _registeredShourtcutforSteps[mainSmartPart.Name][keyCode];
                     break;
 
             }

@@ -27,9 +27,9 @@ namespace CylaLia.WebAPI.Client.Datasources
         private string[] _filterColumns;
         private string _namesQueryParam;
         /// <summary>
-        /// Static, so it is resolved once for the type, and it must be registered before first use.
+        /// Read on each use, so a reloaded description is the one used.
         /// </summary>
-        private static CT_Application ctApp = RootWorkItem.Items.Get<CT_Application>("App:description");
+        private static CT_Application ctApp { get { return RootWorkItem.Items.Get<CT_Application>("App:description"); } }
         private bool _finished = false;
 
         public AcbRemoteDataSource(string url, string[] columns, string[] filter)

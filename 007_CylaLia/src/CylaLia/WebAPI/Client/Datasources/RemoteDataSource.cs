@@ -72,10 +72,9 @@ namespace CylaLia.WebAPI.Client.Datasources
     }
 
     /// <summary>
-    /// Resolved once, when the type is first used; the App:description item has to be in
-    /// RootWorkItem before then.
+    /// Read on each use, so a reloaded description is the one used.
     /// </summary>
-    private static CT_Application ctApp = RootWorkItem.Items.Get<CT_Application>("App:description");
+    private static CT_Application ctApp { get { return RootWorkItem.Items.Get<CT_Application>("App:description"); } }
 
     public IList Current
     {

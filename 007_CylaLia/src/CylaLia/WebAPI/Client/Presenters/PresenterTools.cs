@@ -18,7 +18,8 @@ namespace CylaLia.WebAPI.Client.Presenters
 	{
 		public static void ProcessActionParameters(object sender, ActionDescription a)
 		{
-			WorkflowsService workflowsService = OpenNETCF.IoC.RootWorkItem.Services.Get<WorkflowsService>();
+			// The main menu's buttons come here before any workflow has registered the service.
+			WorkflowsService workflowsService = OpenNETCF.IoC.RootWorkItem.Services.GetOrAdd<WorkflowsService>();
 			
 			if (a.Parameters != null)
 			{
@@ -35,7 +36,7 @@ namespace CylaLia.WebAPI.Client.Presenters
 						string[] tmp = p.Value.Split(new char[] { '.' });
 						if (tmp.Length > 1)
 						{
-							if (tmp[0].ToLower(CultureInfo.InvariantCulture).StartsWith("workflow"))
+							if (workflowsService.Workflow != null && tmp[0].ToLower(CultureInfo.InvariantCulture).StartsWith("workflow"))
 							{
 								BusinessItem c = workflowsService.Workflow.DataBinding.Object;
 								if (tmp[0].Contains(":"))
@@ -72,7 +73,7 @@ namespace CylaLia.WebAPI.Client.Presenters
 									businessItemPlaceholder.BusinessItems.Add(c);
 								}
 							}
-							else if (tmp[0].ToLower(CultureInfo.InvariantCulture) == "header")
+							else if (workflowsService.Workflow != null && tmp[0].ToLower(CultureInfo.InvariantCulture) == "header")
 							{
 								ActionParameter ap = p;
 								// First throws if the header field is absent, unlike the
@@ -223,6 +224,9 @@ namespace CylaLia.WebAPI.Client.Presenters
 		public static void GetParameterValue(object sender, ActionParameter p, string[] tmp)
 		{
 			WorkflowsService workflowsService = OpenNETCF.IoC.RootWorkItem.Services.Get<WorkflowsService>();
+			// With no workflow running (the main menu), only settings. and sequence. name a value; the rest stay as written.
+			if (workflowsService.Workflow == null && !tmp[0].Equals("settings", StringComparison.OrdinalIgnoreCase) && !tmp[0].Equals("sequence", StringComparison.OrdinalIgnoreCase))
+				return;
 			if (tmp[0].ToLower(CultureInfo.InvariantCulture).StartsWith("workflow"))
 			{
 				BusinessItem c = workflowsService.Workflow.DataBinding.Object;
@@ -482,7 +486,7 @@ namespace CylaLia.WebAPI.Client.Presenters
 			string[] tmp = value.Split(new char[] { '.' });
 			if (tmp.Length > 1)
 			{
-				if (tmp[0].Contains(":"))
+				if (tmp[0].Contains(":") && OpenNETCF.IoC.RootWorkItem.Services.Get<WorkflowsService>().Workflow != null)
 				{
 					WorkflowsService workflowsService = OpenNETCF.IoC.RootWorkItem.Services.Get<WorkflowsService>();
 					string[] uid = tmp[0].Split(new char[] { ':' });

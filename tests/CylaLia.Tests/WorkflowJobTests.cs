@@ -1,0 +1,305 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using CylaLia.CF.Client;
+using CylaLia.Controls;
+using CylaLia.Controls.Controls;
+using CylaLia.Controls.Forms;
+using OpenNETCF.IoC;
+using OpenNETCF.IoC.UI;
+using Renvaren.Controls.AdvancedList;
+using Renvaren.Controls.CommonControls;
+using Renvaren.Controls.OutlookControls;
+using Xunit;
+using NumericUpDown = Renvaren.Controls.NumericUpDown.NumericUpDown;
+
+namespace CylaLia.Tests
+{
+    /// <summary>
+    /// The program signed in as anna with its main menu shown; the job runs on that menu as a user
+    /// would: buttons pressed, fields filled, list rows and keys tapped, dialogs answered.
+    /// </summary>
+    public abstract class WorkflowHost : ProgramHost
+    {
+        /// <summary>
+        /// Runs the program to its main menu, runs the job there and closes the program. A failed
+        /// assertion of the job fails the test.
+        /// </summary>
+        protected void OnMainMenu(Action<MainForm> job)
+        {
+            Exception failure = null;
+            Drive(RunProgram, () =>
+            {
+                LoginForm login = Application.OpenForms.OfType<LoginForm>().FirstOrDefault(f => f.Visible);
+                if (login != null)
+                {
+                    SignIn(login, "anna", "anna123");
+                    return false;
+                }
+                MainForm main = Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible);
+                if (main == null)
+                    return false;
+                try
+                {
+                    job(main);
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+                main.Close();
+                return true;
+            });
+            if (failure != null)
+                throw new TargetInvocationException(failure.Message, failure);
+        }
+
+        /// <summary>The screen the main workspace shows.</summary>
+        protected static SmartPart Screen
+        {
+            get { return (SmartPart)RootWorkItem.Workspaces.Get(CylaLia.NewWebAPI.Constants.MainWorkspace).ActiveSmartPart; }
+        }
+
+        /// <summary>The control of that name on the screen shown.</summary>
+        protected static T Find<T>(string name) where T : Control
+        {
+            return (T)AllControls(Screen).First(c => c.Name == name);
+        }
+
+        /// <summary>Taps the button of that name on the screen shown.</summary>
+        protected static void Press(string name)
+        {
+            Control c = Find<Control>(name);
+            if (c is ImageButton)
+                ((ImageButton)c).PerformClick();
+            else
+                ((Button)c).PerformClick();
+        }
+
+        /// <summary>Taps the row of the list, at a cell of it.</summary>
+        protected static void Tap(CTList list, int row)
+        {
+            for (int y = 0; y < list.Height; y += 2)
+            {
+                for (int x = 2; x < list.Width; x += 10)
+                {
+                    CellEventArgs cell = list.GetCellAtPoint(new Point(x, y));
+                    if (cell == null || cell.RowIndex != row || cell.CellIndex == -1)
+                        continue;
+                    var args = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+                    typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { args });
+                    typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { args });
+                    return;
+                }
+            }
+            throw new InvalidOperationException("No row " + row + " on " + list.Name);
+        }
+
+        /// <summary>Raises a key on the form, as the terminal's keyboard does.</summary>
+        protected static void Key(Form form, Keys key)
+        {
+            typeof(Control).GetMethod("OnKeyUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { new KeyEventArgs(key) });
+        }
+
+        /// <summary>Lets the program work (taps sent to its windows, timers) until the condition holds.</summary>
+        protected static void WaitFor(Func<bool> condition)
+        {
+            DateTime deadline = DateTime.Now.AddSeconds(5);
+            while (!condition() && DateTime.Now < deadline)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>
+        /// Answers each dialog of the type that opens while the result is not disposed (the
+        /// program's own message boxes are answered by Drive).
+        /// </summary>
+        protected static IDisposable Answer<TForm>(Action<TForm> answer) where TForm : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                TForm form = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible && f.Modal);
+                if (form == null || form.Tag is Answered)
+                    return;
+                form.Tag = new Answered();
+                answer(form);
+            };
+            timer.Start();
+            return timer;
+        }
+
+        class Answered
+        {
+        }
+    }
+
+    /// <summary>
+    /// The workflow jobs of the main menu, from the menu button to their result.
+    /// </summary>
+    public class WorkflowJobTests : WorkflowHost
+    {
+        [Fact]
+        public void TheGoodsReceiptRunsFromItsMenuButtonToThePostedReceipt()
+        {
+            OnMainMenu(main =>
+            {
+                ImageButtons(main).Single(b => b.Name == "btnReceipt").PerformClick();
+
+                Assert.Equal("receiptScan", Screen.Name);
+                Assert.IsType<TitleLabel>(Find<Control>("lblTitle"));
+                Assert.IsType<CTLabel>(Find<Control>("lblScan"));
+                Assert.IsType<CTTextBox2>(Find<Control>("tbScan"));
+                Assert.IsType<Button>(Find<Control>("btnFind"));
+                Assert.IsType<TransparentLabel>(Find<Control>("lblItemName"));
+                Assert.IsType<PictureBox>(Find<Control>("picLogo"));
+                Assert.IsType<ImageButton>(Find<Control>("btnNext"));
+
+                // Next asks for an item first (its condition: ItemCode filled).
+                Press("btnNext");
+                Assert.Equal("receiptScan", Screen.Name);
+
+                Find<Control>("tbScan").Text = "5901234123457";
+                Press("btnFind");
+                Assert.Equal("A100", Find<Control>("lblItemCode").Text);
+                Assert.Equal("Screw M6x20, zinc", Find<Control>("lblItemName").Text);
+
+                Press("btnNext");
+                Assert.Equal("receiptDetails", Screen.Name);
+                Assert.IsType<CTDatePicker>(Find<Control>("dtExpiry"));
+                Assert.IsType<TouchCheckBox>(Find<Control>("chkQuality"));
+                Assert.IsType<CTExpanderCF>(Find<Control>("expRemarks"));
+                // The purchase unit the server gave, chosen among the item's units it lists.
+                var uom = Find<CTCombo>("cbUom");
+                Assert.Equal(2, uom.Items.Count);
+                Assert.Equal("BOX", uom.SelectedValue);
+                Find<NumericUpDown>("numQty").Value = 11;
+                var bin = Find<CTComboPicker>("cpBin");
+                using (Answer<FormComboPickerList>(f => Tap(bin.CTList, 1)))
+                    AllControls(bin).OfType<ImageButton>().Single().PerformClick();
+                Assert.Equal("01-A-02", bin.Value);
+
+                Press("btnNext");
+                Assert.Equal("receiptSign", Screen.Name);
+                Assert.IsType<CTDocSignature>(Find<Control>("sigDriver"));
+                Assert.Equal("BOX", Find<Control>("lblUomCode").Text);
+                Assert.Equal("01-A-02", Find<Control>("lblBinCode").Text);
+
+                // 1100 pieces exceed the 1000 open: the supervisor confirms with his password.
+                using (Answer<LoginForm>(f => SignIn(f, "supervisor", "super123")))
+                    Press("btnPost");
+                Assert.Equal("WMSStart", Screen.Name);
+            });
+
+            Assert.Equal(new[]
+            {
+                "Receiving 1100 PCS exceeds the 1000 PCS open on purchase orders. Accept the over-receipt?",
+                "Receipt 1001 posted: 11 BOX (1100 PCS) of A100 into 01-A-02",
+            }, _messages);
+        }
+
+        [Fact]
+        public void APickListOpensFromThePickingListAndALineIsPickedFromTheChosenBin()
+        {
+            OnMainMenu(main =>
+            {
+                ImageButtons(main).Single(b => b.Name == "btnPicking").PerformClick();
+                var orders = Find<CTList>("lstOrders");
+                Assert.Equal(new[] { "5001", "5002", "5003" }, orders.CTRowData.Select(r => r[1]));
+
+                Tap(orders, 0);
+                Assert.Equal("pickLines", Screen.Name);
+                Assert.Equal("Builders Depot", Find<Control>("lblTitle").Text);
+                Assert.Equal("0 of 4 lines done", Find<Control>("lblProgress").Text);
+                Assert.False(Find<Control>("btnNext").Enabled);
+
+                Tap(Find<CTList>("lstLines"), 0);
+                Assert.Equal("Screw M6x20, zinc", Find<Control>("lblSelected").Text);
+                Assert.True(Find<Control>("btnNext").Enabled);
+
+                Press("btnNext");
+                Assert.Equal("pickLine", Screen.Name);
+                Assert.Equal(250m, Find<NumericUpDown>("numPick").Value);
+                Find<NumericUpDown>("numPick").Value = 100;
+                // A100 lies in two bins: the first offered (the fullest, 01-A-01) is chosen.
+                Press("btnConfirm");
+                Assert.Equal("pickLines", Screen.Name);
+                Assert.Equal("150", Find<CTList>("lstLines").CTRowData[0][2]);
+            });
+
+            Assert.Equal(new[] { "Pick 100 PCS of A100 from" }, _messages);
+        }
+
+        [Fact]
+        public void ThePickMenuPrintsALabelAndShortPicksALineWithAReason()
+        {
+            OnMainMenu(main =>
+            {
+                ImageButtons(main).Single(b => b.Name == "btnPicking").PerformClick();
+                Tap(Find<CTList>("lstOrders"), 0);
+                Tap(Find<CTList>("lstLines"), 1);
+                Press("btnNext");
+
+                Press("btnMore");
+                Assert.True(Find<CTExtendedMenu>("pickMenu").Visible);
+                Press("ttLabel");
+                using (Answer<InputForm>(f =>
+                {
+                    f.Controls["Reason"].Text = "DAM";
+                    f.Controls["Comment"].Text = "torn box";
+                    ImageButtons(f).OrderBy(b => b.Left).First().PerformClick();
+                }))
+                    Press("ttShort");
+                Assert.Equal("", Find<Control>("lblItemCode").Text);
+
+                Press("btnBack");
+                Assert.Equal("1 of 4 lines done", Find<Control>("lblProgress").Text);
+                // A short pick is no pick: the server refuses to close, and the quit after it does not run.
+                Press("btnClose");
+                Assert.Equal("pickLines", Screen.Name);
+            });
+
+            Assert.Equal(new[]
+            {
+                "Label for B200 (line 1) sent to printer P1 (Zebra ZT410 - goods in)",
+                "Line 1 closed short by 6 PCS: Damaged",
+                "Nothing has been picked on pick list 5001",
+            }, _messages);
+        }
+
+        [Fact]
+        public void KeysPressTheStepsButtonsAndTheButtonsTheMenuBindsThemTo()
+        {
+            OnMainMenu(main =>
+            {
+                Key(main, Keys.F2);
+                WaitFor(() => Screen.Name == "pickOrders");
+                Tap(Find<CTList>("lstOrders"), 0);
+                Tap(Find<CTList>("lstLines"), 0);
+
+                Key(main, Keys.Right);
+                WaitFor(() => Screen.Name == "pickLine");
+                Assert.Equal("pickLine", Screen.Name);
+                Key(main, Keys.Left);
+                WaitFor(() => Screen.Name == "pickLines");
+                Assert.Equal("pickLines", Screen.Name);
+                Key(main, Keys.Escape);
+                WaitFor(() => Screen.Name == "pickOrders");
+                Assert.Equal("pickOrders", Screen.Name);
+                Key(main, Keys.Escape);
+                WaitFor(() => Screen.Name == "WMSStart");
+                Assert.Equal("WMSStart", Screen.Name);
+                Key(main, Keys.F1);
+                WaitFor(() => Screen.Name == "receiptScan");
+                Assert.Equal("receiptScan", Screen.Name);
+            });
+
+            Assert.Empty(_messages);
+        }
+    }
+}
