@@ -190,6 +190,15 @@ namespace CylaLia.Tests
                 Assert.Equal("BOX", Find<Control>("lblUomCode").Text);
                 Assert.Equal("01-A-02", Find<Control>("lblBinCode").Text);
 
+                // Starting over keeps what was entered: the details come back into their controls.
+                Press("btnRestart");
+                Assert.Equal("receiptScan", Screen.Name);
+                Assert.Equal("A100", Find<Control>("lblItemCode").Text);
+                Press("btnNext");
+                Assert.Equal(11m, Find<NumericUpDown>("numQty").Value);
+                Assert.Equal("01-A-02", Find<CTComboPicker>("cpBin").Value);
+                Press("btnNext");
+
                 // 1100 pieces exceed the 1000 open: the supervisor confirms with his password.
                 using (Answer<LoginForm>(f => SignIn(f, "supervisor", "super123")))
                     Press("btnPost");
@@ -230,6 +239,10 @@ namespace CylaLia.Tests
                 Press("btnConfirm");
                 Assert.Equal("pickLines", Screen.Name);
                 Assert.Equal("150", Find<CTList>("lstLines").CTRowData[0][2]);
+
+                // Back to the menu, past the picking list the pick list was opened from.
+                Press("btnMenu");
+                Assert.Equal("WMSStart", Screen.Name);
             });
 
             Assert.Equal(new[] { "Pick 100 PCS of A100 from" }, _messages);

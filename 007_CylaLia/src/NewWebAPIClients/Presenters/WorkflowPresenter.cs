@@ -753,8 +753,8 @@ namespace NewWebAPIClients.Presenters
                         }
                     }
 
-                    // IgnoreNextActions ends the list after this action, whether it succeeded or
-                    // was skipped by the code above.
+                    // IgnoreNextActions ends the list after this action once it has run; an action
+                    // whose condition did not hold was passed over above, and the list goes on.
                     if (action.Condition != null && action.Condition.IgnoreNextActions)
                         break;
                 }

@@ -104,9 +104,10 @@ namespace CylaLia.WebAPI.Client.Actions
                     }
                     else if (action.Condition.CompareType.Equals("OR", StringComparison.InvariantCultureIgnoreCase))
                     {
+                        // One field as expected is enough.
                         for (num = 0; num < list3.Count; num++)
                         {
-                            if (list2[num] != list3[num])
+                            if (list2[num] == list3[num])
                             {
                                 return true;
                             }

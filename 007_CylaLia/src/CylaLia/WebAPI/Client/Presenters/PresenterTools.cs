@@ -225,7 +225,7 @@ namespace CylaLia.WebAPI.Client.Presenters
 		{
 			WorkflowsService workflowsService = OpenNETCF.IoC.RootWorkItem.Services.Get<WorkflowsService>();
 			// With no workflow running (the main menu), only settings. and sequence. name a value; the rest stay as written.
-			if (workflowsService.Workflow == null && !tmp[0].Equals("settings", StringComparison.OrdinalIgnoreCase) && !tmp[0].Equals("sequence", StringComparison.OrdinalIgnoreCase))
+			if ((workflowsService == null || workflowsService.Workflow == null) && !tmp[0].Equals("settings", StringComparison.OrdinalIgnoreCase) && !tmp[0].Equals("sequence", StringComparison.OrdinalIgnoreCase))
 				return;
 			if (tmp[0].ToLower(CultureInfo.InvariantCulture).StartsWith("workflow"))
 			{
