@@ -164,42 +164,44 @@ namespace CylaLia.Tests
                 Press("btnNext");
                 Assert.Equal("receiptScan", Screen.Name);
 
-                Find<Control>("tbScan").Text = "5901234123457";
+                Find<Control>("tbScan").Text = "5909876543210";
                 Press("btnFind");
-                Assert.Equal("A100", Find<Control>("lblItemCode").Text);
-                Assert.Equal("Screw M6x20, zinc", Find<Control>("lblItemName").Text);
+                Assert.Equal("B200", Find<Control>("lblItemCode").Text);
+                Assert.Equal("Wood glue 1 kg", Find<Control>("lblItemName").Text);
 
                 Press("btnNext");
                 Assert.Equal("receiptDetails", Screen.Name);
-                Assert.IsType<CTDatePicker>(Find<Control>("dtExpiry"));
-                Assert.IsType<TouchCheckBox>(Find<Control>("chkQuality"));
                 Assert.IsType<CTExpanderCF>(Find<Control>("expRemarks"));
                 // The purchase unit the server gave, chosen among the item's units it lists.
                 var uom = Find<CTCombo>("cbUom");
                 Assert.Equal(2, uom.Items.Count);
-                Assert.Equal("BOX", uom.SelectedValue);
-                Find<NumericUpDown>("numQty").Value = 11;
+                Assert.Equal("CTN", uom.SelectedValue);
+                Find<NumericUpDown>("numQty").Value = 3;
                 var bin = Find<CTComboPicker>("cpBin");
-                using (Answer<FormComboPickerList>(f => Tap(bin.CTList, 1)))
+                using (Answer<FormComboPickerList>(f => Tap(bin.CTList, 2)))
                     AllControls(bin).OfType<ImageButton>().Single().PerformClick();
-                Assert.Equal("01-A-02", bin.Value);
+                Assert.Equal("01-B-01", bin.Value);
+                Find<CTDatePicker>("dtExpiry").Text = "2026-03-31";
+                Find<TouchCheckBox>("chkQuality").Checked = true;
 
                 Press("btnNext");
                 Assert.Equal("receiptSign", Screen.Name);
                 Assert.IsType<CTDocSignature>(Find<Control>("sigDriver"));
-                Assert.Equal("BOX", Find<Control>("lblUomCode").Text);
-                Assert.Equal("01-A-02", Find<Control>("lblBinCode").Text);
+                Assert.Equal("CTN", Find<Control>("lblUomCode").Text);
+                Assert.Equal("01-B-01", Find<Control>("lblBinCode").Text);
 
                 // Starting over keeps what was entered: the details come back into their controls.
                 Press("btnRestart");
                 Assert.Equal("receiptScan", Screen.Name);
-                Assert.Equal("A100", Find<Control>("lblItemCode").Text);
+                Assert.Equal("B200", Find<Control>("lblItemCode").Text);
                 Press("btnNext");
-                Assert.Equal(11m, Find<NumericUpDown>("numQty").Value);
-                Assert.Equal("01-A-02", Find<CTComboPicker>("cpBin").Value);
+                Assert.Equal(3m, Find<NumericUpDown>("numQty").Value);
+                Assert.Equal("01-B-01", Find<CTComboPicker>("cpBin").Value);
+                Assert.Equal("2026-03-31", Find<CTDatePicker>("dtExpiry").Text);
+                Assert.True(Find<TouchCheckBox>("chkQuality").Checked);
                 Press("btnNext");
 
-                // 1100 pieces exceed the 1000 open: the supervisor confirms with his password.
+                // 36 pieces exceed the 24 open: the supervisor confirms with his password.
                 using (Answer<LoginForm>(f => SignIn(f, "supervisor", "super123")))
                     Press("btnPost");
                 Assert.Equal("WMSStart", Screen.Name);
@@ -207,8 +209,8 @@ namespace CylaLia.Tests
 
             Assert.Equal(new[]
             {
-                "Receiving 1100 PCS exceeds the 1000 PCS open on purchase orders. Accept the over-receipt?",
-                "Receipt 1001 posted: 11 BOX (1100 PCS) of A100 into 01-A-02",
+                "Receiving 36 PCS exceeds the 24 PCS open on purchase orders. Accept the over-receipt?",
+                "Receipt 1001 posted: 3 CTN (36 PCS) of B200 into 01-B-01",
             }, _messages);
         }
 
