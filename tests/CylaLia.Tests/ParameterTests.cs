@@ -13,8 +13,8 @@ using NumericUpDown = Renvaren.Controls.NumericUpDown.NumericUpDown;
 namespace CylaLia.Tests
 {
     /// <summary>
-    /// How an action's parameter values are taken from the workflows, the screen and the settings, and
-    /// how a condition reads the values it compares.
+    /// How an action's parameter values are taken from the workflows, the screen and the settings, how
+    /// a condition reads the values it compares, and how a custom binding sets a control's properties.
     /// </summary>
     public class ParameterTests : WorkflowHost
     {
@@ -134,6 +134,24 @@ namespace CylaLia.Tests
 
                 Assert.Equal(new[] { "P2", "", "workflow.ItemCode", "header.Quantity", "workflow:[{Parent}].uid" }, action.Parameters.Select(p => p.Value));
             });
+        }
+
+        [Fact]
+        public void ACustomBindingSetsControlPropertiesFromTheHeader()
+        {
+            var item = new BusinessItem();
+            item.Header["CardName"] = "Builders Depot";
+            item.Header["LineSelected"] = true;
+            item.Header["Closed"] = false;
+            var button = new System.Windows.Forms.Button();
+
+            // A header name, "!" before a boolean one, an expression of them, a literal.
+            NewWebAPIClients.Factory.ControlFactory.SetCustomBindingForControl(new Item()
+            {
+                CustomPropertyBinding = "Text=CardName;Enabled=!LineSelected;TabStop=LineSelected and Closed;Width=120",
+            }, item, button);
+
+            Assert.Equal(new object[] { "Builders Depot", false, false, 120 }, new object[] { button.Text, button.Enabled, button.TabStop, button.Width });
         }
 
         [Fact]
