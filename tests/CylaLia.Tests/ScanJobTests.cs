@@ -7,8 +7,10 @@ using System.Text;
 using System.Windows.Forms;
 using CylaLia.CF.Client;
 using CylaLia.Connection;
+using CylaLia.Controls;
 using CylaLia.Controls.Forms;
 using CylaLia.Scanner;
+using CylaLia.Tools.Common.WeightScale;
 using CylaLia.Tools.Config;
 using OpenNETCF.IoC;
 using OpenNETCF.IoC.UI;
@@ -35,7 +37,9 @@ namespace CylaLia.Tests
                 scanner.Stop();
                 scanner.Terminate();
             }
+            WeightScaleManager.Manager.RefreshManager();
             base.Dispose();
+            WeightScaleSettings.Manager.RefreshManager();
         }
 
         [Fact]
@@ -151,6 +155,59 @@ namespace CylaLia.Tests
             Assert.Equal("Intermec", config.ReadValue("scannerVendor"));
             Assert.Equal("Scanner0", config.ReadValue("scannerPort"));
             Assert.Contains("Enable QR Code", config.ReadValue("scannerDecoders").Split(';'));
+        }
+
+        [Fact]
+        public void ScanningAScalesCodeOnTheWeightPanelChoosesThatScale()
+        {
+            int port = UseScanner("Omnii", "psionScanPort");
+            var config = new ConfigReader();
+            config.SetValue("scale", "True");
+            config.SetValue("weightServiceAddress", config.ReadValue("serverAddress").TrimEnd('/'));
+            config.SetValue("weightScaleId", "SC1");
+            WeightScaleSettings.Manager.RefreshManager();
+            WeightScaleManager.Manager.RefreshManager();
+            bool found = false;
+            string chosen = null;
+
+            Drive(RunProgram, () =>
+            {
+                LoginForm login = Application.OpenForms.OfType<LoginForm>().FirstOrDefault(f => f.Visible);
+                if (login != null)
+                {
+                    SignIn(login, "anna", "anna123");
+                    return false;
+                }
+                MainForm main = Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible);
+                if (main == null)
+                    return false;
+                var controls = AllControls(main).Where(c => c.Visible).ToList();
+                CTWeightScale panel = controls.OfType<CTWeightScale>().FirstOrDefault();
+                if (panel != null)
+                {
+                    WhenShown<FormComboPickerList>(picker => Scan(port, "SC2"));
+                    ((Button)panel.Controls["btnSettings"]).PerformClick();
+                    chosen = WeightScaleSettings.Manager.WeightScaleId;
+                    main.Close();
+                    return true;
+                }
+                Control scan = controls.FirstOrDefault(c => c.Name == "tbScan");
+                if (scan == null)
+                    ImageButtons(main).Single(b => b.Name == "btnReceipt").PerformClick();
+                else if (!found)
+                {
+                    scan.Text = "A100";
+                    ((IButtonControl)controls.Single(c => c.Name == "btnFind")).PerformClick();
+                    found = true;
+                }
+                else
+                    ((IButtonControl)controls.Single(c => c.Name == "btnNext")).PerformClick();
+                return false;
+            });
+
+            Assert.Empty(_messages);
+            Assert.Equal("SC2", chosen);
+            Assert.Equal("Table scale (dispatch)", config.ReadValue("weightScaleName"));
         }
 
         /// <summary>
