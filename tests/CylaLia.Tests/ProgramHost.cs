@@ -41,20 +41,28 @@ namespace CylaLia.Tests
 
         protected ProgramHost()
         {
+            ProgramState.Reset();
             _savedConfig = File.Exists(ConfigFile) ? File.ReadAllBytes(ConfigFile) : null;
+            int port = FreePort();
+            _server = new WmsServer.Server(port, Path.Combine(Folder, "Data")) { Log = TextWriter.Null };
+            _server.Start();
+            WriteConfig("http://127.0.0.1:" + port + "/");
+        }
+
+        protected static int FreePort()
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            _server = new WmsServer.Server(port, Path.Combine(Folder, "Data")) { Log = TextWriter.Null };
-            _server.Start();
-            WriteConfig("http://127.0.0.1:" + port + "/");
+            return port;
         }
 
         public void Dispose()
         {
             ProgramState.Reset();
             _server.Dispose();
+            StopRestartedServer();
             if (_savedConfig != null)
                 File.WriteAllBytes(ConfigFile, _savedConfig);
             else
@@ -165,6 +173,43 @@ namespace CylaLia.Tests
         protected static void RunProgram()
         {
             typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+
+        WmsServer.Server _restarted;
+        string _restartedData;
+
+        /// <summary>
+        /// Starts the server stand-in again on its port (the sessions it held are gone), over a copy
+        /// of its data whose settings.json the given action may change.
+        /// </summary>
+        protected void RestartServer(Action<Newtonsoft.Json.Linq.JObject> changeSettings)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "wms-data-" + Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(Path.Combine(Folder, "Data"), "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(data, file.Substring(Path.Combine(Folder, "Data").Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            string settingsFile = Path.Combine(data, "settings.json");
+            var settings = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(settingsFile));
+            changeSettings(settings);
+            File.WriteAllText(settingsFile, settings.ToString());
+            int port = new Uri(_server.Address).Port;
+            _server.Stop();
+            StopRestartedServer();
+            _restartedData = data;
+            _restarted = new WmsServer.Server(port, data) { Log = TextWriter.Null };
+            _restarted.Start();
+        }
+
+        void StopRestartedServer()
+        {
+            if (_restarted == null)
+                return;
+            _restarted.Dispose();
+            Directory.Delete(_restartedData, true);
+            _restarted = null;
         }
     }
 }

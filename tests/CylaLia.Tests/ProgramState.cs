@@ -30,6 +30,11 @@ namespace CylaLia.Tests
             RootWorkItem.Services.Remove<WorkflowsService>();
             RootWorkItem.Services.Remove<CylaLia.WebAPI.Client.Actions.KeyboardShortcutService>();
             RootWorkItem.Services.Remove<NewWebAPIClients.Model.WorkflowStack>();
+            WorkflowManager.ClearWorkFlows();
+            WorkflowManager.StatusClear = false;
+            // The timer history the message queue filled (ListTimerObject is a copy of it).
+            var timers = CylaLia.Tools.Common.PopUpTimer.PopUpTimerManager.Manager;
+            ((System.Collections.IList)timers.GetType().GetField("_timerObjects", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(timers)).Clear();
             // Program.Main subscribes its re-sign-in and reload handlers to these static managers.
             DropHandlers(CylaLia.Tools.Desktop.ExceptionManager.ExceptionManager.Manager);
             DropHandlers(CylaLia.Tools.Desktop.ReloadMainForm.Manager);

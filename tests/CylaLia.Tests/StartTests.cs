@@ -74,7 +74,7 @@ namespace CylaLia.Tests
             });
 
             Assert.Empty(_messages);
-            Assert.Equal(new[] { "btnReceipt", "btnPicking", "btnSettings", "btnTimer", "btnPhoto", "btnQuit" }, buttons);
+            Assert.Equal(new[] { "btnReceipt", "btnPicking", "btnSettings", "btnTimer", "btnQuit" }, buttons);
             Assert.True(File.Exists(Path.Combine(images, "receipt.png")));
             Assert.True(File.Exists(Path.Combine(images, "quit_grey.png")));
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -31,6 +32,7 @@ namespace CylaLia.Tests
         protected void OnMainMenu(Action<MainForm> job)
         {
             Exception failure = null;
+            bool ran = false;
             Drive(RunProgram, () =>
             {
                 LoginForm login = Application.OpenForms.OfType<LoginForm>().FirstOrDefault(f => f.Visible);
@@ -44,17 +46,21 @@ namespace CylaLia.Tests
                     return false;
                 try
                 {
+                    ran = true;
                     job(main);
                 }
                 catch (Exception ex)
                 {
                     failure = ex;
                 }
-                main.Close();
+                // Unless the job ended the program.
+                if (!main.IsDisposed)
+                    main.Close();
                 return true;
             });
             if (failure != null)
                 throw new TargetInvocationException(failure.Message, failure);
+            Assert.True(ran, "The main menu was not shown: " + string.Join(" / ", _messages));
         }
 
         /// <summary>The screen the main workspace shows.</summary>
@@ -121,21 +127,34 @@ namespace CylaLia.Tests
         /// </summary>
         protected static IDisposable Answer<TForm>(Action<TForm> answer) where TForm : Form
         {
+            return Answer<TForm>(form =>
+            {
+                answer(form);
+                return true;
+            });
+        }
+
+        /// <summary>
+        /// As Answer, handing each dialog to answer on every tick until it returns true.
+        /// </summary>
+        protected static IDisposable Answer<TForm>(Func<TForm, bool> answer) where TForm : Form
+        {
+            var answered = new HashSet<Form>();
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                TForm form = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible && f.Modal);
-                if (form == null || form.Tag is Answered)
-                    return;
-                form.Tag = new Answered();
-                answer(form);
+                TForm form = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible && f.Modal && !answered.Contains(f));
+                if (form != null && answer(form))
+                    answered.Add(form);
             };
             timer.Start();
             return timer;
         }
 
-        class Answered
+        /// <summary>The values of a field in the list's rows, as shown.</summary>
+        protected static List<string> Column(CTList list, string field)
         {
+            return list.DataRows.Cast<Row>().Select(r => Convert.ToString(r[field])).ToList();
         }
     }
 

@@ -14,7 +14,8 @@ namespace CylaLia.Connection
     /// HTTP client of the WMS server. Addresses are relative to the "serverAddress" app.config
     /// setting, read at each request so a changed setting applies at once. While a
     /// ConnectionToken service is registered its token goes in the "token" header. Replies of
-    /// any status come back as a ConnectionResult; only a failed connection throws (WebException).
+    /// any status come back as a ConnectionResult (a lost session is first signed in again);
+    /// only a failed connection throws (WebException).
     /// </summary>
     public class ServerConnection
     {
@@ -232,10 +233,26 @@ namespace CylaLia.Connection
         }
 
         /// <summary>
+        /// Sends the request. A 401 to a request that carried a session's token means the server
+        /// lost the session: the sign-in is asked for again (LoginFormLoadAgainEvent, through the
+        /// exception manager), and with a new token the request goes once more.
+        /// </summary>
+        private ConnectionResult Send(string method, string address, string body)
+        {
+            string token = GetToken();
+            ConnectionResult result = SendOnce(method, address, body);
+            if (result.StatusCode != HttpStatusCode.Unauthorized || token == null)
+                return result;
+            CylaLia.Tools.Desktop.ExceptionManager.ExceptionManager.Manager.CatchException(new Exception("ErrorConnection"), null);
+            string newToken = GetToken();
+            return newToken == null || newToken == token ? result : SendOnce(method, address, body);
+        }
+
+        /// <summary>
         /// Sends one request; body, when not null, goes as JSON. A reply with an error status is
         /// returned like any other.
         /// </summary>
-        private ConnectionResult Send(string method, string address, string body)
+        private ConnectionResult SendOnce(string method, string address, string body)
         {
             var baseUri = new Uri(ConnectionTools.CorrectServerAddress(ServerAddress));
             var request = (HttpWebRequest)WebRequest.Create(new Uri(baseUri, address));

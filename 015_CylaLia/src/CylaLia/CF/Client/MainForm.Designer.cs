@@ -93,6 +93,8 @@ namespace CylaLia.CF.Client
             if (wrkspce != null)
             {
                 RootWorkItem.Workspaces.Remove(wrkspce);
+                // A reload's workspace takes the place of the one before, not a place behind it.
+                Controls.Remove(wrkspce);
             }
             RootWorkItem.Workspaces.Add(deckWorkspace, Constants.MainWorkspace);
             Controls.Add(deckWorkspace);
