@@ -144,6 +144,10 @@ namespace CylaLia.Tests
             byte[] bytes = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0x00, 0xFF, 0x10 };
             File.WriteAllBytes(picture, bytes);
             string attachment = null;
+            // The file dialog opens in its last folder or else on the desktop, which a new machine
+            // may lack: the picture's folder stands in for it.
+            string desktop = Environment.GetEnvironmentVariable("XDG_DESKTOP_DIR");
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.GetTempPath());
             try
             {
                 OnMainMenu(main =>
@@ -174,6 +178,7 @@ namespace CylaLia.Tests
             }
             finally
             {
+                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", desktop);
                 File.Delete(picture);
                 if (attachment != null)
                     File.Delete(Path.Combine(Folder, "Attachments", attachment));
