@@ -1,79 +1,8 @@
 /* Stand-in for AT570UHF.dll, the UHF RFID reader module of the AT570 terminal (wrapped by
-   002_AT570UHFNET AT570UHF_NET). Only the calls an inventory and a memory read reach: opening succeeds,
-   an inventory reports the tags in the field (stubs/native/UhfTags.h) and a bank read gives their memory.
-   Each result goes to the window set with AT570UHF_HWND as WM_UHF_GET_MEMORY_DATA, and the wrapper fetches
-   it, while handling that message, with AT570UHF_GET_RESULT_MESSAGE (or AT570UHF_GET_RESULT). */
-#include <stdint.h>
-#include "../MessageWindow.h"
-#include "../UhfTags.h"
-
-#define WM_USER                  0x400
-#define WM_UHF_GET_MEMORY_DATA   (WM_USER + 1610)
-
-#define EPC_GEN2_ONE_TAG   0x65
-#define EPC_GEN2_MULTI_TAG 0x66
-
-/* The smallest buffer the wrapper hands over for a result, in characters. */
-#define RESULT_CHARS 1024
-
-static void *window;
-static int opened;
-static char result[RESULT_CHARS];
-
-static void Report(const char *text)
-{
-	snprintf(result, sizeof result, "%s", text);
-	SendToMessageWindow(window, WM_UHF_GET_MEMORY_DATA, 0, 0);
-	result[0] = 0;
-}
-
-int AT570UHF_Open(void)
-{
-	UhfTagsInit();
-	opened = 1;
-	return 1;
-}
-
-int AT570UHF_IsOpen(void)
-{
-	return opened;
-}
-
-void AT570UHF_HWND(void *handle)
-{
-	window = handle;
-}
-
-void AT570UHF_Close(void)
-{
-	opened = 0;
-}
-
-void AT570UHF_ReadUID(uint8_t code)
-{
-	char epc[64];
-	int count = code == EPC_GEN2_MULTI_TAG ? UHF_TAG_COUNT : code == EPC_GEN2_ONE_TAG ? 1 : 0;
-	if (!opened)
-		return;
-	for (int t = 0; t < count; t++)
-	{
-		UhfTagEpc(&uhf_tags[t], epc, sizeof epc);
-		Report(epc);
-	}
-}
-
-/* A read without tag selection is answered by the first tag in the field. */
-void AT570UHF_BankSelectRead(uint8_t bank, uint32_t start, uint32_t length, const void *accessPassword)
-{
-	char data[RESULT_CHARS];
-	if (opened && UhfTagRead(&uhf_tags[0], bank, start, length, data, sizeof data))
-		Report(data);
-}
-
-void AT570UHF_GET_RESULT(uint16_t *buffer)
-{
-	CopyToWideBuffer(buffer, RESULT_CHARS, result);
-}
+   002_AT570UHFNET AT570UHF_NET): the reader of stubs/native/UhfReader.h under the prefix AT570UHF_. The
+   wrapper fetches a result with AT570UHF_GET_RESULT_MESSAGE (or AT570UHF_GET_RESULT). */
+#define UHF_API(name) AT570UHF_##name
+#include "../UhfReader.h"
 
 void AT570UHF_GET_RESULT_MESSAGE(uint16_t *buffer, uint32_t msg, intptr_t wParam, intptr_t lParam)
 {
