@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace Renvaren.Controls.AdvancedComboBox
 {
@@ -19,50 +18,14 @@ namespace Renvaren.Controls.AdvancedComboBox
     }
 
     /// <summary>
-    /// The field names of an item, in the order of its values. Names are matched ignoring case.
+    /// The field names of an item, in the order of its values: the list's Mapping, under the name the
+    /// combo box's sources use.
     /// </summary>
-    public class Mapping
+    public class Mapping : Renvaren.Controls.AdvancedList.Mapping
     {
-        private string[] _names;
-
         public Mapping(string[] names)
+            : base(names)
         {
-            _names = names != null ? (string[])names.Clone() : new string[0];
-        }
-
-        /// <summary>
-        /// Appends fields after the existing ones.
-        /// </summary>
-        public void AddColumns(params string[] names)
-        {
-            List<string> all = new List<string>(_names);
-            all.AddRange(names);
-            _names = all.ToArray();
-        }
-
-        public int FieldCount
-        {
-            get { return _names.Length; }
-        }
-
-        public string[] Names
-        {
-            get { return _names; }
-        }
-
-        /// <summary>
-        /// Place of the field, or -1 when there is none of that name.
-        /// </summary>
-        public int IndexOf(string name)
-        {
-            for (int i = 0; i < _names.Length; i++)
-            {
-                if (string.Equals(_names[i], name, StringComparison.OrdinalIgnoreCase))
-                {
-                    return i;
-                }
-            }
-            return -1;
         }
     }
 }
