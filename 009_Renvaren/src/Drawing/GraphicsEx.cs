@@ -96,6 +96,28 @@ namespace Renvaren.Drawing
         #region DrawImage extensions
 
         /// <summary>
+        /// Draws the image into the rectangle; with autoTransparent, the colour of a bitmap's top left
+        /// pixel is drawn transparent.
+        /// </summary>
+        public static void DrawImageAutoTransparent(this Graphics gr, Image image, Rectangle destRect, bool autoTransparent)
+        {
+            Bitmap bitmap = image as Bitmap;
+            if (autoTransparent && bitmap != null)
+            {
+                using (ImageAttributes attributes = new ImageAttributes())
+                {
+                    Color key = bitmap.GetPixel(0, 0);
+                    attributes.SetColorKey(key, key);
+                    gr.DrawImage(image, destRect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
+                }
+            }
+            else
+            {
+                gr.DrawImage(image, destRect);
+            }
+        }
+
+        /// <summary>
         /// The DrawImageEx method draws a specified image using its original size and the location specified.
         /// Unlike Graphics.DrawImage this functions supports transparency using ImageAttributes parameter.
         /// </summary>

@@ -1,8 +1,8 @@
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Globalization;
 using System.Windows.Forms;
+using Renvaren.Drawing;
 
 namespace Renvaren.Controls.AdvancedList
 {
@@ -59,20 +59,7 @@ namespace Renvaren.Controls.AdvancedList
                 return;
             }
             Rectangle target = AutoResize ? bounds : Align(image.Size, bounds, Alignment);
-            Bitmap bitmap = image as Bitmap;
-            if (AutoTransparent && bitmap != null)
-            {
-                using (ImageAttributes attributes = new ImageAttributes())
-                {
-                    Color key = bitmap.GetPixel(0, 0);
-                    attributes.SetColorKey(key, key);
-                    g.DrawImage(image, target, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
-                }
-            }
-            else
-            {
-                g.DrawImage(image, target);
-            }
+            g.DrawImageAutoTransparent(image, target, AutoTransparent);
         }
     }
 }
