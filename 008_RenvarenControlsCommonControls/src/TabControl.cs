@@ -328,15 +328,8 @@ namespace Renvaren.Controls.CommonControls
 		/// </summary>
 		public void LoadXml(string fileName, DesignTimeCallback callback)
 		{
-			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
-			doc.Load(fileName);
-			System.Xml.XmlElement root = XmlLoader.FindElement(doc.DocumentElement, "TabControl");
-			if (root == null)
-			{
-				throw new FormatException("No TabControl element in " + fileName);
-			}
-			Hashtable imageLists = XmlLoader.LoadImageLists(root);
-			XmlLoader.LoadProperties(this, root, imageLists);
+			Hashtable imageLists;
+			System.Xml.XmlElement root = XmlLoader.LoadControl(this, fileName, "TabControl", out imageLists);
 			if (callback != null)
 			{
 				callback(m_tabPages, null);
