@@ -148,10 +148,7 @@ namespace CylaLia.Tests
 
             public PagingServer(int total, int pageSize)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-                probe.Stop();
+                Address = "http://127.0.0.1:" + ProgramHost.FreePort() + "/";
                 _listener.Prefixes.Add(Address);
                 _listener.Start();
                 Task.Run(() =>

@@ -24,7 +24,7 @@ namespace CylaLia.Tests
 
             public OneRequestServer(int status, string reply, string contentTypeHeader)
             {
-                Address = "http://127.0.0.1:" + FreePort() + "/";
+                Address = "http://127.0.0.1:" + ProgramHost.FreePort() + "/";
                 _listener.Prefixes.Add(Address);
                 _listener.Start();
                 _serving = Task.Run(() =>
@@ -55,15 +55,6 @@ namespace CylaLia.Tests
             public void Dispose()
             {
                 _listener.Close();
-            }
-
-            static int FreePort()
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                return port;
             }
         }
 

@@ -49,7 +49,10 @@ namespace CylaLia.Tests
             WriteConfig("http://127.0.0.1:" + port + "/");
         }
 
-        protected static int FreePort()
+        /// <summary>
+        /// A port of 127.0.0.1 that nothing listens on now.
+        /// </summary>
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -168,6 +171,21 @@ namespace CylaLia.Tests
                 });
                 return result;
             }
+        }
+
+        /// <summary>
+        /// For a step of Drive(RunProgram, ...): signs in as anna while the sign-in form is up; the
+        /// main form once it shows, else null.
+        /// </summary>
+        protected static MainForm MainMenuAfterSignIn()
+        {
+            LoginForm login = Application.OpenForms.OfType<LoginForm>().FirstOrDefault(f => f.Visible);
+            if (login != null)
+            {
+                SignIn(login, "anna", "anna123");
+                return null;
+            }
+            return Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible);
         }
 
         protected static void RunProgram()

@@ -76,13 +76,7 @@ namespace CylaLia.Tests
 
             Drive(RunProgram, () =>
             {
-                LoginForm login = Application.OpenForms.OfType<LoginForm>().FirstOrDefault(f => f.Visible);
-                if (login != null)
-                {
-                    SignIn(login, "anna", "anna123");
-                    return false;
-                }
-                MainForm main = Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible);
+                MainForm main = MainMenuAfterSignIn();
                 if (main == null)
                     return false;
                 Control step = RootWorkItem.Workspaces.Get<Workspace>(CylaLia.NewWebAPI.Constants.MainWorkspace).ActiveSmartPart as Control;
@@ -161,24 +155,13 @@ namespace CylaLia.Tests
         public void ScanningAScalesCodeOnTheWeightPanelChoosesThatScale()
         {
             int port = UseScanner("Omnii", "psionScanPort");
-            var config = new ConfigReader();
-            config.SetValue("scale", "True");
-            config.SetValue("weightServiceAddress", config.ReadValue("serverAddress").TrimEnd('/'));
-            config.SetValue("weightScaleId", "SC1");
-            WeightScaleSettings.Manager.RefreshManager();
-            WeightScaleManager.Manager.RefreshManager();
+            WeighingTests.UseScaleSC1();
             bool found = false;
             string chosen = null;
 
             Drive(RunProgram, () =>
             {
-                LoginForm login = Application.OpenForms.OfType<LoginForm>().FirstOrDefault(f => f.Visible);
-                if (login != null)
-                {
-                    SignIn(login, "anna", "anna123");
-                    return false;
-                }
-                MainForm main = Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible);
+                MainForm main = MainMenuAfterSignIn();
                 if (main == null)
                     return false;
                 var controls = AllControls(main).Where(c => c.Visible).ToList();
@@ -207,7 +190,7 @@ namespace CylaLia.Tests
 
             Assert.Empty(_messages);
             Assert.Equal("SC2", chosen);
-            Assert.Equal("Table scale (dispatch)", config.ReadValue("weightScaleName"));
+            Assert.Equal("Table scale (dispatch)", new ConfigReader().ReadValue("weightScaleName"));
         }
 
         /// <summary>
@@ -246,10 +229,7 @@ namespace CylaLia.Tests
 
         private static int UseScanPort(string portKey)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = FreePort();
             new ConfigReader().SetValue(portKey, port.ToString());
             return port;
         }

@@ -113,10 +113,7 @@ namespace CylaLia.Tests
         /// </summary>
         private static int ScanPort(string settingKey)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = ProgramHost.FreePort();
             new PelvoTec.ConfigurationManager(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "app.config")).SetAppSettings(settingKey, port.ToString(), "");
             return port;
         }

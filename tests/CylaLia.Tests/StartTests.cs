@@ -58,13 +58,7 @@ namespace CylaLia.Tests
 
             Drive(RunProgram, () =>
             {
-                LoginForm login = Application.OpenForms.OfType<LoginForm>().FirstOrDefault(f => f.Visible);
-                if (login != null)
-                {
-                    SignIn(login, "anna", "anna123");
-                    return false;
-                }
-                MainForm main = Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible);
+                MainForm main = MainMenuAfterSignIn();
                 if (main == null)
                     return false;
                 var menu = AllControls(main).OfType<SmartPart>().Single(p => p.Name == "WMSStart");

@@ -96,10 +96,7 @@ namespace CylaLia.Tests
         [Fact]
         public void QueueMessagesFillTheTimerHistory()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = ProgramHost.FreePort();
             new ConfigReader().SetValue("msmqPort", port.ToString());
             new Thread(() => new MSMQService().Start()) { IsBackground = true }.Start();
 

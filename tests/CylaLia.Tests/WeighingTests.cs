@@ -32,6 +32,14 @@ namespace CylaLia.Tests
 
         public WeighingTests()
         {
+            UseScaleSC1();
+        }
+
+        /// <summary>
+        /// Turns weighing on, on the server stand-in's gateway with scale SC1 chosen.
+        /// </summary>
+        internal static void UseScaleSC1()
+        {
             var config = new ConfigReader();
             config.SetValue("scale", "True");
             config.SetValue("weightServiceAddress", config.ReadValue("serverAddress").TrimEnd('/'));
@@ -116,10 +124,7 @@ namespace CylaLia.Tests
         [Fact]
         public void ScanningAScalesCodeInTheSettingsChoosesIt()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = FreePort();
             var config = new ConfigReader();
             config.SetValue("builtinScanner", "True");
             config.SetValue("scannerVendor", "Motorola");

@@ -35,13 +35,7 @@ namespace CylaLia.Tests
             bool ran = false;
             Drive(RunProgram, () =>
             {
-                LoginForm login = Application.OpenForms.OfType<LoginForm>().FirstOrDefault(f => f.Visible);
-                if (login != null)
-                {
-                    SignIn(login, "anna", "anna123");
-                    return false;
-                }
-                MainForm main = Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible);
+                MainForm main = MainMenuAfterSignIn();
                 if (main == null)
                     return false;
                 try
