@@ -217,7 +217,7 @@ namespace CylaLia.Tests
         /// Switches the built-in scanner of the vendor on, its stand-in on a free port of this
         /// machine; the port.
         /// </summary>
-        private static int UseScanner(string vendor, string portKey)
+        internal static int UseScanner(string vendor, string portKey)
         {
             var config = new ConfigReader();
             config.SetValue("builtinScanner", "True");
@@ -237,7 +237,7 @@ namespace CylaLia.Tests
         /// <summary>
         /// Scans the barcode as the README says: one line to the stand-in's port.
         /// </summary>
-        private static void Scan(int port, string barcode)
+        internal static void Scan(int port, string barcode)
         {
             using (var client = new TcpClient("127.0.0.1", port))
             {

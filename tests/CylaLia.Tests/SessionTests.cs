@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Net;
+using System.Windows.Forms;
 using CylaLia.CF.Client;
 using CylaLia.Connection;
 using CylaLia.Controls.Forms;
@@ -79,6 +80,37 @@ namespace CylaLia.Tests
             Assert.Equal("pickOrders", screen);
             Assert.Equal(reloads, before != after);
             Assert.Empty(_messages);
+        }
+
+        /// <summary>
+        /// The lost session shows while the pick lists load in a workflow opened before; another
+        /// user's sign-in reloads the menu and lets the scanner go, and scans still reach a step.
+        /// </summary>
+        [Theory]
+        [InlineData("Motorola", "barcode2ScanPort")]
+        [InlineData("Intermec", "intermecScanPort")]
+        [InlineData("Omnii", "psionScanPort")]
+        public void AnotherUserSigningInAgainWithTheScannerOnKeepsTheProgramScanning(string vendor, string portKey)
+        {
+            int port = ScanJobTests.UseScanner(vendor, portKey);
+            string screen = null, item = null;
+            OnMainMenu(main =>
+            {
+                Press("btnPicking");
+                Press("btnQuit");
+                RestartServer(settings => { });
+                using (Answer<LoginForm>(login => SignIn(login, "marek", "marek123")))
+                    Press("btnPicking");
+                screen = Screen.Name;
+                Press("btnReceipt");
+                ScanJobTests.Scan(port, "5901234123457");
+                WaitFor(() => Find<Control>("lblItemCode").Text == "A100");
+                item = Find<Control>("lblItemCode").Text;
+            });
+
+            Assert.Empty(_messages);
+            Assert.Equal("WMSStart", screen);
+            Assert.Equal("A100", item);
         }
 
         [Fact]

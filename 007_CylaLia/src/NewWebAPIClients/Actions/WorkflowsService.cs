@@ -233,6 +233,10 @@ namespace NewWebAPIClients.Actions
             // The first screen is shown after the activation handler is attached, so its
             // activation runs refresh actions and loads step zero into the view.
             this.Workspace.Show(this.Presenter.GetCurrentView());
+            // Signing in again as another user while the screen loaded has replaced this service
+            // and let its scanner go (the reload in Program); the reloaded main menu stays.
+            if (OpenNETCF.IoC.RootWorkItem.Services.Get<WorkflowsService>() != this)
+                return;
             if (Scanner != null)
             {
                 Scanner.Start();
