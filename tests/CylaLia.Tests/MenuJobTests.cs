@@ -186,15 +186,26 @@ namespace CylaLia.Tests
         }
 
         [Fact]
-        public void SwitchToPdcLeavesTheMenuAsItIs()
+        public void SwitchToPdcStartsTheProgramNamedByTheKey()
         {
-            OnMainMenu(main =>
+            string program = Path.Combine(Folder, "pdc.sh"), ran = program + ".ran";
+            File.WriteAllText(program, "#!/bin/sh\ntouch \"$0.ran\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + program).WaitForExit();
+            new ConfigReader().SetValue(Consts.PdcPath, program);
+            try
             {
-                Press("btnPdc");
-                Assert.Equal("WMSStart", Screen.Name);
-            });
+                OnMainMenu(main => Press("btnPdc"));
+                for (int i = 0; i < 50 && !File.Exists(ran); i++)
+                    System.Threading.Thread.Sleep(100);
 
-            Assert.Empty(_messages);
+                Assert.True(File.Exists(ran));
+                Assert.Empty(_messages);
+            }
+            finally
+            {
+                File.Delete(program);
+                File.Delete(ran);
+            }
         }
 
         /// <summary>

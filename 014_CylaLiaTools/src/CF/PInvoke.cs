@@ -143,8 +143,14 @@ namespace CylaLia.Tools.CF
       return SetSystemTime (ref st);
     }
 
+    /// <summary>
+    /// Starts the PDC program named by the app.config key pdcPath. With no key, or no program at
+    /// that path, Start throws to the caller.
+    /// </summary>
     public static void SwitchToPDC ()
     {
+      string path = new PelvoTec.ConfigurationManager ().GetAppSetting (CylaLia.CF.Client.Consts.PdcPath);
+      System.Diagnostics.Process.Start (new System.Diagnostics.ProcessStartInfo (path) { UseShellExecute = false });
     }
     #endregion
   }

@@ -37,6 +37,7 @@ namespace CylaLia.CF.Client
         public const string DefaultContainersWhs = "defaultContainersWhs";
         public const string ScaleConnected = "scale";
         public const string ScannerPort = "scannerPort";
+        public const string PdcPath = "pdcPath";
     }
 
     public class Program : SmartClientApplication<MainForm>
