@@ -439,13 +439,17 @@ namespace WmsServer
             return Bi.Item("pickorder", header, new JArray(Bi.Child("Lines", rows)));
         }
 
-        /// <summary>Opens a pick list as a nested workflow (reply kind Workflow).</summary>
+        /// <summary>
+        /// Opens a pick list as a nested workflow (reply kind Workflow): the docEntry's, or the one whose
+        /// number was scanned (ScanCode, from the description's scanner action).
+        /// </summary>
         Reply OpenPickList(Call c)
         {
             int docEntry = c.Int("docEntry", -1);
-            var order = _store.PickOrder(docEntry);
+            string number = c.Q("ScanCode")?.Trim();
+            var order = number == null ? _store.PickOrder(docEntry) : _store.PickOrders.OfType<JObject>().FirstOrDefault(o => Bi.Str(o["DocNum"]) == number);
             if (order == null || Bi.Bool(order["Closed"]))
-                return Reply.Error(string.Format("Pick list {0} is not open", docEntry));
+                return Reply.Error(string.Format("Pick list {0} is not open", number ?? docEntry.ToString()));
             var bi = OrderItem(order, null, null, null);
             var w = Workflow("pickorder", c.Session, Bi.Flat(bi["Header"]), (JArray)bi["Childs"]);
             return Reply.Kind("Workflow", w);

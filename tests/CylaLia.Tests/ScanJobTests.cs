@@ -71,21 +71,11 @@ namespace CylaLia.Tests
         public void AScanInTheReceiptStepRunsItsScanActionAndShowsTheItem()
         {
             int port = UseScanner("Intermec", "intermecScanPort");
-            bool opened = false, scanned = false;
+            bool scanned = false;
             string scanBox = null, itemName = null;
 
-            Drive(RunProgram, () =>
+            OnWorkflowScreens("btnReceipt", step =>
             {
-                MainForm main = MainMenuAfterSignIn();
-                if (main == null)
-                    return false;
-                Control step = RootWorkItem.Workspaces.Get<Workspace>(CylaLia.NewWebAPI.Constants.MainWorkspace).ActiveSmartPart as Control;
-                if (!opened)
-                {
-                    opened = true;
-                    ImageButtons(main).Single(b => b.Name == "btnReceipt").PerformClick();
-                    return false;
-                }
                 if (step == null || step.Name != "receiptScan")
                     return false;
                 if (!scanned)
@@ -98,13 +88,35 @@ namespace CylaLia.Tests
                     return false;
                 scanBox = step.Controls["tbScan"].Text;
                 itemName = step.Controls["lblItemName"].Text;
-                main.Close();
                 return true;
             });
 
             Assert.Empty(_messages);
             Assert.Equal("5901234123457", scanBox);
             Assert.Equal("Screw M6x20, zinc", itemName);
+        }
+
+        [Fact]
+        public void APickListsNumberScannedOnThePickingListOpensThatListAndAnUnknownOneIsRefused()
+        {
+            int port = UseScanner("Intermec", "intermecScanPort");
+            var scans = new Queue<string>(new[] { "9999", "5002" });
+            string title = null;
+
+            OnWorkflowScreens("btnPicking", step =>
+            {
+                // No item of the list's step takes a scan, so the description's scanner action does; the
+                // second scan waits for the first one's message.
+                if (step != null && step.Name == "pickOrders" && scans.Count > 0 && scans.Count + _messages.Count == 2)
+                    Scan(port, scans.Dequeue());
+                if (step == null || step.Name != "pickLines")
+                    return false;
+                title = step.Controls["lblTitle"].Text;
+                return true;
+            });
+
+            Assert.Equal(new[] { "Error Pick list 9999 is not open" }, _messages);
+            Assert.Equal("Home and Garden", title);
         }
 
         [Fact]
@@ -191,6 +203,31 @@ namespace CylaLia.Tests
             Assert.Empty(_messages);
             Assert.Equal("SC2", chosen);
             Assert.Equal("Table scale (dispatch)", new ConfigReader().ReadValue("weightScaleName"));
+        }
+
+        /// <summary>
+        /// Runs the program, signs in and presses the main menu's button; then step gets the screen shown
+        /// on each tick until it returns true, and the program ends.
+        /// </summary>
+        private void OnWorkflowScreens(string button, Func<Control, bool> step)
+        {
+            bool opened = false;
+            Drive(RunProgram, () =>
+            {
+                MainForm main = MainMenuAfterSignIn();
+                if (main == null)
+                    return false;
+                if (!opened)
+                {
+                    opened = true;
+                    ImageButtons(main).Single(b => b.Name == button).PerformClick();
+                    return false;
+                }
+                if (!step(RootWorkItem.Workspaces.Get<Workspace>(CylaLia.NewWebAPI.Constants.MainWorkspace).ActiveSmartPart as Control))
+                    return false;
+                main.Close();
+                return true;
+            });
         }
 
         /// <summary>
