@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -21,28 +23,34 @@ namespace CylaLia.Tests
             "<D:creationdate>2026-01-03T10:00:00Z</D:creationdate><D:getlastmodified>Sat, 03 Jan 2026 10:00:00 GMT</D:getlastmodified><D:executable>false</D:executable></D:prop></D:propstat></D:response>" +
             "</D:multistatus>";
 
-        [Fact]
-        public void FolderListingParsesIntoFilesAndDirectories()
+        // Answers one request on 127.0.0.1 with the status and body given; returns the port.
+        static int ServeOnce(string status, string body, Action<string> onRequest)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            string request = null;
-            var server = new Thread(() =>
+            new Thread(() =>
             {
                 using (var client = listener.AcceptTcpClient())
                 {
                     var stream = client.GetStream();
                     var buffer = new byte[4096];
                     int read = stream.Read(buffer, 0, buffer.Length);
-                    request = Encoding.ASCII.GetString(buffer, 0, read);
-                    byte[] body = Encoding.UTF8.GetBytes(Listing);
-                    byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 207 Multi-Status\r\nContent-Type: text/xml\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                    onRequest(Encoding.ASCII.GetString(buffer, 0, read));
+                    byte[] data = Encoding.UTF8.GetBytes(body);
+                    byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: text/xml\r\nContent-Length: " + data.Length + "\r\nConnection: close\r\n\r\n");
                     stream.Write(head, 0, head.Length);
-                    stream.Write(body, 0, body.Length);
+                    stream.Write(data, 0, data.Length);
                 }
-            });
-            server.Start();
+                listener.Stop();
+            }).Start();
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        [Fact]
+        public void FolderListingParsesIntoFilesAndDirectories()
+        {
+            string request = null;
+            int port = ServeOnce("207 Multi-Status", Listing, r => request = r);
 
             var root = WebDavFile.Create("http://127.0.0.1:" + port + "/dav", null, null);
             var files = new List<NetFile>();
@@ -58,7 +66,6 @@ namespace CylaLia.Tests
             });
 
             Assert.True(done.WaitOne(10000));
-            listener.Stop();
             Assert.StartsWith("PROPFIND /dav/docs/ ", request);
             Assert.Null(result.Exception);
             Assert.Equal(2, files.Count);
@@ -67,6 +74,23 @@ namespace CylaLia.Tests
             Assert.Equal(1234, files[0].Size);
             Assert.Equal("sub", files[1].Name);
             Assert.True(files[1].IsDirectory);
+        }
+
+        [Fact]
+        public void FileDownloadsIntoLocalStorage()
+        {
+            string request = null;
+            int port = ServeOnce("200 OK", "hello from webdav", r => request = r);
+            var file = WebDavFile.Create("http://127.0.0.1:" + port + "/dav", null, null).CreateFileOffline("report.txt", false);
+            var done = new ManualResetEvent(false);
+            NetAsyncResult result = null;
+            file.Download("report.txt", ar => { result = ar; done.Set(); });
+
+            Assert.True(done.WaitOne(10000));
+            Assert.StartsWith("GET /dav/report.txt ", request);
+            Assert.True(result.Succeeded, result.Response);
+            using (var reader = new StreamReader(LocalFile.OpenFile("report.txt", FileMode.Open, FileAccess.Read, FileShare.Read)))
+                Assert.Equal("hello from webdav", reader.ReadToEnd());
         }
     }
 }

@@ -4,7 +4,7 @@ using System.IO.IsolatedStorage;
 namespace Renvaren.Net
 {
 	/// <summary>
-	/// Thin wrappers over the application's isolated storage; every path is relative to that store.
+	/// Thin wrappers over the per-user isolated storage of the assembly; every path is relative to that store.
 	/// </summary>
 	internal class LocalFile
 	{
@@ -45,6 +45,6 @@ namespace Renvaren.Net
 		/// <summary>
 		/// A single store instance is opened when the class is first used and shared by every call.
 		/// </summary>
-		static IsolatedStorageFile _FileStore = IsolatedStorageFile.GetUserStoreForApplication();
+		static IsolatedStorageFile _FileStore = IsolatedStorageFile.GetUserStoreForAssembly();
 	}
 }
