@@ -13,14 +13,16 @@ namespace CylaLia.Tests
             public override LicenseUsageMode UsageMode { get { return LicenseUsageMode.Designtime; } }
         }
 
-        [Fact]
-        public void EvaluationIsRefusedOnceItsPeriodIsOver()
+        [Theory]
+        [InlineData(-31)]   // the 30-day period is over
+        [InlineData(100)]   // a start after today
+        public void EvaluationIsRefusedOutsideItsPeriod(int startDays)
         {
             // The provider keeps the evaluation start under the product name of the licensed type's assembly.
             var instance = new Renvaren.Location.GeoPoint();
             string product = ((System.Reflection.AssemblyProductAttribute)Attribute.GetCustomAttribute(
                 instance.GetType().Assembly, typeof(System.Reflection.AssemblyProductAttribute))).Product;
-            DateTime start = DateTime.Today.AddDays(-31);
+            DateTime start = DateTime.Today.AddDays(startDays);
             using (var key = Registry.CurrentUser.CreateSubKey(@"Software\Renvaren\" + product))
             {
                 key.SetValue(null, Convert.ToBase64String(new byte[] { (byte)start.Day, (byte)start.Month, (byte)(start.Year >> 8), (byte)(start.Year & 0xff) }));

@@ -9,7 +9,7 @@ namespace Renvaren.License
 	internal partial class RenvarenEvaluationLicenseProvider
 	{
 		/// <summary>
-		/// Checks that the evaluation period that started on the date held by the key is not over.
+		/// Checks that the evaluation period that starts on the date held by the key has begun and is not over.
 		/// </summary>
 		/// <param name="key">Base64 of day, month, year high byte, year low byte.</param>
 		/// <param name="showMessage">Shows the evaluation message with the days left.</param>
@@ -34,7 +34,7 @@ namespace Renvaren.License
 				return false;
 			}
 			int daysLeft = EVALUATION_PEDRIOD - (DateTime.Today - start).Days;
-			if (daysLeft < 0)
+			if (daysLeft < 0 || start > DateTime.Today)
 				return false;
 			if (showMessage)
 			{
