@@ -194,10 +194,12 @@ namespace CylaLia.Controls
         private void listBox_KeyDown(Object sender, KeyEventArgs e)
         {
             // Wired to both boxes. Enter commits the list's current item only while the list is
-            // open.
+            // open. Its key press is suppressed: the combo box drops its selection on any key
+            // press in its text.
             if (e.KeyCode == Keys.Enter && this.listBox.Visible)
             {
                 listBox_SelectedValueChanged(null, EventArgs.Empty);
+                e.SuppressKeyPress = true;
             }
         }
         #endregion

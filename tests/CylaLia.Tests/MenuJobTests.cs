@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using CylaLia.CF.Client;
@@ -97,7 +98,11 @@ namespace CylaLia.Tests
                     if (!wasLoaded || !loaded)
                         return false;
                     printers = ((BindingSource)printerCombo.DataSource).Cast<KeyValuePair<string, string>>().Select(p => p.Key + " " + p.Value).ToList();
-                    printerCombo.SelectedValue = "P2";
+                    // "dispatch" typed, and Enter (its key down, then its key press) on the one row left.
+                    printerCombo.ComboBox.Text = "dispatch";
+                    foreach (Message key in new[] { Message.Create(printerCombo.ComboBox.Handle, 0x100, (IntPtr)Keys.Enter, IntPtr.Zero),
+                        Message.Create(printerCombo.ComboBox.Handle, 0x102, (IntPtr)'\r', IntPtr.Zero) })
+                        WndProc.Invoke(printerCombo.ComboBox, new object[] { key });
                     ImageButtons(form).Single(b => b.Name == "ibtnSave").PerformClick();
                     return true;
                 }))
@@ -108,6 +113,8 @@ namespace CylaLia.Tests
             Assert.Equal("P2", new ConfigReader().ReadValue("PrinterName"));
             Assert.Empty(_messages);
         }
+
+        static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
 
         [Fact]
         public void TheTimerHistoryShowsTheTransactionsTheMessageQueueReported()
