@@ -117,6 +117,31 @@ namespace CylaLia.Tests
         static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
 
         [Fact]
+        public void OnAMultiTenantServerEachTapOnTheCompanyBoxWithoutAPasswordWarnsOnce()
+        {
+            RestartServer(settings => settings["MultiTenant"] = true);
+            using (var form = new QuavoRa.Forms.SettingsForm2(true, "anna", ""))
+            {
+                int step = 0;
+                Drive(() => form.ShowDialog(), () =>
+                {
+                    var company = AllControls(form).Single(c => c.Name == "tbxCompanyName");
+                    // A tap on the box, then one elsewhere on the form (WM_ACTIVATE, as the form takes it), then Cancel.
+                    if (step == 0)
+                        foreach (int button in new[] { 0x201, 0x202 })
+                            WndProc.Invoke(company, new object[] { Message.Create(company.Handle, button, IntPtr.Zero, (IntPtr)0x50005) });
+                    else if (step == 1)
+                        WndProc.Invoke(form, new object[] { Message.Create(form.Handle, 0x0006, (IntPtr)1, IntPtr.Zero) });
+                    else
+                        ImageButtons(form).Single(b => b.Name == "ibtnCancel").PerformClick();
+                    return ++step == 3;
+                });
+            }
+
+            Assert.Equal(new[] { "You are using SAP Multi Tenant, please enter your login and password before selecting the database" }, _messages.Select(m => m.Trim()));
+        }
+
+        [Fact]
         public void TheTimerHistoryShowsTheTransactionsTheMessageQueueReported()
         {
             int port = FreePort();

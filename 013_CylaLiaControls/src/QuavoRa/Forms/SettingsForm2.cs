@@ -432,7 +432,7 @@ namespace QuavoRa.Forms
             this.tbxCompanyName.Name = "tbxCompanyName";
             this.tbxCompanyName.Size = new System.Drawing.Size(682, 21);
             this.tbxCompanyName.TabIndex = 7;
-            this.tbxCompanyName.GotFocus += new System.EventHandler(this.tbxCompanyName_Click);
+            this.tbxCompanyName.Click += new System.EventHandler(this.tbxCompanyName_Click);
             this.tbxCompanyName.ReadOnly = !_enableChooseCompany;
             // 
             // lblCompanyName
@@ -2024,7 +2024,7 @@ namespace QuavoRa.Forms
             if (_enableChooseCompany)
             {
                 //odpinamy event
-                tbxCompanyName.GotFocus -= tbxCompanyName_Click;
+                tbxCompanyName.Click -= tbxCompanyName_Click;
 
                 if (ValidationEmptySettings())
                 {
@@ -2042,7 +2042,7 @@ namespace QuavoRa.Forms
 
                 }
                 //spinamy event
-                tbxCompanyName.GotFocus += tbxCompanyName_Click;
+                tbxCompanyName.Click += tbxCompanyName_Click;
                 tbxCompanyName.ReadOnly = false;
             }
         }
