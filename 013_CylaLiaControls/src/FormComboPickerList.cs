@@ -53,6 +53,8 @@ namespace CylaLia.Controls
             ControlBox = false;
             FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             Name = "CTComboPickerList";
+            // Where its caller puts it (the screen's corner), not where a desktop cascades windows.
+            StartPosition = FormStartPosition.Manual;
             Text = "ComboPickerList";
             KeyPreview = true;
             AutoScroll = false;

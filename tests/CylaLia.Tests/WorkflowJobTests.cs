@@ -190,9 +190,13 @@ namespace CylaLia.Tests
                 Assert.Equal(2, uom.Items.Count);
                 Assert.Equal("CTN", uom.SelectedValue);
                 Find<NumericUpDown>("numQty").Value = 3;
+                // Every opening of the picker covers the screen.
                 var bin = Find<CTComboPicker>("cpBin");
-                using (Answer<FormComboPickerList>(f => Tap(bin.CTList, 2)))
-                    AllControls(bin).OfType<ImageButton>().Single().PerformClick();
+                var opened = new List<Rectangle>();
+                for (int i = 0; i < 2; i++)
+                    using (Answer<FormComboPickerList>(f => { opened.Add(f.Bounds); Tap(bin.CTList, 2); }))
+                        AllControls(bin).OfType<ImageButton>().Single().PerformClick();
+                Assert.Equal(new[] { System.Windows.Forms.Screen.PrimaryScreen.Bounds, System.Windows.Forms.Screen.PrimaryScreen.Bounds }, opened);
                 Assert.Equal("01-B-01", bin.Value);
                 Find<CTDatePicker>("dtExpiry").Text = "2026-03-31";
                 Find<TouchCheckBox>("chkQuality").Checked = true;
