@@ -108,6 +108,9 @@ namespace CylaLia.Controls
             imageButton.Click += new EventHandler(_imageButton_Click);
 
             calendar = new MonthCalendar();
+            // Mono makes a day's cell Font.Height high and draws no day whose line is higher: at
+            // the default 8.25 pt the line is 14 pixels and the cell 13. At 12 pt both are 19.
+            calendar.Font = new Font(calendar.Font.FontFamily, 12F);
             calendar.MaxSelectionCount = 1;
             calendar.Visible = false;
             calendar.DateSelected += new DateRangeEventHandler(_calendar_DateSelected);

@@ -198,7 +198,22 @@ namespace CylaLia.Tests
                         AllControls(bin).OfType<ImageButton>().Single().PerformClick();
                 Assert.Equal(new[] { System.Windows.Forms.Screen.PrimaryScreen.Bounds, System.Windows.Forms.Screen.PrimaryScreen.Bounds }, opened);
                 Assert.Equal("01-B-01", bin.Value);
-                Find<CTDatePicker>("dtExpiry").Text = "2026-03-31";
+                // The calendar opens on the box's month; the 31st is drawn, and a tap on it fills the box.
+                var expiry = Find<CTDatePicker>("dtExpiry");
+                expiry.Text = "2026-03-01";
+                AllControls(expiry).OfType<ImageButton>().Single().PerformClick();
+                MonthCalendar calendar = AllControls(Screen).OfType<MonthCalendar>().Single();
+                List<Point> cell = Enumerable.Range(0, calendar.Width * calendar.Height).Select(i => new Point(i % calendar.Width, i / calendar.Width))
+                    .Where(p => calendar.HitTest(p).HitArea == MonthCalendar.HitArea.Date && calendar.HitTest(p).Time == new DateTime(2026, 3, 31)).ToList();
+                using (var drawn = new Bitmap(calendar.Width, calendar.Height))
+                {
+                    calendar.DrawToBitmap(drawn, new Rectangle(Point.Empty, drawn.Size));
+                    Assert.Contains(cell, p => drawn.GetPixel(p.X, p.Y).GetBrightness() < 0.3);
+                }
+                var tap = new MouseEventArgs(MouseButtons.Left, 1, cell[cell.Count / 2].X, cell[cell.Count / 2].Y, 0);
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(calendar, new object[] { tap });
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(calendar, new object[] { tap });
+                Assert.Equal("2026-03-31", expiry.Text);
                 Find<TouchCheckBox>("chkQuality").Checked = true;
 
                 Press("btnNext");
