@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using CylaLia.CF.Client;
@@ -97,7 +98,11 @@ namespace CylaLia.Tests
                     if (!wasLoaded || !loaded)
                         return false;
                     printers = ((BindingSource)printerCombo.DataSource).Cast<KeyValuePair<string, string>>().Select(p => p.Key + " " + p.Value).ToList();
-                    printerCombo.SelectedValue = "P2";
+                    // "dispatch" typed, and Enter (its key down, then its key press) on the one row left.
+                    printerCombo.ComboBox.Text = "dispatch";
+                    foreach (Message key in new[] { Message.Create(printerCombo.ComboBox.Handle, 0x100, (IntPtr)Keys.Enter, IntPtr.Zero),
+                        Message.Create(printerCombo.ComboBox.Handle, 0x102, (IntPtr)'\r', IntPtr.Zero) })
+                        WndProc.Invoke(printerCombo.ComboBox, new object[] { key });
                     ImageButtons(form).Single(b => b.Name == "ibtnSave").PerformClick();
                     return true;
                 }))
@@ -107,6 +112,33 @@ namespace CylaLia.Tests
             Assert.Equal(new[] { "P1 Zebra ZT410 - goods in", "P2 Zebra ZT410 - dispatch", "P3 Office laser" }, printers);
             Assert.Equal("P2", new ConfigReader().ReadValue("PrinterName"));
             Assert.Empty(_messages);
+        }
+
+        static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        [Fact]
+        public void OnAMultiTenantServerEachTapOnTheCompanyBoxWithoutAPasswordWarnsOnce()
+        {
+            RestartServer(settings => settings["MultiTenant"] = true);
+            using (var form = new QuavoRa.Forms.SettingsForm2(true, "anna", ""))
+            {
+                int step = 0;
+                Drive(() => form.ShowDialog(), () =>
+                {
+                    var company = AllControls(form).Single(c => c.Name == "tbxCompanyName");
+                    // A tap on the box, then one elsewhere on the form (WM_ACTIVATE, as the form takes it), then Cancel.
+                    if (step == 0)
+                        foreach (int button in new[] { 0x201, 0x202 })
+                            WndProc.Invoke(company, new object[] { Message.Create(company.Handle, button, IntPtr.Zero, (IntPtr)0x50005) });
+                    else if (step == 1)
+                        WndProc.Invoke(form, new object[] { Message.Create(form.Handle, 0x0006, (IntPtr)1, IntPtr.Zero) });
+                    else
+                        ImageButtons(form).Single(b => b.Name == "ibtnCancel").PerformClick();
+                    return ++step == 3;
+                });
+            }
+
+            Assert.Equal(new[] { "You are using SAP Multi Tenant, please enter your login and password before selecting the database" }, _messages.Select(m => m.Trim()));
         }
 
         [Fact]
