@@ -49,6 +49,8 @@ namespace CylaLia.Tests
         [Fact]
         public void FolderListingParsesIntoFilesAndDirectories()
         {
+            // No window loop runs here to take the client's callbacks: they come on a pool thread.
+            SynchronizationContext.SetSynchronizationContext(null);
             string request = null;
             int port = ServeOnce("207 Multi-Status", Listing, r => request = r);
 
@@ -79,6 +81,8 @@ namespace CylaLia.Tests
         [Fact]
         public void FileDownloadsIntoLocalStorage()
         {
+            // No window loop runs here to take the client's callbacks: they come on a pool thread.
+            SynchronizationContext.SetSynchronizationContext(null);
             string request = null;
             int port = ServeOnce("200 OK", "hello from webdav", r => request = r);
             var file = WebDavFile.Create("http://127.0.0.1:" + port + "/dav", null, null).CreateFileOffline("report.txt", false);
