@@ -149,7 +149,7 @@ namespace CylaLia.Tools.CF
     /// </summary>
     public static void SwitchToPDC ()
     {
-      string path = new PelvoTec.ConfigurationManager ().GetAppSetting (CylaLia.CF.Client.Consts.PdcPath);
+      string path = new CylaLia.Tools.Config.ConfigReader ().ReadValue (CylaLia.CF.Client.Consts.PdcPath);
       System.Diagnostics.Process.Start (new System.Diagnostics.ProcessStartInfo (path) { UseShellExecute = false });
     }
     #endregion
