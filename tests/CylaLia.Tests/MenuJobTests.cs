@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using CylaLia.CF.Client;
@@ -113,8 +112,6 @@ namespace CylaLia.Tests
             Assert.Equal("P2", new ConfigReader().ReadValue("PrinterName"));
             Assert.Empty(_messages);
         }
-
-        static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
 
         [Fact]
         public void OnAMultiTenantServerEachTapOnTheCompanyBoxWithoutAPasswordWarnsOnce()

@@ -138,6 +138,9 @@ namespace CylaLia.Tests
             ImageButtons(form).OrderBy(b => b.Left).ThenByDescending(b => b.Top).First().PerformClick();
         }
 
+        /// <summary>A control's window procedure, to hand it a message as its window gets it.</summary>
+        protected static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+
         protected static IEnumerable<Control> AllControls(Control parent)
         {
             foreach (Control c in parent.Controls)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -216,12 +215,11 @@ namespace CylaLia.Tests
             box.Focus();
             int readings = _readings;
             var net = panel.Controls.OfType<TransparentLabel>().Single(l => l.Name == "lblNetWeight");
-            MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
             // WM_LBUTTONDOWN and WM_LBUTTONUP at (5, 5), as the label gets them from a pen.
-            wndProc.Invoke(net, new object[] { Message.Create(net.Handle, 0x0201, (IntPtr)1, (IntPtr)0x50005) });
+            WndProc.Invoke(net, new object[] { Message.Create(net.Handle, 0x0201, (IntPtr)1, (IntPtr)0x50005) });
             if (hold)
                 Thread.Sleep(400);
-            wndProc.Invoke(net, new object[] { Message.Create(net.Handle, 0x0202, IntPtr.Zero, (IntPtr)0x50005) });
+            WndProc.Invoke(net, new object[] { Message.Create(net.Handle, 0x0202, IntPtr.Zero, (IntPtr)0x50005) });
             Pump(() => _readings > readings);
             return box.Value;
         }

@@ -89,13 +89,19 @@ namespace CylaLia.Tests
                     CellEventArgs cell = list.GetCellAtPoint(new Point(x, y));
                     if (cell == null || cell.RowIndex != row || cell.CellIndex == -1)
                         continue;
-                    var args = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
-                    typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { args });
-                    typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { args });
+                    TapAt(list, new Point(x, y));
                     return;
                 }
             }
             throw new InvalidOperationException("No row " + row + " on " + list.Name);
+        }
+
+        /// <summary>A left-button press and release at the point of the control.</summary>
+        protected static void TapAt(Control control, Point point)
+        {
+            var args = new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0);
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { args });
+            typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { args });
         }
 
         /// <summary>Raises a key on the form, as the terminal's keyboard does.</summary>
@@ -210,9 +216,7 @@ namespace CylaLia.Tests
                     calendar.DrawToBitmap(drawn, new Rectangle(Point.Empty, drawn.Size));
                     Assert.Contains(cell, p => drawn.GetPixel(p.X, p.Y).GetBrightness() < 0.3);
                 }
-                var tap = new MouseEventArgs(MouseButtons.Left, 1, cell[cell.Count / 2].X, cell[cell.Count / 2].Y, 0);
-                typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(calendar, new object[] { tap });
-                typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(calendar, new object[] { tap });
+                TapAt(calendar, cell[cell.Count / 2]);
                 Assert.Equal("2026-03-31", expiry.Text);
                 Find<TouchCheckBox>("chkQuality").Checked = true;
 
