@@ -452,6 +452,9 @@ namespace WmsServer
                 return Reply.Error(string.Format("Pick list {0} is not open", number ?? docEntry.ToString()));
             var bi = OrderItem(order, null, null, null);
             var w = Workflow("pickorder", c.Session, Bi.Flat(bi["Header"]), (JArray)bi["Childs"]);
+            // The client keys a workflow's screens by its Uid: each opening gets one of its own, so a list
+            // opened on another list's screen (its number scanned there) has screens of its own.
+            w["Uid"] = "pickorder" + Guid.NewGuid().ToString("N");
             return Reply.Kind("Workflow", w);
         }
 

@@ -74,7 +74,8 @@ namespace CylaLia.Tests
                 Assert.Equal("picking", Value(action, "parent"));
                 Assert.Equal("12", Value(action, "qty"));
                 Assert.Equal("P2", Value(action, "printer"));
-                Assert.Equal("picking,pickorder", Value(action, "stack"));
+                // Each opening of a pick list has a workflow Uid of its own.
+                Assert.Matches("^picking,pickorder[0-9a-f]{32}$", Value(action, "stack"));
                 Assert.Equal("as written", Value(action, "text"));
             });
         }

@@ -26,7 +26,7 @@ namespace CylaLia.Tests
     /// Scanning jobs: a barcode sent to a vendor's scanner stand-in reaches the sign-in, a workflow
     /// step and the settings' scanner tab as the program joins them.
     /// </summary>
-    public class ScanJobTests : ProgramHost, IDisposable
+    public class ScanJobTests : WorkflowHost, IDisposable
     {
         public new void Dispose()
         {
@@ -97,11 +97,12 @@ namespace CylaLia.Tests
         }
 
         [Fact]
-        public void APickListsNumberScannedOnThePickingListOpensThatListAndAnUnknownOneIsRefused()
+        public void APickListsNumberScannedOnThePickingListOrAnotherPickListOpensThatListAndAnUnknownOneIsRefused()
         {
             int port = UseScanner("Intermec", "intermecScanPort");
             var scans = new Queue<string>(new[] { "9999", "5002" });
-            string title = null;
+            var titles = new List<string>();
+            string selected = null;
 
             OnWorkflowScreens("btnPicking", step =>
             {
@@ -109,14 +110,24 @@ namespace CylaLia.Tests
                 // second scan waits for the first one's message.
                 if (step != null && step.Name == "pickOrders" && scans.Count > 0 && scans.Count + _messages.Count == 2)
                     Scan(port, scans.Dequeue());
-                if (step == null || step.Name != "pickLines")
+                if (step == null || step.Name != "pickLines" || step.Controls["lblTitle"].Text == titles.LastOrDefault())
                     return false;
-                title = step.Controls["lblTitle"].Text;
-                return true;
+                titles.Add(step.Controls["lblTitle"].Text);
+                if (titles.Count == 1)
+                    Scan(port, "5003");
+                else if (titles.Count == 2)
+                {
+                    // The row tap is answered from the list it was sent with; quit goes back to the list beneath.
+                    Tap(Find<CTList>("lstLines"), 0);
+                    selected = Find<Control>("lblSelected").Text;
+                    Press("btnQuit");
+                }
+                return titles.Count == 3;
             });
 
             Assert.Equal(new[] { "Error Pick list 9999 is not open" }, _messages);
-            Assert.Equal("Home and Garden", title);
+            Assert.Equal(new[] { "Home and Garden", "City Electric", "Home and Garden" }, titles);
+            Assert.Equal("Copper wire 2.5 mm", selected);
         }
 
         [Fact]
