@@ -13,7 +13,6 @@ using CylaLia.Scanner;
 using CylaLia.Tools.Common.WeightScale;
 using CylaLia.Tools.Config;
 using OpenNETCF.IoC;
-using OpenNETCF.IoC.UI;
 using QuavoRa.Forms;
 using Renvaren.Controls.AdvancedComboBox;
 using Renvaren.Controls.AdvancedList;
@@ -110,9 +109,10 @@ namespace CylaLia.Tests
                 // second scan waits for the first one's message.
                 if (step != null && step.Name == "pickOrders" && scans.Count > 0 && scans.Count + _messages.Count == 2)
                     Scan(port, scans.Dequeue());
-                if (step == null || step.Name != "pickLines" || step.Controls["lblTitle"].Text == titles.LastOrDefault())
+                string title = step != null && step.Name == "pickLines" ? step.Controls["lblTitle"].Text : null;
+                if (title == null || title == titles.LastOrDefault())
                     return false;
-                titles.Add(step.Controls["lblTitle"].Text);
+                titles.Add(title);
                 if (titles.Count == 1)
                     Scan(port, "5003");
                 else if (titles.Count == 2)
@@ -234,7 +234,7 @@ namespace CylaLia.Tests
                     ImageButtons(main).Single(b => b.Name == button).PerformClick();
                     return false;
                 }
-                if (!step(RootWorkItem.Workspaces.Get<Workspace>(CylaLia.NewWebAPI.Constants.MainWorkspace).ActiveSmartPart as Control))
+                if (!step(Screen))
                     return false;
                 main.Close();
                 return true;
