@@ -478,15 +478,16 @@ namespace AT_UHF_NET
 			CONTROL_VALUE cv=new CONTROL_VALUE() ;
 
 			System.Collections.ArrayList		arrCharIndex=new System.Collections.ArrayList() ;	
-			// IndexOf returns the first occurrence of the letter, not the position reached in this
-			// loop. If a letter appears twice in the reply, both entries point at the first one.
-			// The later fields then get sliced from the wrong start.
+			// The position of each letter is recorded as the loop reaches it, so a letter that
+			// appears more than once gets one entry for each occurrence.
+			int pos=0 ;
 			foreach(char ch in szGetControlValue)
 			{				
 				if(System.Char.IsLetter(ch))
 				{
-					arrCharIndex.Add(szGetControlValue.IndexOf(ch));
+					arrCharIndex.Add(pos);
 				}
+				pos++ ;
 			}
 
 			System.Collections.ArrayList arrCtrlValues=new System.Collections.ArrayList() ;
