@@ -12,19 +12,20 @@ namespace CylaLia.Scales.Radwag
 {
     /// <summary>
     /// Driver that uses a request and response exchange over the serial port. Each command clears
-    /// both buffers, writes the command and reads until a chunk ends in CRLF.
+    /// both buffers, writes the command and reads until the reply ends in CRLF.
     /// </summary>
     class RadwagSerialScale2:BaseSerialPortScale
     {
         bool _cintinuesReading = false;
+        readonly object _portLock = new object();
         internal RadwagSerialScale2(string comPort, int baudRate, Parity parity, StopBits stopBits, int dataBits)
         {
             SetPort(comPort, baudRate, parity, stopBits, dataBits);
         }
 
         /// <summary>
-        /// Only the last chunk read is tested, so a CRLF that is split across two reads is not
-        /// detected and the loop keeps reading.
+        /// Callers pass all data read so far, so a CRLF that is split across two reads is still
+        /// detected.
         /// </summary>
         protected sealed override bool CheckIfDataFinishDownloading(string readData)
         {
@@ -35,23 +36,45 @@ namespace CylaLia.Scales.Radwag
 
         /// <summary>
         /// Returns -3 when the port is closed. It returns 0 when no SI frame can be parsed from the
-        /// first read, because the reply is taken from one Read call only.
+        /// reply.
         /// </summary>
         public sealed override double GetStableWeight()
         {
             double result = 0;
             if (Port.IsOpen)
             {
+                bool currentContStatus = _cintinuesReading;
+                if (currentContStatus)
+                    DisableContinuesReading();
+                try
+                {
+                Port.DiscardInBuffer();
+                Port.DiscardOutBuffer();
                 Port.Write(RadwagConstants.GetStableWeightCommand, 0, RadwagConstants.GetStableWeightCommand.Length);
 
                 byte[] bFrom = new byte[1024];
                 int q = Port.Read(bFrom, 0, bFrom.Length);
 
                 string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                StringBuilder stringBuilder = new StringBuilder(data);
+                while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
+                {
+                    bFrom = new byte[1024];
+                    q = Port.Read(bFrom, 0, bFrom.Length);
+                    data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                    stringBuilder.Append(data);
+                }
+                data = stringBuilder.ToString();
                 // This calls the empty method in this class, which hides the base method, so it
                 // returns immediately.
                 WaitForCommandExecutionOrTimeout();
                 return parseWeight(data);
+                }
+                finally
+                {
+                    if (currentContStatus)
+                        EnableContinuesReading();
+                }
             }
             else
             {
@@ -79,11 +102,13 @@ namespace CylaLia.Scales.Radwag
         public override void Tare()
         {
             // Continuous mode is switched off during the command so streamed frames do not mix
-            // with the reply. It is restored at the end only when no exception is thrown.
+            // with the reply. It is restored at the end, also when an exception is thrown.
             bool currentContStatus = _cintinuesReading;
             if (currentContStatus)
                 DisableContinuesReading();
             
+            try
+            {
             Port.DiscardInBuffer();
             Port.DiscardOutBuffer ();
             Port.Write(RadwagConstants.TareCommand, 0, RadwagConstants.TareCommand.Length);
@@ -94,7 +119,7 @@ namespace CylaLia.Scales.Radwag
             string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
             
             StringBuilder stringBuilder = new StringBuilder(data);
-            while (!CheckIfDataFinishDownloading(data))
+            while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
             {
                 bFrom = new byte[1024];
                 q = Port.Read(bFrom, 0, bFrom.Length);
@@ -113,7 +138,7 @@ namespace CylaLia.Scales.Radwag
                 data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
 
                 stringBuilder = new StringBuilder(data);
-                while (!CheckIfDataFinishDownloading(data))
+                while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
                 {
                     bFrom = new byte[1024];
                     q = Port.Read(bFrom, 0, bFrom.Length);
@@ -137,7 +162,7 @@ namespace CylaLia.Scales.Radwag
             }
             
             Log.Info("Tare response2: {0}", data);
-            // The new tare value is read back in a single Read without waiting for CRLF. An empty
+            // The new tare value is read back until the reply ends in CRLF. An empty
             // string is raised when no OT frame is found.
             Port.Write(RadwagConstants.TareValueCommand, 0, RadwagConstants.TareValueCommand.Length);
 
@@ -145,11 +170,24 @@ namespace CylaLia.Scales.Radwag
             q = Port.Read(bFrom, 0, bFrom.Length);
 
             data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+            stringBuilder = new StringBuilder(data);
+            while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
+            {
+                bFrom = new byte[1024];
+                q = Port.Read(bFrom, 0, bFrom.Length);
+                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                stringBuilder.Append(data);
+            }
+            data = stringBuilder.ToString();
             string s = parseTareValue(data);
             OnTareReading(new ScaleReadingEventArgs { ScaleReadingAsString = s }); 
             
+            }
+            finally
+            {
             if (currentContStatus)
                 EnableContinuesReading();
+            }
         }
 
         /// <summary>
@@ -171,7 +209,7 @@ namespace CylaLia.Scales.Radwag
 
             string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
             StringBuilder sb = new StringBuilder(data);
-            while (!CheckIfDataFinishDownloading(data))
+            while (!CheckIfDataFinishDownloading(sb.ToString()))
             {
                 bFrom = new byte[1024];
                 q = Port.Read(bFrom, 0, bFrom.Length);
@@ -199,6 +237,8 @@ namespace CylaLia.Scales.Radwag
             bool currentContStatus = _cintinuesReading;
             if(currentContStatus)
                 DisableContinuesReading();
+            try
+            {
             
             Port.DiscardInBuffer();
             Port.DiscardOutBuffer();
@@ -209,7 +249,7 @@ namespace CylaLia.Scales.Radwag
             int q = Port.Read(bFrom, 0, bFrom.Length);
             string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
             StringBuilder stringBuilder = new StringBuilder(data);
-            while (!CheckIfDataFinishDownloading(data))
+            while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
             {
                 bFrom = new byte[1024];
                 q = Port.Read(bFrom, 0, bFrom.Length);
@@ -227,7 +267,7 @@ namespace CylaLia.Scales.Radwag
                 data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
 
                 stringBuilder = new StringBuilder(data);
-                while (!CheckIfDataFinishDownloading(data))
+                while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
                 {
                     bFrom = new byte[1024];
                     q = Port.Read(bFrom, 0, bFrom.Length);
@@ -254,8 +294,12 @@ namespace CylaLia.Scales.Radwag
             // The tare value is read again after zeroing. TareValue also toggles continuous mode,
             // but it is off at this point, so it does not switch it back on.
             TareValue();
+            }
+            finally
+            {
             if (currentContStatus)
                 EnableContinuesReading();
+            }
         }
 
         /// <summary>
@@ -280,7 +324,7 @@ namespace CylaLia.Scales.Radwag
 
                     StringBuilder stringBuilder = new StringBuilder();
                     stringBuilder.Append(response);
-                    while (!CheckIfDataFinishDownloading(response))
+                    while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
                     {
                         bFrom = new byte[1024];
                         q = Port.Read(bFrom, 0, bFrom.Length);
@@ -317,7 +361,13 @@ namespace CylaLia.Scales.Radwag
         {
             try
             {
-                if (!Port.IsOpen || Port.BytesToRead <= 0)
+                string response;
+                // The port is read under the lock that DisableContinuesReading takes, and the
+                // reading is raised after it is released, so a listener that waits for the thread
+                // of a command does not block that command.
+                lock (_portLock)
+                {
+                if (!_cintinuesReading || !Port.IsOpen || Port.BytesToRead <= 0)
                 {
                     return;
                 }
@@ -327,11 +377,11 @@ namespace CylaLia.Scales.Radwag
                 if (q == 0)
                     return;
 
-                string response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
 
                 StringBuilder stringBuilder = new StringBuilder();
                 stringBuilder.Append(response);
-                while (!CheckIfDataFinishDownloading(response) && _cintinuesReading)
+                while (!CheckIfDataFinishDownloading(stringBuilder.ToString()) && _cintinuesReading)
                 {
 
                     bFrom = new byte[1024];
@@ -342,6 +392,7 @@ namespace CylaLia.Scales.Radwag
                     stringBuilder.Append(response);
                 }
                 response = stringBuilder.ToString();
+                }
                 Log.Info("Data from scale: {0}", response);
 
                 // Frames shorter than one 21-character SI record are skipped instead of being
@@ -360,9 +411,12 @@ namespace CylaLia.Scales.Radwag
                 // On an error the handler unsubscribes itself and restarts continuous mode, which
                 // also clears the buffers and resends the command.
                 Log.Error("Error on bg worker2", exc);
+                lock (_portLock)
+                {
                 Port.DataReceived -= new SerialDataReceivedEventHandler(Port_DataReceived);
                 if (_cintinuesReading)
                     EnableContinuesReading();
+                }
             }
         }
 
@@ -372,8 +426,11 @@ namespace CylaLia.Scales.Radwag
             {
                 // The handler is removed before the disable command is written so the handler does
                 // not take the command's reply.
-                Port.DataReceived -= new SerialDataReceivedEventHandler(Port_DataReceived);
-                _cintinuesReading = false;
+                lock (_portLock)
+                {
+                    Port.DataReceived -= new SerialDataReceivedEventHandler(Port_DataReceived);
+                    _cintinuesReading = false;
+                }
                 Port.DiscardInBuffer();
                 Port.DiscardOutBuffer();
                 Port.Write(RadwagConstants.DisableContinouesReading, 0, RadwagConstants.DisableContinouesReading.Length);
@@ -384,7 +441,7 @@ namespace CylaLia.Scales.Radwag
 
                 StringBuilder stringBuilder = new StringBuilder();
                 stringBuilder.Append(response);
-                while (!CheckIfDataFinishDownloading(response))
+                while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
                 {
                     bFrom = new byte[1024];
                     q = Port.Read(bFrom, 0, bFrom.Length);
