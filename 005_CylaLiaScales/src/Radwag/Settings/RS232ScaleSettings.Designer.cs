@@ -32,7 +32,7 @@ namespace CylaLia.Scales.Radwag.Settings
             // 
             // RS232ScaleSettings
             // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.Name = "RS232ScaleSettings";
             this.Size = new System.Drawing.Size(247, 190);
