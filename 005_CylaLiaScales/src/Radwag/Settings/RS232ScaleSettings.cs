@@ -195,8 +195,9 @@ namespace CylaLia.Scales.Radwag.Settings
             result.Items.Add(System.IO.Ports.StopBits.None.ToString());
             result.Items.Add(System.IO.Ports.StopBits.One.ToString());
             result.Items.Add(System.IO.Ports.StopBits.OnePointFive.ToString());
-            // The default is the first entry, StopBits.None.
-            result.SelectedIndex = 0;
+            result.Items.Add(System.IO.Ports.StopBits.Two.ToString());
+            // The default is the second entry, StopBits.One.
+            result.SelectedIndex = 1;
             result.Bounds = new Rectangle(113, 61, 134, 25);
 
             return result;
