@@ -101,8 +101,11 @@ namespace CylaLia.Scales.Radwag.Settings
         public bool ValidateConfiguration()
         {
             Dictionary<string, string> config = ScaleConfiguration();
+            int port;
             if (!config.ContainsKey(KeyScaleIPAddress) ||
-                !config.ContainsKey(KeyScaleIPPort))
+                !config.ContainsKey(KeyScaleIPPort) ||
+                string.IsNullOrEmpty(config[KeyScaleIPAddress]) ||
+                !int.TryParse(config[KeyScaleIPPort], out port))
                 return false;
             return true;
         }
