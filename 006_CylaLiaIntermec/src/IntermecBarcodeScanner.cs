@@ -25,17 +25,20 @@ namespace CylaLia.Intermec
     {
 
         private global::Intermec.DataCollection.BarcodeReader reader;
+        private bool readerHooked;
         /// <summary>
-        /// Returns false and changes nothing if a reader already exists, so a second call cannot
+        /// Returns false and changes nothing if an initialized reader already exists, so a second call cannot
         /// attach a second BarcodeRead handler. Decoders are set each time a new reader is created.
         /// </summary>
         public override bool Initialize()
         {
             
-            if (reader != null)
+            if (reader != null && readerHooked)
                 return false;
-            reader = new global::Intermec.DataCollection.BarcodeReader();
+            if (reader == null)
+                reader = new global::Intermec.DataCollection.BarcodeReader();
             reader.BarcodeRead += new BarcodeReadEventHandler(reader_BarcodeRead);
+            readerHooked = true;
        
             IntermecScannerSettings.EnableDecoders();
 
@@ -68,13 +71,15 @@ namespace CylaLia.Intermec
         }
 
         /// <summary>
-        /// reader is disposed but not set to null, so a later Initialize still returns false.
+        /// reader is disposed and set to null, so a later Initialize creates a new one.
         /// </summary>
         public override void Terminate()
         {
             if (reader != null)
             {
                 reader.Dispose();
+                reader = null;
+                readerHooked = false;
             }
         }
 
@@ -89,7 +94,7 @@ namespace CylaLia.Intermec
 
         /// <summary>
         /// Creates a reader without hooking BarcodeRead, which lets device queries work before
-        /// Initialize. If it runs first, Initialize will find the reader and return false.
+        /// Initialize. If it runs first, Initialize reuses that reader and hooks BarcodeRead.
         /// </summary>
         private global::Intermec.DataCollection.BarcodeReader Reader
         {
@@ -294,7 +299,7 @@ namespace CylaLia.Intermec
                                 {
                                     if (r.NodeType == XmlNodeType.Element)
                                     {
-                                        if (r.LocalName == "Field")
+                                        while (r.NodeType == XmlNodeType.Element && r.LocalName == "Field")
                                         {
                                             string fieldName = r.GetAttribute("Name");
                                             string fieldValue = r.ReadElementContentAsString();
