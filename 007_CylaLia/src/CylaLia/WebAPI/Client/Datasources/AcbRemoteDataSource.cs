@@ -71,7 +71,11 @@ namespace CylaLia.WebAPI.Client.Datasources
                         {
                             // Dates are shown in the application's short date format and
                             // separator.
-                            if (sbi.Header[_mapping.Names[i]].GetType() == typeof(DateTime))
+                            if (sbi.Header[_mapping.Names[i]] == null)
+                            {
+                                values[i] = null;
+                            }
+                            else if (sbi.Header[_mapping.Names[i]].GetType() == typeof(DateTime))
                             {
                                 DateTime tmp = (DateTime)sbi.Header[_mapping.Names[i]];
                                 values[i] = DateTimeParser.CTToShortDateString(tmp, ctApp.DateFormat, ctApp.DateSeparator);
