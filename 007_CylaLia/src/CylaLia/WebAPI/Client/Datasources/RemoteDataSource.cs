@@ -93,7 +93,12 @@ namespace CylaLia.WebAPI.Client.Datasources
           {
             if (o.Header.Any(prp => prp.Name.Equals(_mapping.Names[i],StringComparison.OrdinalIgnoreCase)))
             {
-              type = (o.Header[_mapping.Names[i]]).GetType();
+              object value = o.Header[_mapping.Names[i]];
+              if (value == null)
+              {
+                continue;
+              }
+              type = value.GetType();
               // The bind field keeps its raw DateTime and every other date becomes a short string,
               // so the bound value can still be compared as a date.
               if (type == typeof(DateTime) && (!((_mapping.Names[i]).ToString().Equals(_bindField,StringComparison.OrdinalIgnoreCase))))
