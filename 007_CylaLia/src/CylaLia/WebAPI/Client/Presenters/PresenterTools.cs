@@ -76,9 +76,10 @@ namespace CylaLia.WebAPI.Client.Presenters
 							else if (workflowsService.Workflow != null && tmp[0].ToLower(CultureInfo.InvariantCulture) == "header")
 							{
 								ActionParameter ap = p;
-								// First throws if the header field is absent, unlike the
-								// FirstOrDefault lookup in GetParameterValue.
-								ap.Value = workflowsService.Workflow.DataBinding.Object.Header.First(pi => { return pi.Name.ToLower(CultureInfo.InvariantCulture) == tmp[1].ToLower(CultureInfo.InvariantCulture); }).Value.ToString();
+								// A missing header field gives an empty value, as the
+								// FirstOrDefault lookup in GetParameterValue does.
+								BusinessProperty hp = workflowsService.Workflow.DataBinding.Object.Header.FirstOrDefault(pi => { return pi.Name.ToLower(CultureInfo.InvariantCulture) == tmp[1].ToLower(CultureInfo.InvariantCulture); });
+								ap.Value = (hp != null && hp.Value != null) ? hp.Value.ToString() : "";
 							}
 							else
 							{
@@ -90,14 +91,14 @@ namespace CylaLia.WebAPI.Client.Presenters
 					List<ActionParameter> tmpList = new List<ActionParameter>(a.Parameters);
 					// Every content parameter is dropped here. A single content parameter carrying
 					// the merged placeholder is appended below.
-					tmpList.RemoveAll(aa => { return aa.Type.Equals("content", StringComparison.OrdinalIgnoreCase); });
+					tmpList.RemoveAll(aa => { return string.Equals(aa.Type, "content", StringComparison.OrdinalIgnoreCase); });
 
 					// All jsonContent parameters become header properties of one extra business
 					// item. An explicit OutputType wins over guessing the type from the value.
-					if (a.Parameters.Select(w => { return w.Type; }).Any(k => { return k.Equals("jsonContent", StringComparison.OrdinalIgnoreCase); }))
+					if (a.Parameters.Select(w => { return w.Type; }).Any(k => { return string.Equals(k, "jsonContent", StringComparison.OrdinalIgnoreCase); }))
 					{
 						BusinessItem bi = new BusinessItem();
-						a.Parameters.Where(k => { return k.Type.Equals("jsonContent", StringComparison.OrdinalIgnoreCase); }).ToList().ForEach(v =>
+						a.Parameters.Where(k => { return string.Equals(k.Type, "jsonContent", StringComparison.OrdinalIgnoreCase); }).ToList().ForEach(v =>
 						{
 							PropertyDataType pdt = !string.IsNullOrEmpty(v.OutputType) ?
 							GetDataTypeByOutputType(v.OutputType)
@@ -134,8 +135,8 @@ namespace CylaLia.WebAPI.Client.Presenters
 		}
 
 		/// <summary>
-		/// Int values are converted with ToInt16, so text outside -32768..32767 throws even when
-		/// GetDataTypeByStringValue picked Int.
+		/// Int values are converted with ToInt32, the same range GetDataTypeByStringValue uses
+		/// when it picks Int.
 		/// </summary>
 		private static object ConvertStringValue(string value, PropertyDataType propertyDataType)
 		{
@@ -148,7 +149,7 @@ namespace CylaLia.WebAPI.Client.Presenters
 				case PropertyDataType.Double:
 					return Convert.ToDouble(value);
 				case PropertyDataType.Int:
-					return Convert.ToInt16(value);
+					return Convert.ToInt32(value);
 				case PropertyDataType.String:
 					return Convert.ToString(value);
 				default:
@@ -382,7 +383,7 @@ namespace CylaLia.WebAPI.Client.Presenters
 							{
 								// Values are written with the invariant culture so the decimal
 								// separator is always a dot.
-								p.Value = ((double)(ds.DS.ElementAt(cList.SelectedRow.Index)[tmp[2]])).ToString(CultureInfo.InvariantCulture);
+								p.Value = Convert.ToDouble(ds.DS.ElementAt(cList.SelectedRow.Index)[tmp[2]]).ToString(CultureInfo.InvariantCulture);
 							}
 							else
 							{
