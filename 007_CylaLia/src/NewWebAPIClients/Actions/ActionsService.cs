@@ -72,8 +72,8 @@ namespace NewWebAPIClients.Actions
                         // response was not OK
                         string msg = webException.Message;
                         // Response is read for the server's error text. If there is no response,
-                        // or reading it fails, the inner catch swallows it and no message is
-                        // shown.
+                        // or reading it fails, the inner catch logs it and shows the exception
+                        // message instead.
                         using (StreamReader reader = new StreamReader(webException.Response.GetResponseStream()))
                         {
                             // display response
@@ -84,6 +84,8 @@ namespace NewWebAPIClients.Actions
                     }
                     catch (Exception ex)
                     {
+                        LogManager.GetLogger("actionservice").Error("Error when loading workflow", ex);
+                        MessageBoxEx.Show(webException.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                     }
                 }
                 return;
@@ -274,7 +276,8 @@ namespace NewWebAPIClients.Actions
                 }
                 catch (Exception ex)
                 {
-
+                    status.Code = ErrorCode.ServerError;
+                    status.Message = webException.Message;
                 }
                 return status;
 
@@ -546,8 +549,8 @@ namespace NewWebAPIClients.Actions
                     requestStream.Close();
                 }
             }
-            // Any failure in getting or reading the response is swallowed, and an empty string is
-            // returned. Callers treat an empty result as "no attachment".
+            // Any failure in getting or reading the response is logged and shown to the user, and
+            // an empty string is returned. Callers treat an empty result as "no attachment".
             WebResponse response = null;
             try
             {
@@ -560,6 +563,8 @@ namespace NewWebAPIClients.Actions
             }
             catch (Exception ex)
             {
+                LogManager.GetLogger("actionservice").Error("Error when uploading file", ex);
+                MessageBoxEx.Show(Translator.CurrentTranslator.Translate("Error when uploading file"));
                 if (response != null)
                 {
                     response.Close();
