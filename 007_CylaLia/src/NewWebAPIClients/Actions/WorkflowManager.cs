@@ -149,10 +149,16 @@ namespace NewWebAPIClients.Actions
                                 if (ws!=null)
                                 ws.RemoveBarcode_ScannerEvent();
 
-                                f.ShowDialog();
+                                var loginResult = f.ShowDialog();
 
                                 if (ws != null)
                                     ws.AddBarcode_ScannerEvent();
+
+                                if (loginResult != System.Windows.Forms.DialogResult.OK)
+                                {
+                                    StatusErrorMessage = true;
+                                    return null;
+                                }
                             }
 
                         }
