@@ -531,6 +531,7 @@ namespace NewWebAPIClients.Actions
                     }
 
                     this.Presenter.LoadToView(Workflow.CurrentStep);
+                    this.Workspace.SmartPartActivated += Workspace_SmartPartActivated;
 
                     
                 }
