@@ -166,14 +166,14 @@ namespace NewWebAPIClients.Factory
             {
                 var cBox = new TouchCheckBox();
                 var imgsDirectory = Utils.GetImagesDirectory();
-                if (itm.Specyfic.DefaultImage != null)
+                if (!string.IsNullOrEmpty(itm.Specyfic.DefaultImage))
                 {
                     var img = Path.Combine(imgsDirectory, itm.Specyfic.DefaultImage);
                     Bitmap bmg = new Bitmap(img);
                     cBox.UncheckedImage = bmg;
                 }
 
-                if (itm.Specyfic.PressedImage != null)
+                if (!string.IsNullOrEmpty(itm.Specyfic.PressedImage))
                 {
                     var imgPress = Path.Combine(imgsDirectory, itm.Specyfic.PressedImage);
                     Bitmap bmgPress = new Bitmap(imgPress);
@@ -442,7 +442,7 @@ namespace NewWebAPIClients.Factory
                 // Padding parentheses with spaces lets Split(' ') isolate names. "!" becomes " not
                 // " so DataTable.Compute can parse it. With " eq " and " ne " mapped to "=" and
                 // "<>", "a eq b" becomes "a = b".
-                var expression2 = expression.Replace("!", " not ").Replace("(", " ( ").Replace(")", " ) ").Replace(" eq ", " = ").Replace(" ne ", "<>");
+                var expression2 = expression.Replace("!", " not ").Replace("(", " ( ").Replace(")", " ) ").Replace(" eq ", " = ").Replace(" ne ", " <> ");
                 var words = expression2.Trim().Split(' ');
                 var reserved = new List<string>()
                 {
@@ -459,8 +459,9 @@ namespace NewWebAPIClients.Factory
                     "<>",
                     ""
                 };
-                foreach (var w in words)
+                for (var i = 0; i < words.Length; i++)
                 {
+                    var w = words[i];
                     var trimmed = w.Trim(new[] { '(' }).Trim(new[] { ')' });
                     if (!reserved.Contains(trimmed))
                     {
@@ -470,10 +471,11 @@ namespace NewWebAPIClients.Factory
                             refferedValue = bi.Header[trimmed].ToString();
                         }
 
-                        expression2 = expression2.Replace(trimmed, refferedValue);
+                        words[i] = w.Replace(trimmed, refferedValue);
                     }
                 }
 
+                expression2 = string.Join(" ", words);
                 var table = new DataTable();
                 // DataTable.Compute evaluates the rewritten text as a column expression. Syntax
                 // errors surface as exceptions to the caller.
