@@ -39,7 +39,7 @@ namespace NewWebAPIClients.Model
             // Throws on an empty stack; afterwards the cursor is reset to the new last entry,
             // which gives -1 when the stack becomes empty.
             Workflow result = Stack[Count - 1];
-            Stack.Remove(result);
+            Stack.RemoveAt(Count - 1);
 
             CurrentPosition = Count - 1;
             return result;
