@@ -983,6 +983,8 @@ namespace NewWebAPIClients.Presenters
                 }
                 catch (WebException wEx)
                 {
+                    status.Code = ErrorCode.ServerError;
+                    status.Message = wEx.Message;
                     try
                     {
                         string errorMessage;
@@ -998,7 +1000,7 @@ namespace NewWebAPIClients.Presenters
                     {
                     }
                     // When the request fails, the body read from the WebException becomes the
-                    // status message. If reading it fails, the status keeps its default values.
+                    // status message. If reading it fails, the status carries the exception message.
                     return status;
                 }
 
@@ -1134,7 +1136,7 @@ namespace NewWebAPIClients.Presenters
                                 return new Status() { Code = ErrorCode.clientError };
                             }
 
-                            var actionsToSend = new List<ActionParameter>(cloneAction.Parameters);
+                            var actionsToSend = new List<ActionParameter>(cloneAction.Parameters ?? new ActionParameter[0]);
                             // The request is resent with ignoreQuestion=true, so the server does
                             // not ask the same question again.
                             actionsToSend.Add(new ActionParameter() { Name = "ignoreQuestion", Type = "uri", Value = "true" });
@@ -1294,7 +1296,8 @@ namespace NewWebAPIClients.Presenters
                 var tooltip = WorkflowService.Workflow.ToolTips.FirstOrDefault(t => t.Name.Equals(p, StringComparison.OrdinalIgnoreCase));
                 if (tooltip != null)
                 {
-                    var view = GetCurrentView() as SmartPart;
+                    var st = WorkflowService.Workflow.Steps[WorkflowService.CurrStep];
+                    var view = (WorkItem.SmartParts.FirstOrDefault(s => s.Value.Name.Equals(st.Name, StringComparison.OrdinalIgnoreCase)).Value as SmartPart) ?? (GetCurrentView() as SmartPart);
                     var ctApp = RootWorkItem.Items.Get<CT_Application>("App:description");
                     if (RootWorkItem.Items.Contains(tooltip.Name))
                     {
@@ -1458,7 +1461,16 @@ namespace NewWebAPIClients.Presenters
                         {
                             // When the sender is "LoadToView", HandleRemoteAction does not call
                             // back into this method.
-                            HandleRemoteAction("LoadToView", ref viewNotChange, act);
+                            var refreshStatus = HandleRemoteAction("LoadToView", ref viewNotChange, act);
+                            if (refreshStatus.Code != ErrorCode.None)
+                            {
+                                if (!string.IsNullOrEmpty(refreshStatus.Message))
+                                    MessageBoxEx.Show(refreshStatus.Message);
+                                // A workflow reply has left the step, so the view is not filled.
+                                if (refreshStatus.Code == ErrorCode.Break)
+                                    return;
+                                break;
+                            }
                         }
                         else if (act.Type.Equals("local", StringComparison.OrdinalIgnoreCase))
                         {
@@ -1489,7 +1501,7 @@ namespace NewWebAPIClients.Presenters
                     {
                         // Focus moves to the control bound to FocusedElement only when the call
                         // did not come from the scanner and the control is not already focused.
-                        if (!string.IsNullOrEmpty(focus_bf) && item.Specyfic.Databind.BindField.Equals(focus_bf, StringComparison.CurrentCultureIgnoreCase) && !c.Focused && !CallFromScanner)
+                        if (!string.IsNullOrEmpty(focus_bf) && string.Equals(item.Specyfic.Databind.BindField, focus_bf, StringComparison.CurrentCultureIgnoreCase) && !c.Focused && !CallFromScanner)
                         {
                             try
                             {
@@ -1533,7 +1545,7 @@ namespace NewWebAPIClients.Presenters
                             }
                             else if (c is TouchCheckBox)
                             {
-                                (c as TouchCheckBox).Checked = (bool)property.Value;
+                                (c as TouchCheckBox).Checked = property.Value != null && (bool)property.Value;
                             }
                             else if (c is CTDatePicker)
                             {
@@ -1686,7 +1698,8 @@ namespace NewWebAPIClients.Presenters
                                         // restored around Reload, with redraw suspended, so
                                         // refreshing a local list does not move the user's place.
                                         list.ExpectedRows = ls.TotalCount;
-                                        ReloadNextView = false;
+                                        if (!st.Items.Any(it => it.Specyfic != null && it.Specyfic.Databind != null && it.Specyfic.Databind.Type.Equals("remote", StringComparison.OrdinalIgnoreCase)))
+                                            ReloadNextView = false;
                                         var activeRowIndex = list.ActiveRowIndex;
                                         var scrollPos = list.ScrollPos;
                                         list.SuspendRedraw();
