@@ -105,8 +105,8 @@ namespace Renvaren.Controls.CommonControls.Design
 		{
 			if (e.Component == this.Component && e.Member != null && e.Member.Name == "TabPages")
 			{
-				// This raises a second Changing notification rather than Changed for Controls.
-				RaiseComponentChanging((MemberDescriptor)TypeDescriptor.GetProperties(this.Component)["Controls"]);
+				// This raises the matching Changed notification for Controls.
+				RaiseComponentChanged((MemberDescriptor)TypeDescriptor.GetProperties(this.Component)["Controls"], null, null);
 			}
 		}
 
