@@ -38,6 +38,9 @@ namespace Renvaren.Controls.CommonControls
 		/// </summary>
 		internal ScrollBarProperties(object scrollBarProperties) {
 			if (scrollBarProperties == null) { return; }
+			m_onValueChanged = new EventHandler(OnValueChanged);
+			m_onChange = new EventHandler(OnChanged);
+			m_onDisposed = new EventHandler(OnDisposed);
 			m_parentControls = this.GetField<Control.ControlCollection>(scrollBarProperties, "m_parentControls");
 			Minimum = this.GetField<int>(scrollBarProperties, "m_minimum");
 			Maximum = this.GetField<int>(scrollBarProperties, "m_maximum");
