@@ -149,8 +149,8 @@ namespace Renvaren.Controls.CommonControls
 			}
 			set
 			{
-				m_list[index] = value;
-				m_tabControl.OnChanged();
+				RemoveAt(index);
+				Insert(index, value);
 			}
 		}
 
@@ -179,8 +179,7 @@ namespace Renvaren.Controls.CommonControls
 				{
 					if(((TabPage)m_list[i]).Name == name)
 					{
-						m_list[i] = value;
-						m_tabControl.OnChanged();
+						this[i] = value;
 						break;
 					}
 				}
