@@ -1021,7 +1021,11 @@ namespace Renvaren.Controls.CommonControls
 			// If focus came back from the inner panel, for example through reverse tabbing, it is
 			// passed back to the previous control. Otherwise the focus is handed on to the inner
 			// panel, so that the outer control itself never keeps it.
-			if (m_focusedPanel != null && m_focusedPanel == m_panel && Parent != null)
+			// The marker is cleared after each use, so only the focus change that follows the
+			// panel's own GotFocus is treated as a return from the panel.
+			Control focusedPanel = m_focusedPanel;
+			m_focusedPanel = null;
+			if (focusedPanel != null && focusedPanel == m_panel && Parent != null)
 			{
 				Parent.SelectNextControl(this, false, true, true, true);
 			}
@@ -1036,9 +1040,6 @@ namespace Renvaren.Controls.CommonControls
 					Parent.SelectNextControl(this, true, true, true, true);
 				}
 			}
-			// The marker is cleared after each use, so only the focus change that follows the
-			// panel's own GotFocus is treated as a return from the panel.
-			m_focusedPanel = null;
 			base.OnGotFocus(e);
 		}
 
