@@ -287,8 +287,8 @@ namespace Renvaren.Controls.CommonControls
 
 		#region class methods
 		/// <summary>
-		/// Unchecks siblings of the same group under the same parent. Siblings are told apart by
-		/// Name, so a sibling with an equal Name is never unchecked. Parent must not be null.
+		/// Unchecks siblings of the same group under the same parent. Only this instance is
+		/// skipped, whatever the siblings' Name. Parent must not be null.
 		/// </summary>
 		private void GroupCheck()
 		{
@@ -296,7 +296,7 @@ namespace Renvaren.Controls.CommonControls
 			{
 				// Each sibling's setter runs again with false, so it does not recurse back into
 				// GroupCheck.
-				if (c is TouchRadioButton && c.Name != this.Name && m_Group == ((TouchRadioButton)c).Group) ((TouchRadioButton)c).Checked = false;
+				if (c is TouchRadioButton && c != this && m_Group == ((TouchRadioButton)c).Group) ((TouchRadioButton)c).Checked = false;
 			}
 		}
 		#endregion
