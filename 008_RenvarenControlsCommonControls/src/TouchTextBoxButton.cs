@@ -790,7 +790,11 @@ namespace Renvaren.Controls.CommonControls
 		object IList.this[int index]
 		{
 			get { return this.m_list[index]; }
-			set { this.m_list[index] = value; }
+			set
+			{
+				this.RemoveAt(index);
+				this.List.Insert(index, value);
+			}
 		}
 		#endregion IList Interface Implementation
 
