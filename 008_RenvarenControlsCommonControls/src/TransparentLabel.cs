@@ -684,6 +684,8 @@ namespace Renvaren.Controls.CommonControls
 		{
 			if (this.m_foreBrush == null)
 				this.m_foreBrush = new System.Drawing.SolidBrush(this.ForeColor);
+			else
+				this.m_foreBrush.Color = this.ForeColor;
 			if (this.m_foreBrush != null)
 			{
 				System.Drawing.Rectangle ret = this.ClientRectangle;
