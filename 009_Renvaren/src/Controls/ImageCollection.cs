@@ -140,8 +140,8 @@ namespace Renvaren.Controls
 			{
 				if (index >= 0 && index < List.Count)
 				{
-					// A replacement raises OnSet rather than insert or remove, and OnSet is not
-					// overridden, so the mirror keeps the old image at this index.
+					// A replacement raises OnSet rather than insert or remove, and OnSetComplete
+					// replaces the image at this index in the mirror as well.
 					List[index] = value;
 				}
 			}
@@ -181,15 +181,37 @@ namespace Renvaren.Controls
 		/// <param name="value">Object inserted.</param>
 		protected override void OnInsertComplete(int index, object value)
 		{
-			// Adds at the end of the mirror, not at the given index. An insert before the last
-			// position therefore leaves the mirror in a different order.
+			// Adds at the end of the mirror, then rewrites the images from the given index on,
+			// so an insert before the last position keeps the mirror in the same order.
 			if (this.m_nativeImageList != null&& value is Image)
 			{
 				// The native list may rescale the image to its own ImageSize, so the mirror copy
 				// can differ from the stored image.
 				m_nativeImageList.Images.Add((Image)value);
+				if (index < InnerList.Count - 1)
+				{
+					for (int i = index; i < InnerList.Count; i++)
+					{
+						m_nativeImageList.Images[i] = (Image)InnerList[i];
+					}
+				}
 			}
 			base.OnInsertComplete (index, value);
+		}
+
+		/// <summary>
+		/// On set complete.
+		/// </summary>
+		/// <param name="index">Position of replacement.</param>
+		/// <param name="oldValue">Object replaced.</param>
+		/// <param name="newValue">New object.</param>
+		protected override void OnSetComplete(int index, object oldValue, object newValue)
+		{
+			if (this.m_nativeImageList != null && newValue is Image)
+			{
+				m_nativeImageList.Images[index] = (Image)newValue;
+			}
+			base.OnSetComplete (index, oldValue, newValue);
 		}
 
 		/// <summary>
