@@ -374,12 +374,12 @@ namespace Renvaren.Drawing
             int sox = srcX;
             // The start color is taken from the segment that contains dox, checking the later stop
             // first so the nearest stop on the left wins.
-            if (midEnd >= 0 && dox > midEnd)
+            if (midEnd >= 0 && dox >= midEnd)
             {
                 startColor = middleColor2;
                 sox += midEnd;
             }
-            else if (midStart >= 0 && dox > midStart)
+            else if (midStart >= 0 && dox >= midStart)
             {
                 startColor = middleColor1;
                 sox += midStart;
