@@ -689,7 +689,7 @@ namespace Renvaren.Drawing.Imaging
 			double endPointX = Rx * System.Math.Cos(endRadians);
 			double endPointY = Ry * System.Math.Sin(endRadians);
 			// Declare the size of the array filled by the points
-            int count = (int)System.Math.Ceiling(System.Math.Abs((endRadians - startRadians) * System.Math.Max(Rx, Ry) / 2.0));
+            int count = System.Math.Max(1, (int)System.Math.Ceiling(System.Math.Abs((endRadians - startRadians) * System.Math.Max(Rx, Ry) / 2.0)));
 			int arraycount = bCloseArc ? 2 : 1;
 			int startQuadrant = 0, endQuadrant = 0;
 			if (bCloseArc)
