@@ -710,7 +710,7 @@ namespace Renvaren.Drawing
 			{
 				int d = -dstX; dstX = 0; w -= d; srcX += d;
 			}
-			else if (dstX + w > m_width)
+			if (dstX + w > m_width)
 			{
 				int d = dstX + w - m_width; w -= d;
 			}
@@ -718,7 +718,7 @@ namespace Renvaren.Drawing
 			{
 				int d = -dstY; dstY = 0; h -= d; srcY += d;
 			}
-			else if (dstY + h > m_height)
+			if (dstY + h > m_height)
 			{
 				int d = dstY + h - m_height; h -= d;
 			}
@@ -818,7 +818,7 @@ namespace Renvaren.Drawing
             {
                 int d = -dstX; dstX = 0; w -= d; srcX += d;
             }
-            else if (dstX + w > m_width)
+            if (dstX + w > m_width)
             {
                 int d = dstX + w - m_width; w -= d;
             }
@@ -826,7 +826,7 @@ namespace Renvaren.Drawing
             {
                 int d = -dstY; dstY = 0; h -= d; srcY += d;
             }
-            else if (dstY + h > m_height)
+            if (dstY + h > m_height)
             {
                 int d = dstY + h - m_height; h -= d;
             }
