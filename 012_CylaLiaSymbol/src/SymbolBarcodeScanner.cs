@@ -149,6 +149,7 @@ namespace CylaLia.Symbol
         {
             if (_scanner != null)
             {
+                _scanEventAttached = false;
                 _scanner.Dispose();
                 _scanner = null;
             }
