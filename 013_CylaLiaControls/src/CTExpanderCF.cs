@@ -38,6 +38,7 @@ namespace CylaLia.Controls
             this.labelValue.Name = "labelValue";
             this.labelValue.Size = new System.Drawing.Size(192, 110);
             this.labelValue.Text = "label1";
+            this.labelValue.Click += new System.EventHandler(this.CTExpanderCF_Click);
             // 
             // CTExpanderCF
             // 
