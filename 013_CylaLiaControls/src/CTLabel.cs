@@ -110,12 +110,14 @@ namespace CylaLia.Controls
                 // gives 30, cut to 27 plus "...". Characters are then dropped until the measured
                 // width fits.
                 var chPerW = (int)(text.Length * fullWidth / textLength);
-                text = text.Substring(0, chPerW - 3) + "...";
-                while (g.MeasureString(text, lbl.Font).Width
+                text = text.Substring(0, Math.Max(chPerW - 3, 0)) + "...";
+                while (chPerW > 3 && g.MeasureString(text, lbl.Font).Width
                        > fullWidth)
                     text = text.Substring(0, chPerW-- - 3) + "...";
             }
 
+            g.Dispose();
+            dmy.Dispose();
             return text;
         }
 
