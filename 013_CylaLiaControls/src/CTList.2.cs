@@ -317,7 +317,7 @@ namespace CylaLia.Controls
             {
                 if (e.DataRow.FieldNames.Names.Count(n => n.Equals("UoM", System.StringComparison.InvariantCultureIgnoreCase))>0)
                 {
-                    var p = (e.DataRow["UoM"].ToString());
+                    var p = (e.DataRow["UoM"] ?? "").ToString();
                     // A row with UoM "STU" never gets the completed template, whatever Completed
                     // holds.
                     if (p.Equals("STU", StringComparison.InvariantCultureIgnoreCase))
@@ -541,6 +541,8 @@ namespace CylaLia.Controls
                             
                         }
 
+                        if (cell == null)
+                            continue;
                         cell.CellSource.SourceType = CellSourceType.SourceColumn;
                         cell.CellSource.ColumnName = _columns[i].Alias;
                         // Column bounds are scaled by the application's width and height factors.
