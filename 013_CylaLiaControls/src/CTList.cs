@@ -299,7 +299,7 @@ namespace CylaLia.Controls
             {
                 if (e.DataRow.FieldNames.Names.Count(n => n.Equals("UoM", StringComparison.OrdinalIgnoreCase)) > 0)
                 {
-                    string uom = e.DataRow["UoM"].ToString();
+                    string uom = e.DataRow["UoM"] != null ? e.DataRow["UoM"].ToString() : null;
                     if (uom != null && uom.Equals("STU", StringComparison.OrdinalIgnoreCase)) return;
                 }
 
@@ -545,6 +545,8 @@ namespace CylaLia.Controls
                             ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cellStandard).AutoTransparent = false;
                             ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cellStandard).Alignment = Renvaren.Controls.AdvancedList.Alignment.Left;
                         }
+                        if (cellStandard == null)
+                            continue;
                         cellStandard.CellSource.SourceType = Renvaren.Controls.AdvancedList.CellSourceType.DataRowField;
                         cellStandard.CellSource.ColumnName = _columns[i].Alias;
                         cellStandard.Bounds = CylaLia.WebAPI.Model.RectangleTools.GetRectangle(_columns[i].Bounds, appDescription.WidthFactor, appDescription.HeightFactor);
@@ -755,7 +757,7 @@ namespace CylaLia.Controls
                 }
                 else if (t.TemplateType.Equals("selected", StringComparison.OrdinalIgnoreCase))
                 {
-                    this.SelectedTemplateIndex = 0;
+                    this.SelectedTemplateIndex = idx;
                 }
             }
         }
