@@ -82,11 +82,11 @@ namespace CylaLia.Controls.Controls
                 { (_tbx as TextBox).ReadOnly = value; }
                 else
                 { (_tbx as TouchTextBox).ReadOnly = value; }
-                // Setting true adds the keyboard button if it is absent. Any other call removes
+                // Setting true adds the keyboard button if it is absent. Setting false removes
                 // the button if it is present.
                 if (value && !Controls.Contains(_imgButton))
                 { Controls.Add(_imgButton); }
-                else if (Controls.Contains(_imgButton))
+                else if (!value && Controls.Contains(_imgButton))
                 { Controls.Remove(_imgButton); }
             }
         }
