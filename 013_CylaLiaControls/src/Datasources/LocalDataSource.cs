@@ -145,7 +145,7 @@ namespace CylaLia.Controls.Datasources
                 // Name is "xABy". Several keys are ORed. The key lookup itself is case-sensitive.
                 return
                         _datasource.Properties.Where(
-                            c => (c.Properties.Any(p => QueryParams.ContainsKey(p.Name) && p.Value.ToString().ToLower(CultureInfo.InvariantCulture).Contains(QueryParams[p.Name].ToString().ToLower(CultureInfo.InvariantCulture))) ));
+                            c => (c.Properties.Any(p => QueryParams.ContainsKey(p.Name) && p.Value != null && p.Value.ToString().ToLower(CultureInfo.InvariantCulture).Contains(QueryParams[p.Name].ToString().ToLower(CultureInfo.InvariantCulture))) ));
             }
         }
     }
