@@ -44,7 +44,7 @@ namespace CylaLia.Controls.Forms
             Closing +=new System.ComponentModel.CancelEventHandler(InputForm_Closing);
             // Overrides the ClientSize from InitializeComponent. Button coordinates are in this
             // 240x320 base and scaled. With factor 1.5, OK sits at (18, 408) and is 54x54.
-            Size = new System.Drawing.Size(240, 320);
+            Size = new System.Drawing.Size((int)(240 * widthScaleFactor), (int)(320 * heightScaleFactor));
             SuspendLayout();
 
             Renvaren.Controls.OutlookControls.ImageButton pic_Save = new Renvaren.Controls.OutlookControls.ImageButton();
