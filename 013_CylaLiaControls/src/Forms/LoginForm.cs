@@ -141,7 +141,7 @@ namespace CylaLia.Controls.Forms
             Panel tmpPanel = new Panel();
             tmpPanel.Controls.Clear();
 
-            ImageButton btnAccept = new ImageButton();
+            ImageButton btnAccept = this.btnOK;
             btnAccept.Size = new Size(36, 36);
             btnAccept.Location = new Point(12, 272);
             btnAccept.ImageDefault = Resources.accept;
@@ -151,7 +151,7 @@ namespace CylaLia.Controls.Forms
             btnAccept.FocusedBorderColor = Color.Transparent;
             btnAccept.Click += new EventHandler(this.buttonOK_Click);
 
-            ImageButton btnCancel = new ImageButton();
+            ImageButton btnCancel = this.btnCancel;
             btnCancel.Size = new Size(36, 36);
             btnCancel.Location = new Point(192, 272);
             btnCancel.ImageDefault = Resources.cancel;
