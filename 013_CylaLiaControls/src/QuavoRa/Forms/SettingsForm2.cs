@@ -1994,12 +1994,19 @@ namespace QuavoRa.Forms
 
                 // Runs whether loading succeeded or failed, returning focus to Save unless the
                 // form was closed.
-                if (!_lockLoadTheard)
+                try
                 {
-                    ibtnSave.Invoke(new ThreadStart(() =>
+                    if (!_lockLoadTheard)
                     {
-                        ibtnSave.Focus();
-                    }));
+                        ibtnSave.Invoke(new ThreadStart(() =>
+                        {
+                            ibtnSave.Focus();
+                        }));
+                    }
+                }
+                catch (Exception fx)
+                {
+                    log.Error("Load Weight", fx);
                 }
             
             }
