@@ -135,13 +135,20 @@ namespace CylaLia.Tools.CF.WeightScale
             request.ReadWriteTimeout = 5000;
             var responce = ReadResponse(request);
             // ReadResponse signals a 401 with the literal "Unauthorized"; one reconnect is tried
-            // and the request repeated, recursing again if the new session is also refused.
+            // and the request repeated once, returning the default if the new session is also refused.
             if (responce.Equals(HttpStatusCode.Unauthorized.ToString()))
             {
                 Connect();
                 if (!Connected)
                     return result;
-                return Get<T>(url);
+                request = (HttpWebRequest)HttpWebRequest.Create(url);
+                request.Method = "GET";
+                request.UserAgent = "CylaliaWMS";
+                request.Timeout = 5000;
+                request.ReadWriteTimeout = 5000;
+                responce = ReadResponse(request);
+                if (responce.Equals(HttpStatusCode.Unauthorized.ToString()))
+                    return result;
             }
             // On other failures responce is "", which deserializes to default(T).
             return JsonConvert.DeserializeObject<T>(responce);
