@@ -64,7 +64,7 @@ namespace CylaLia.CF.Client
                 Tools.CF.StartBarManager.HideTaskbar();
                 
                 // Replaces the process-wide certificate check before any HTTPS request is made.
-                System.Net.ServicePointManager.CertificatePolicy = new TrustAllCertificatePolicy();
+                System.Net.ServicePointManager.CertificatePolicy = new ValidCertificatePolicy();
                 var config = new PelvoTec.ConfigurationManager("app.config");
                 // A missing key and an empty value are treated the same and both send the user to
                 // the setup tool.
@@ -309,6 +309,16 @@ namespace CylaLia.CF.Client
         {
             base.AddServices();
             RootWorkItem.Services.AddNew<ActionsService>();
+        }
+
+        private class ValidCertificatePolicy : System.Net.ICertificatePolicy
+        {
+            public bool CheckValidationResult(System.Net.ServicePoint srvPoint,
+                                              System.Security.Cryptography.X509Certificates.X509Certificate certificate,
+                                              System.Net.WebRequest request, int certificateProblem)
+            {
+                return certificateProblem == 0;
+            }
         }
 
         protected override void AfterShellCreated()
