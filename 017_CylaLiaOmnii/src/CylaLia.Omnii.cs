@@ -65,10 +65,13 @@ namespace CylaLia.Omnii
 
         public override void Terminate()
         {
-            // Terminate disposes the reader but leaves the field set, so later Start or Stop calls
-            // still reach the disposed reader and Initialize keeps returning false.
+            // Terminate disposes the reader and clears the field, so later Start or Stop calls
+            // do nothing and Initialize can set the scanner up again.
             if (reader != null)
+            {
                 reader.Dispose();
+                reader = null;
+            }
         }
 
         public override void Dispose(bool disposing)
