@@ -52,22 +52,29 @@ namespace Renvaren.Audio
 
                     this.m_artInfo = new ArtInfo();
 
-                    this.m_artInfo.Title = Marshal.PtrToStringBSTR(ptr);
+                    this.m_artInfo.Title = ReadFixedString(ptr, 32);
                     // Worked byte offsets: Title 0, Artist 64, Album 128, Year 192, Genre 200,
                     // Track 232.
-                    this.m_artInfo.Artist = Marshal.PtrToStringBSTR(new IntPtr(ptr.ToInt32() + (32 * sizeof(char))));
-                    this.m_artInfo.Album = Marshal.PtrToStringBSTR(new IntPtr(ptr.ToInt32() + (64 * sizeof(char))));
-                    this.m_artInfo.Year = Marshal.PtrToStringBSTR(new IntPtr(ptr.ToInt32() + (96 * sizeof(char))));
-                    this.m_artInfo.Genre = Marshal.PtrToStringBSTR(new IntPtr(ptr.ToInt32() + (100 * sizeof(char))));
-                    this.m_artInfo.Track = Marshal.PtrToStringBSTR(new IntPtr(ptr.ToInt32() + (116  * sizeof(char))));
+                    this.m_artInfo.Artist = ReadFixedString(new IntPtr(ptr.ToInt32() + (32 * sizeof(char))), 32);
+                    this.m_artInfo.Album = ReadFixedString(new IntPtr(ptr.ToInt32() + (64 * sizeof(char))), 32);
+                    this.m_artInfo.Year = ReadFixedString(new IntPtr(ptr.ToInt32() + (96 * sizeof(char))), 4);
+                    this.m_artInfo.Genre = ReadFixedString(new IntPtr(ptr.ToInt32() + (100 * sizeof(char))), 16);
+                    this.m_artInfo.Track = ReadFixedString(new IntPtr(ptr.ToInt32() + (116  * sizeof(char))), 2);
 
-                    // Freed right after the reads, since PtrToStringBSTR returns managed string
+                    // Freed right after the reads, since the reads return managed string
                     // copies.
                     Marshal.FreeHGlobal(ptr);
                 }
 
                 return this.m_artInfo;
             }
+        }
+
+        private static string ReadFixedString(IntPtr ptr, int length)
+        {
+            string s = Marshal.PtrToStringUni(ptr, length);
+            int end = s.IndexOf('\0');
+            return end < 0 ? s : s.Substring(0, end);
         }
         #endregion
     }
