@@ -86,7 +86,7 @@ namespace Renvaren.Audio
             prop.Wfx.nAvgBytesPerSec = (uint)this.AverageBytesPerSecond;
             prop.Wfx.nBlockAlign = (ushort)this.BlockAlign;
             prop.Wfx.nChannels = (ushort)this.Channels;
-            prop.Wfx.nSamplesPerSec = (ushort)this.SampleRate;
+            prop.Wfx.nSamplesPerSec = (uint)this.SampleRate;
             prop.Wfx.wBitsPerSample = (ushort)this.BitsPerSample;
         }
 
@@ -206,7 +206,7 @@ namespace Renvaren.Audio
             prop.Wfx.nAvgBytesPerSec = (uint)this.AverageBytesPerSecond;
             prop.Wfx.nBlockAlign = (ushort)this.BlockAlign;
             prop.Wfx.nChannels = (ushort)this.Channels;
-            prop.Wfx.nSamplesPerSec = (ushort)this.SampleRate;
+            prop.Wfx.nSamplesPerSec = (uint)this.SampleRate;
             prop.Wfx.wBitsPerSample = (ushort)this.BitsPerSample;
 
             // Quality travels with the format, so the native encoder receives both in one struct.
