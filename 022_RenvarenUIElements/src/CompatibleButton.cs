@@ -78,12 +78,17 @@ namespace Renvaren.UIElements
 							blendFunction.SourceConstantAlpha = c.A;
 							blendFunction.AlphaFormat = 0;
 
-							AlphaBlend(dstHdc, rect.Left, rect.Top, rect.Width, rect.Height, srcHdc, 0, 0, 1, 1, blendFunction);
-
-							// Both HDCs must be released before the Graphics objects are used or
-							// disposed again.
-							srcgr.ReleaseHdc(srcHdc);
-							g.ReleaseHdc(dstHdc);
+							try
+							{
+								AlphaBlend(dstHdc, rect.Left, rect.Top, rect.Width, rect.Height, srcHdc, 0, 0, 1, 1, blendFunction);
+							}
+							finally
+							{
+								// Both HDCs must be released before the Graphics objects are used or
+								// disposed again.
+								srcgr.ReleaseHdc(srcHdc);
+								g.ReleaseHdc(dstHdc);
+							}
 						}
 						return;
 					}
@@ -120,10 +125,15 @@ namespace Renvaren.UIElements
 						blendFunction.SourceConstantAlpha = srcAlpha;
 						blendFunction.AlphaFormat = 1;
 
-						AlphaBlend(dstHdc, dstX, dstY, w, h, srcHdc, srcX, srcY, w, h, blendFunction);
-
-						srcgr.ReleaseHdc(srcHdc);
-						g.ReleaseHdc(dstHdc);
+						try
+						{
+							AlphaBlend(dstHdc, dstX, dstY, w, h, srcHdc, srcX, srcY, w, h, blendFunction);
+						}
+						finally
+						{
+							srcgr.ReleaseHdc(srcHdc);
+							g.ReleaseHdc(dstHdc);
+						}
 					}
 				}
 				catch (MissingMethodException)
