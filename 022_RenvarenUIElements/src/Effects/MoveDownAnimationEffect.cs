@@ -15,6 +15,7 @@ namespace Renvaren.UIElements.Effects
 			m_curPos = (heightPart * m_perc) / 100;
 			int step = m_curPos - m_oldPos;
 			if (step == 0) return false;
+			m_oldPos = m_curPos;
 
 			Rectangle r = m_animationArea;
 			// The strip exposed at top is filled from incoming rows starting at heightPart -
