@@ -22,6 +22,7 @@ namespace Renvaren.UIElements.Effects
 			if (ScrollDCApi.ScrollDC(m_graphics, 0, -step, m_animationArea, m_animationArea, out r))
 				m_graphics.DrawImageEx(m_dst, r, new Rectangle(0, m_oldPos, widthPart, r.Height));
 
+			m_oldPos = m_curPos;
 			return true;
 		}
 	}
