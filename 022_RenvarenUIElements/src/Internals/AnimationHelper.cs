@@ -32,7 +32,7 @@ namespace Renvaren.UIElements.Internals
 		}
 
 		/// <summary>
-		/// Blocks the calling thread until the duration passes or no element moves, then empties
+		/// Blocks the calling thread until the duration passes or every element reaches its end, then empties
 		/// the queue.
 		/// </summary>
 		public void DoAnimation()
@@ -56,7 +56,7 @@ namespace Renvaren.UIElements.Internals
 			}
 			while (endTime > (currentTime = (uint)Environment.TickCount))
 			{
-				// Stop early once a whole pass moved no element.
+				// Stop early once a whole pass found every element at its end position.
 				if (!atLeastOneAnimated)
 					break;
 				
@@ -66,6 +66,7 @@ namespace Renvaren.UIElements.Internals
 					Point currentPos = info.m_element.ScrollPosition;
 					if (currentPos != info.m_endPosition)
 					{
+						atLeastOneAnimated = true;
 						Point timePos = info.GetPositionAtTime((int)(currentTime - startTime));
 						if (timePos != currentPos)
 						{
