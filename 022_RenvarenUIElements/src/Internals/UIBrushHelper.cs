@@ -121,7 +121,7 @@ namespace Renvaren.UIElements.Internals
 			// Without a back buffer neither alpha blending nor corner bitmaps can be drawn, so
 			// corners become square and a translucent border becomes opaque (for example alpha 128
 			// becomes 255).
-			if (m_borderThickness > 0 && m_virtualBuffer == null)
+			if (m_virtualBuffer == null)
 			{
 				m_cornerRadius = 0;
 				if (m_borderColor.A > 0 && m_borderColor.A < 255)
@@ -772,7 +772,7 @@ namespace Renvaren.UIElements.Internals
 				}
 				else
 				{
-					DrawSolidBorder(m_brush.BorderBrush, originalCornerStyle, cornerRadius);
+					DrawSolidBorder(m_borderBrush, originalCornerStyle, cornerRadius);
 				}
 			}
 		}
