@@ -47,6 +47,7 @@ namespace Renvaren.UIElements
 			if (RowIndex != iIndex || RealTemplateSize.Height <= 0)
 			{
 				CalculateRowSize(gx, ref RealTemplateSize, view, iIndex, null);
+				RowIndex = iIndex;
 			}
 			return RealTemplateSize;
 		}
