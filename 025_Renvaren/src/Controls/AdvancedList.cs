@@ -94,7 +94,8 @@ namespace Renvaren.Controls
         {
             // Uses the container currently generated for the data item.
             AdvancedListItem item = (AdvancedListItem)ItemContainerGenerator.ContainerFromItem(dataItem);
-            RefreshItemTemplate(item);
+            if (item != null)
+                RefreshItemTemplate(item);
         }
 
 		public event EventHandler<PhoneButtonClickEventArgs> ButtonClick;
@@ -258,7 +259,7 @@ namespace Renvaren.Controls
         /// after the preload holds one item, reading index 1 loads items 1 to 30. Indexes past the
         /// end return default(T).
         /// </summary>
-        class ListSource<T> : IList, ICollection, IList<T>, ICollection<T>, IEnumerable<T>, IEnumerable
+        class ListSource<T> : IList, ICollection, IList<T>, ICollection<T>, IEnumerable<T>, IEnumerable, System.Collections.Specialized.INotifyCollectionChanged
         {
             private IEnumerator m_enumerator;
             private List<object> m_innerList;
