@@ -178,9 +178,8 @@ namespace Renvaren.Controls.AdvancedList
 			int width = View.MeasureSpec.GetSize(widthMeasureSpec);
 			int height = View.MeasureSpec.GetSize(heightMeasureSpec);
 
-			// This dereferences _data without a null check, so Data must be set before the cell is
-			// measured.
-			if (_data.ComputedRowHeight > 0)
+			// Without a data item the height comes from the template or the measure spec.
+			if (_data != null && _data.ComputedRowHeight > 0)
 			{
 				height = _data.ComputedRowHeight;
 			}
