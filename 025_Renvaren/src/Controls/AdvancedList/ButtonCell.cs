@@ -214,11 +214,11 @@ namespace Renvaren.Controls.AdvancedList
 				frame.Width -= Icon.Width + 3;
 			}
 
-			// A constant source is drawn even when data is null. GetValue is still passed
-			// data.Data, so data must not be null here.
+			// A constant source is drawn even when data is null. GetValue is then passed
+			// null in place of data.Data.
 			if (this.CellSource.SourceType == CellSourceType.Constant || (data != null && data.Data != null))
 			{
-				object Value = this.GetValue(data.Data);
+				object Value = this.GetValue(data != null ? data.Data : null);
 				if (Value != null)
 				{
 					string label = null;
