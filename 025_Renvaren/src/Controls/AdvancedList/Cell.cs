@@ -130,7 +130,7 @@ namespace Renvaren.Controls.AdvancedList
 					this._backColor = null;
 					this._selectedForeColor = null;
 					// This cache is static, so clearing it here makes the next read from any cell
-					// rebuild it from that cell's style.
+					// rebuild it from the theme.
 					cachedSelectedForeColor = null;
 
 					// Reapplies the font size and typeface from the new style to the reused paint.
@@ -181,18 +181,18 @@ namespace Renvaren.Controls.AdvancedList
 		static private AColor? cachedSelectedForeColor; //cache between cells
 		protected virtual AColor SelectedForeColor { 
 			get {
-				// The getter always reloads from the shared static cache, so every cell returns
-				// the value filled in by the first cell that read it.
-				_selectedForeColor = cachedSelectedForeColor;
+				// Each cell keeps its own value; only the theme default is shared through the
+				// static cache.
 				if (!_selectedForeColor.HasValue) {
 					// 0 means not set, and the theme's inverse primary text colour is used. As a
 					// result, 0 (transparent black) cannot be chosen as an explicit colour.
 					if (Style.SelectedForeColor == 0) {
-						cachedSelectedForeColor = new AColor(ThemeHelper.GetThemeTextColorPrimaryInverse(Context));
+						if (!cachedSelectedForeColor.HasValue)
+							cachedSelectedForeColor = new AColor(ThemeHelper.GetThemeTextColorPrimaryInverse(Context));
+						_selectedForeColor = cachedSelectedForeColor;
 					} else {
-						cachedSelectedForeColor = new AColor(Style.SelectedForeColor);
+						_selectedForeColor = new AColor(Style.SelectedForeColor);
 					}							
-					_selectedForeColor = cachedSelectedForeColor;
 				}
 				return _selectedForeColor.Value;
 			}
