@@ -29,6 +29,7 @@ namespace Renvaren.Controls.AdvancedList
                     // Editing is ended without committing, and CellInEdit is cleared so the cell
                     // draws its content again.
                     item.SafeFinishEdit(false);
+                    item.Changed -= OnDetailItemChanged;
                     DetailItem = null;
                 }
 
