@@ -333,6 +333,9 @@ namespace Renvaren.Controls.AdvancedList
 
 				if (!start)
 				{
+					if (data == null || data.Data == null || CellSource.SourceType == CellSourceType.Constant)
+						return null;
+
 					object value = GetValue(data.Data);
 					if (value != null)
 					{
@@ -531,6 +534,9 @@ namespace Renvaren.Controls.AdvancedList
         public ComboBoxEditableCell(ComboBoxEditableCell cell)
 			: base(cell)
         {
+			_dataSource = cell._dataSource;
+			_displayMember = cell._displayMember;
+			_valueMember = cell._valueMember;
 		}
 
 		public override Cell Clone()
@@ -652,6 +658,8 @@ namespace Renvaren.Controls.AdvancedList
 		public CheckEditableCell(CheckEditableCell cell)
 			: base(cell)
 		{
+			ImageOn = cell.ImageOn;
+			ImageOff = cell.ImageOff;
 		}
 
 		public override Cell Clone()
