@@ -344,10 +344,11 @@ namespace Renvaren.Controls.Charts
 		public double Max { get { return _Max; } }
 		public double Step
 		{
-			get { return !double.IsNaN(_Step) ? _Step : CalculateValueStep(); }
+			get { return !double.IsNaN(_Step) && double.IsNaN(_CalculatedStep) ? _Step : CalculateValueStep(); }
 			set
 			{
 				_Step = value;
+				_CalculatedStep = Double.NaN;
 				if (_Chart != null)
 					_Chart.SetDirty();
 			}
@@ -754,9 +755,9 @@ namespace Renvaren.Controls.Charts
 					canvas.Save();
 					canvas.Rotate(-90);
 					// With the canvas turned −90 degrees, rotated x is the negated screen y. This
-					// centres the title vertically, reading bottom to top, with its baseline at
-					// legendRect.Left.
-					canvas.DrawText(_Title, -titleLen - legendRect.Top - (legendRect.Height - titleLen) / 2, (float)legendRect.Left, _TitlePaint);
+					// centres the title vertically, reading bottom to top, with its glyphs starting
+					// at legendRect.Left.
+					canvas.DrawText(_Title, -titleLen - legendRect.Top - (legendRect.Height - titleLen) / 2, (float)legendRect.Left + _TitlePaint.TextSize, _TitlePaint);
 					canvas.Restore();
 				}
 				// The returned thickness includes padding; callers move the labels by it.
