@@ -152,7 +152,7 @@ namespace Renvaren.Controls.Charts
 			// Integer division leaves a remainder, e.g. 400 px over 3 values gives 133-px rows
 			// starting 399 px above the bottom.
 			int firstTop = r.Bottom - valueCount * stepHeight;
-			if (r.Width < 1 || stepHeight - (_BarPadding + numSeries * _SeriesPadding) < 1)
+			if (r.Width < 1 || stepHeight < 1)
 				return;
 
 			AxisLabels dataLabels = xAxis.DataLabels;
@@ -171,6 +171,8 @@ namespace Renvaren.Controls.Charts
 			// horizontal padding of series in a group
 			float seriesPadding;
 			CalcPadding(stepHeight / 2, numSeries, out barPadding, out seriesPadding);
+			if (stepHeight - (barPadding + numSeries * seriesPadding) < 1)
+				return;
 
 			// draw x labels
 			if (yAxis != null)
@@ -200,11 +202,11 @@ namespace Renvaren.Controls.Charts
 			#region draw chart
 			int top = firstTop;
 			// Example: row 60 px, bar padding 2, two series gives 29 px per series.
-			int seriesStepHeight = (stepHeight - _BarPadding) / numSeries;
+			int seriesStepHeight = (int)((stepHeight - barPadding) / numSeries);
 			for (int step = 0; step < valueCount; step++)
 			{
 				// top of first series in a group
-				int seriesTop = top + (_BarPadding + _SeriesPadding) / 2;
+				int seriesTop = top + (int)((barPadding + seriesPadding) / 2);
 				for (int series_index = 0; series_index < numSeries; series_index++)
 				{
 					// value
@@ -220,9 +222,9 @@ namespace Renvaren.Controls.Charts
 						double columnLen = value * axisFactor;
 						Rectangle rect;
 						if (columnLen < 0)
-							rect = System.Drawing.Rectangle.FromLTRB((int)zero + (int)columnLen, seriesTop, (int)zero, seriesTop + seriesStepHeight - _SeriesPadding);
+							rect = System.Drawing.Rectangle.FromLTRB((int)zero + (int)columnLen, seriesTop, (int)zero, seriesTop + seriesStepHeight - (int)seriesPadding);
 						else
-							rect = System.Drawing.Rectangle.FromLTRB((int)zero + 1, seriesTop, (int)zero + 1 + (int)columnLen, seriesTop + seriesStepHeight - _SeriesPadding);
+							rect = System.Drawing.Rectangle.FromLTRB((int)zero + 1, seriesTop, (int)zero + 1 + (int)columnLen, seriesTop + seriesStepHeight - (int)seriesPadding);
 						DrawBar(canvas, rect, ds.Color, paint);
 
 						if (_ShowValues && dataLabels.TextSize <= seriesStepHeight)
