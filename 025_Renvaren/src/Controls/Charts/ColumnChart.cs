@@ -196,7 +196,7 @@ namespace Renvaren.Controls.Charts
 					// With a single series the legend is hidden and the series title can serve as
 					// the Y axis title instead.
 					this.Legend._Visible = false;
-					if (string.IsNullOrEmpty(axisY.Title))
+					if (axisY != null && string.IsNullOrEmpty(axisY.Title))
 					{
 						axisY.Title = this.DataSeriesCollection[0].Title;
 					}
@@ -210,6 +210,12 @@ namespace Renvaren.Controls.Charts
 			}
 
 
+			// Column heights and value labels are scaled by the Y axis, so nothing more is drawn
+			// without one.
+			if (axisY == null)
+			{
+				return;
+			}
 			AxisLabels dataLabels = axisY.DataLabels;
 			// Preferred column width: three text heights per series plus the gaps; e.g. text 10,
 			// two series, padding 4 and 2 gives 60+4+2 = 66.
@@ -222,7 +228,7 @@ namespace Renvaren.Controls.Charts
 			int x0 = areaRect.Left;
 
 			// not enough space
-			if (areaRect.Height <= 0 || stepW - (_BarPadding + nSeriesCount * _SeriesPadding) < 1)
+			if (areaRect.Height <= 0 || stepW < 1)
 			{
 				return;
 			}
@@ -236,6 +242,10 @@ namespace Renvaren.Controls.Charts
 
 			float barPadding, seriesPadding;
 			CalcPadding(stepW / 2, nSeriesCount, out barPadding, out seriesPadding);
+			if (stepW - (barPadding + nSeriesCount * seriesPadding) < 1)
+			{
+				return;
+			}
 
 
 			if (axisX != null)
