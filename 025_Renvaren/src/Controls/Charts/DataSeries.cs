@@ -77,6 +77,7 @@ namespace Renvaren.Controls.Charts
 			}
 			set
 			{
+				Reset();
 				_Values = value.ToList<double>();
 			}
 		}
@@ -89,6 +90,7 @@ namespace Renvaren.Controls.Charts
 		{
 			_Values = null;
 			_Count = -1;
+			_Min = _Max = double.NaN;
 		}
 
 		internal void SetImplicitDataSource(IEnumerable dataSource)
@@ -178,8 +180,8 @@ namespace Renvaren.Controls.Charts
 		private IEnumerable _DataSource;
 		private IEnumerable _ImplicitDataSource;
 
-		double _Min;
-		double _Max;
+		double _Min = double.NaN;
+		double _Max = double.NaN;
 
 		/// <summary>
 		/// "[key]" binds to a one-parameter "Item" indexer. A string key is passed as is, an int
