@@ -6,7 +6,7 @@ namespace Renvaren.Controls.Charts
 {
 	/// <summary>
 	/// Raises Changed on add, insert, remove and replace, and relays Changed from every series
-	/// added through Add or Insert.
+	/// added through Add, Insert or the indexer.
 	/// </summary>
 	public class DataSeriesCollection : IEnumerable<DataSeries>
 	{
@@ -92,7 +92,9 @@ namespace Renvaren.Controls.Charts
 			}
 			set
 			{
+				_Series[index].Changed -= OnItemChanged;
 				_Series[index] = value;
+				value.Changed += OnItemChanged;
 				OnChanged(EventArgs.Empty);
 			}
 		}
