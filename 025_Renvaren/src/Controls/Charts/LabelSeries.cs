@@ -51,7 +51,10 @@ namespace Renvaren.Controls.Charts
 
 		void Reset()
 		{
-			_Labels = null;
+			if (!String.IsNullOrEmpty(_PropertyPath))
+			{
+				_Labels = null;
+			}
 		}
 
 
