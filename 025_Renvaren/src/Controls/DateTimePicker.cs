@@ -38,14 +38,13 @@ namespace Renvaren.Controls
     public DateTimePicker(Context context, bool allowNoneButton, Parts style, string format)
       : base(context, true)
     {
-      LinkHoursToMinutes = false;
-
       _format = format;
       _allowNone = allowNoneButton;
       _noneSelected = false;
 
       _dateTimeView = new DateTimeView(context, new Color(Style.DateTimePickerArrowsColor));
       _dateTimeView.Style = style;
+      LinkHoursToMinutes = false;
       _dateTimeView.DateChanged += (s, e) => UpdateTitle();
 
       // Today sets a date, so it is offered only when the date part is shown.
@@ -88,8 +87,8 @@ namespace Renvaren.Controls
 
     public bool LinkHoursToMinutes
     {
-      get;
-      set;
+      get { return _dateTimeView.LinkHoursToMinutes; }
+      set { _dateTimeView.LinkHoursToMinutes = value; }
     }
 
     public string TodayText
@@ -788,7 +787,10 @@ namespace Renvaren.Controls
             // Example: with TimeIncrement 15, stepping up from 50 gives 65, which becomes 5. The
             // hour advances only when LinkHoursToMinutes is set. The % 60 keeps one step below an
             // hour.
-            minute = _date.Minute + minuteDelta * (TimeIncrement % 60);
+            int step = TimeIncrement % 60;
+            if (step == 0)
+              step = 1;
+            minute = _date.Minute + minuteDelta * step;
 
             if (minute >= 60)
             {
