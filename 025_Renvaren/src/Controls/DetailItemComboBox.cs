@@ -257,7 +257,11 @@ namespace Renvaren.Controls
 				ICollection items = ItemsSource as ICollection;
 				return (items != null && items.Count > 0 && items.Count <= 5);
 			}
-			set { SetValue(UseInlineListProperty, value); }
+			set
+			{
+				bUseInlineListExplicitlySet = true;
+				SetValue(UseInlineListProperty, value);
+			}
 		}
 
 		private static void UseInlineListChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -487,17 +491,14 @@ namespace Renvaren.Controls
 			ListPicker list = (ListPicker)cp.Content;
 
 			ClearList(list);
-			// The display binding is restored only when a template had been saved. With no saved
-			// template, the collapsed list stays as the content.
+			// The saved template, which may be null, and the display binding are restored so the
+			// collapsed list does not stay as the content.
 			list.Visibility = Visibility.Collapsed;
 
-			if (this.m_savedTemplate != null)
-			{
-				cp.ClearValue(ContentPresenter.ContentProperty);
-				cp.ContentTemplate = this.m_savedTemplate;
-				cp.SetBinding(ContentPresenter.ContentProperty, new Binding("SelectedItemDisplay") { Source = this });
-				m_savedTemplate = null;
-			}
+			cp.ClearValue(ContentPresenter.ContentProperty);
+			cp.ContentTemplate = this.m_savedTemplate;
+			cp.SetBinding(ContentPresenter.ContentProperty, new Binding("SelectedItemDisplay") { Source = this });
+			m_savedTemplate = null;
 
 			IsExpanded = false;
 			Height = m_savedHeight;
