@@ -249,9 +249,10 @@ namespace Renvaren.Controls.DetailView
 
 
                 // This holds the text from before each change. AfterTextChanged puts it back when
-                // a parsed value falls outside Minimum..Maximum, so the field can never show an
-                // out-of-range number. Unparsable text, such as "-" or "", is left alone until
-                // FinishEdit.
+                // a parsed value falls outside Minimum..Maximum on the side that more typing
+                // cannot bring back, such as a positive number above Maximum. A prefix such as
+                // "1" on the way to "15" with Minimum 10 stays, and FinishEdit clamps it.
+                // Unparsable text, such as "-" or "", is left alone until FinishEdit.
                 Java.Lang.ICharSequence prevText = null;
 
                 // BeforeTextChanged
@@ -268,10 +269,10 @@ namespace Renvaren.Controls.DetailView
                     IEditable txt = e.Editable;
                     if (decimal.TryParse(txt.ToString(), out decValue))
                     {
-                        if (decValue < Minimum || decValue > Maximum)
+                        if ((decValue < Minimum && decValue < 0) || (decValue > Maximum && decValue > 0))
                         {
                             // Calling Replace re-raises the text-change events. This time prevText
-                            // is an in-range value, so the rollback does not loop.
+                            // is an accepted value, so the rollback does not loop.
                             txt.Replace(0, txt.Length(), prevText);
                         }
                     }
@@ -340,8 +341,11 @@ namespace Renvaren.Controls.DetailView
                 else
                 {
                     // Unparsable text, such as a lone "-", comes back from GetEditControlValue as
-                    // Minimum.
-                    this.NumericValue = this.GetEditControlValue(this.EditControl);
+                    // Minimum. A partly typed value still outside the range is clamped to it.
+                    decimal editValue = this.GetEditControlValue(this.EditControl);
+                    if (editValue < this.Minimum) editValue = this.Minimum;
+                    if (editValue > this.Maximum) editValue = this.Maximum;
+                    this.NumericValue = editValue;
                 }
 
                 if (!keepKeyboard)
@@ -600,18 +604,17 @@ namespace Renvaren.Controls.DetailView
                         this.SetKeyListener(this.EditControl);
                         this.SetEditControlMinimum(this.EditControl, this._minimum);
                     }
-                    // The value is pulled into range before Maximum is raised, so the range stays
-                    // consistent. Setting Maximum can in turn set Minimum, but the values are
-                    // equal by then, so the recursion stops.
-                    if (this.NumericValue < this._minimum)
-                    {
-                        this.NumericValue = this._minimum;
-                    }
                     // Raising Minimum above Maximum drags Maximum up with it, never the other way
-                    // round.
+                    // round. Maximum is raised before the value is pulled into range, so the range
+                    // stays consistent. Setting Maximum can in turn set Minimum, but the values
+                    // are equal by then, so the recursion stops.
                     if (this.Maximum < this._minimum)
                     {
                         this.Maximum = this._minimum;
+                    }
+                    if (this.NumericValue < this._minimum)
+                    {
+                        this.NumericValue = this._minimum;
                     }
                 }
             }
@@ -633,15 +636,15 @@ namespace Renvaren.Controls.DetailView
                     {
                         this.SetEditControlMaximum(this.EditControl, this._maximum);
                     }
-                    if (this.NumericValue > this._maximum)
-                    {
-                        this.NumericValue = this._maximum;
-                    }
                     // Lowering Maximum below Minimum drags Minimum down, which mirrors the Minimum
                     // setter.
                     if (this.Minimum > this._maximum)
                     {
                         this.Minimum = this._maximum;
+                    }
+                    if (this.NumericValue > this._maximum)
+                    {
+                        this.NumericValue = this._maximum;
                     }
                 }
             }
