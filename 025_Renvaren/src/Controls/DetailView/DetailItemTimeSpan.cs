@@ -247,8 +247,8 @@ namespace Renvaren.Controls.DetailView
                 DateTimePicker dtpEditControl = EditControl as DateTimePicker;
 
                 var eDate = dtpEditControl.Date;
-                // A cleared picker (no date) is stored as zero, not null, so "None" is lost here.
-                TimeSpan = (!eDate.HasValue) ? new TimeSpan(0, 0, 0) : eDate.Value.TimeOfDay;
+                // A cleared picker (no date) is stored as null, so "None" empties the item.
+                EditValue = (!eDate.HasValue) ? null : (object)eDate.Value.TimeOfDay;
 			}
 		}
 
