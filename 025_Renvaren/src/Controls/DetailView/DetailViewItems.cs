@@ -116,11 +116,14 @@ namespace Renvaren.Controls.DetailView
                 OnChanged(it, DetailViewEventArgsType.ItemRemove);
                 it.SetParent(null);
                 it.VisibilityChanged -= OnItemVisibilityChanged;
-                it.Dispose();
+                if (_retained == null || System.Array.IndexOf(_retained, it) < 0)
+                    it.Dispose();
             }
             _visibleItems.Clear();
             base.OnClear();
         }
+
+        private DetailItem[] _retained = null;
 
         protected override void OnClearComplete()
         {
@@ -151,9 +154,17 @@ namespace Renvaren.Controls.DetailView
             }
             set
             {
-                // Clear runs OnClear, which disposes the old items. Reassigning an array that
-                // contains any of them adds back disposed items.
-                List.Clear();
+                // Clear runs OnClear, which disposes the old items that are not in the new array.
+                // Items that are in it are kept alive and added back.
+                _retained = value;
+                try
+                {
+                    List.Clear();
+                }
+                finally
+                {
+                    _retained = null;
+                }
                 foreach (DetailItem it in value)
                     Add(it);
             }
@@ -244,7 +255,7 @@ namespace Renvaren.Controls.DetailView
             {
                 // Reached only when groups exist, because with no groups ng equals count and i
                 // never gets there.
-                if (i == ng)
+                while (i == ng)
                 {
                     // Closes the previous group at its last visible item. A group with no visible
                     // items gets no flags.
