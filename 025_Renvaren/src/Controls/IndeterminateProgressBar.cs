@@ -27,6 +27,7 @@ namespace Renvaren.Controls
 			// Layout is built on Loaded rather than here, so setting IsActive before then only
 			// stores the value and Loaded starts the animation.
 			Loaded += new RoutedEventHandler(PerformanceProgressBar_Loaded);
+			Unloaded += new RoutedEventHandler(PerformanceProgressBar_Unloaded);
 
 			// Timer is the default; the per-frame and storyboard paths are used only when Method
 			// is set before the animation starts.
@@ -40,6 +41,13 @@ namespace Renvaren.Controls
 			// load.
 			if (IsLoaded)
 				StartStopAnimation();
+		}
+		private void PerformanceProgressBar_Unloaded(object sender, RoutedEventArgs e)
+		{
+			// Every mechanism is stopped; Loaded rebuilds the layout and restarts from IsActive.
+			StartStopPerFrameAnimation(false);
+			StartStopTimerAnimation(false);
+			StartStopStoryboardAnimation(false);
 		}
 
         /// <summary>
