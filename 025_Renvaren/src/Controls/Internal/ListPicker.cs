@@ -175,7 +175,11 @@ namespace Renvaren.Controls.Internal
 
 		private void storyboard_Completed(object sender, EventArgs e)
 		{
-			((Storyboard)sender).Completed -= storyboard_Completed;
+			Storyboard storyboard = (Storyboard)sender;
+			storyboard.Completed -= storyboard_Completed;
+			double height = Height;
+			storyboard.Stop();
+			Height = height;
 			IsAnimating = false;
 			// Takes focus so OnLostFocus can collapse the list when focus leaves it.
 			Focus();
