@@ -502,7 +502,7 @@ namespace Renvaren.Controls.Internal
 						pos++;
 						state = 1;
 					}
-					else if ((c == 'e' || c == 'E') && state != 2 && digitCount > 1)
+					else if ((c == 'e' || c == 'E') && state != 2 && digitCount > 0)
 					{
 						pos++;
 						state = 2;
