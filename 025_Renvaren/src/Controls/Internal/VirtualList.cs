@@ -372,6 +372,9 @@ namespace Renvaren.Controls.Internal
 				{
 					for (int i = 0; i < -added; i++)
 						CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, null, i));
+
+					for (int i = 0; i < -added; i++)
+						CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, null, m_start + innerCount));
 				}
 				else
 				{
