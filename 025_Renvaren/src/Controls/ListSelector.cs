@@ -359,8 +359,8 @@ namespace Renvaren.Controls
 			PropertyDescriptor descriptorValue = null;
 			foreach (var srcItem in source)
 			{
-				string itemText = srcItem.ToString();
-				if (!String.IsNullOrEmpty(_displayMember))
+				string itemText = Convert.ToString(srcItem);
+				if (srcItem != null && !String.IsNullOrEmpty(_displayMember))
 				{
 					// The property is looked up on the first item only and reused for all; if it
 					// is not found, ToString is used.
@@ -371,7 +371,7 @@ namespace Renvaren.Controls
 					}
 					if (descriptorValue != null)
 					{
-						itemText = descriptorValue.GetValue(srcItem).ToString();
+						itemText = Convert.ToString(descriptorValue.GetValue(srcItem));
 					}
 				}
 
