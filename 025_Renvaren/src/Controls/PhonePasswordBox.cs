@@ -72,7 +72,15 @@ namespace Renvaren.Controls
 		/// Password Dependency Property
 		/// </summary>
 		public static readonly DependencyProperty PasswordProperty =
-			DependencyProperty.Register("Password", typeof(string), typeof(PhonePasswordBox), new PropertyMetadata(string.Empty));
+			DependencyProperty.Register("Password", typeof(string), typeof(PhonePasswordBox), new PropertyMetadata(string.Empty, OnPasswordPropertyChanged));
+
+		private static void OnPasswordPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			PhonePasswordBox box = (PhonePasswordBox)d;
+			string value = (string)e.NewValue ?? string.Empty;
+			if (box.m_passwordBox != null && box.m_passwordBox.Password != value)
+				box.m_passwordBox.Password = value;
+		}
 
 		/// <summary>
 		/// Gets or sets the current text block in the password box. 
@@ -257,7 +265,7 @@ namespace Renvaren.Controls
 			m_passwordBox.PasswordChanged += new RoutedEventHandler(m_passwordBox_PasswordChanged);
 			m_passwordBox.GotFocus += new RoutedEventHandler(m_passwordBox_GotFocus);
 			m_passwordBox.LostFocus += new RoutedEventHandler(m_passwordBox_LostFocus);
-			// The outer Password reaches the inner box only here, and null becomes an empty
+			// The outer Password reaches the inner box here and on later changes, and null becomes an empty
 			// string.
 			m_passwordBox.Password = this.Password ?? string.Empty;
 			// State colours are reapplied on every layout pass. This also picks up enabled
