@@ -201,8 +201,8 @@ namespace Renvaren.Controls
 				m_popup.Child = m_popupContainer;
 				m_popup.Width = frame.ActualWidth;				// NOTE: should be equal to popupContainer.Width
 				m_popup.Height = frame.ActualHeight - m_popup.VerticalOffset;		// NOTE: should be equal to popupContainer.Height + popup.VerticalOffset
-				m_popupContainer.Width = m_popup.ActualWidth;
-				m_popupContainer.Height = m_popup.ActualHeight;
+				m_popupContainer.Width = m_popup.Width;
+				m_popupContainer.Height = m_popup.Height;
 			}
 			else
 			{
@@ -273,6 +273,7 @@ namespace Renvaren.Controls
 					m_ownerPage.ApplicationBar.IsVisible = m_wasMenuVisible;
 					m_wasMenuVisible = false;
 				}
+				m_closeStory.Completed -= m_closeStory_Completed;
 				m_closeStory.Completed += m_closeStory_Completed;
 				m_closeStory.Begin();
 			}
