@@ -540,7 +540,7 @@ namespace Renvaren.Controls.Tools
 
 				foreach(View v in _onScreenViews)
 				{
-					int b = GetRowHeight(pos);
+					int b = GetRowHeight(GetPosition(pos, RowCount));
 					v.Measure(wSpec, MeasureSpec.MakeMeasureSpec(b, MeasureSpecMode.Exactly));
 					pos++;
 				}
@@ -1285,18 +1285,18 @@ namespace Renvaren.Controls.Tools
 		private int GetPosition(int index, int count)
 		{
 			int a = index % count;
-			return index >= 0 ? a : a + count;
+			return a >= 0 ? a : a + count;
 		}
 
 		/// <summary>
 		/// Says which copy of the list a logical index falls in. With count 5: index 7 is period 1,
-		/// index -3 is period -1. For an exact negative multiple such as -5, C# division gives -1,
-		/// and subtracting one more gives -2.
+		/// index -3 is period -1. For an exact negative multiple such as -5, C# division already
+		/// gives -1, so nothing is subtracted.
 		/// </summary>
 		private int GetPeriod(int index, int count)
 		{
 			int a = index / count;
-			return index >= 0 ? a : a - 1;
+			return index % count >= 0 ? a : a - 1;
 		}
 
 
