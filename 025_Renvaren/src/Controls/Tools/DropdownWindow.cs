@@ -169,6 +169,7 @@ namespace Renvaren.Controls.Tools
 			if(_contentView != null)
 			{
 				// Zero height with weight 1 lets the content fill what the buttons leave.
+				RemoveFromParent(_contentView);
 				_mainLayout.AddView(_contentView, new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 0, 1.0f));
 			}
 
@@ -208,6 +209,7 @@ namespace Renvaren.Controls.Tools
 						buttonLayoutParams.LeftMargin = separatorSize;
 					}
 
+					RemoveFromParent(_buttons[i]);
 					_buttonsLayout.AddView(_buttons[i], buttonLayoutParams);
 				}
 				if(!ButtonsVisibility)
