@@ -23,7 +23,9 @@ namespace Renvaren.Controls.Tools
                 {
                     try
                     {
-                        parameter = System.Convert.ChangeType(parameter, value.GetType(), CultureInfo.InvariantCulture);
+                        parameter = (value is Enum && parameter is string)
+                            ? Enum.Parse(value.GetType(), (string)parameter)
+                            : System.Convert.ChangeType(parameter, value.GetType(), CultureInfo.InvariantCulture);
                         equals = parameter.Equals(value);
                     }
                     catch
