@@ -325,6 +325,7 @@ namespace Renvaren.Controls.Tools
 			{
 				// Height 0 with weight 1 lets the content take the space left between the title
 				// and the buttons.
+				_contentView.RemoveFromParent();
 				_mainLayout.AddView(_contentView, new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 0, 1));
 			}
 
@@ -361,6 +362,7 @@ namespace Renvaren.Controls.Tools
 						buttonLayout.LeftMargin = buttonsSepSize;
 					}
 
+					_buttons[i].RemoveFromParent();
 					_buttonsLayout.AddView(_buttons[i], buttonLayout);
 				}
 
