@@ -172,8 +172,8 @@ namespace Renvaren.Controls
             // fraction moves within it; a plane is 25 rows tall (24 hour rows plus the header
             // row), so InitialHour / 25 lands on that hour. Example: InitialHour 8 gives 0.32 of a
             // plane.
-            double offset = (int)Math.Ceiling((dt - Minimum).TotalDays / DaysPerPlane);
-            // Ceiling rounds a date inside a week plane up to the next plane; with one day per
+            double offset = (int)Math.Floor((dt - Minimum).TotalDays / DaysPerPlane);
+            // Floor keeps a date inside a week plane on that same plane; with one day per
             // plane the day count is already whole.
             offset += InitialHour / 25;
             ScrollViewer scrollViewer = VisualTreeHelper.GetChild(m_list, 0) as ScrollViewer;
