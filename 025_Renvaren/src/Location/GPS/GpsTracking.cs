@@ -152,6 +152,7 @@ namespace Renvaren.Location.GPS
             if (_GPS != null)
             {
                 // A device that is not owned is only detached, not disposed.
+                _GPS.PositionChanged -= OnPositionChanged;
                 if (_DisposeGPS) _GPS.Dispose(disposing);
                 _GPS = null;
             }
