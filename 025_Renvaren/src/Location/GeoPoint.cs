@@ -210,6 +210,7 @@ namespace Renvaren.Location
             var lon = Longitude + ((longituteMovement / (40075016.68557849 * Math.Cos(avgLat * (Math.PI / 180)))) * 360); // +-40075016.68557849  meters differenece for +-180 (6378137.0 * 2 * Math.PI)
             // Wraps longitude back into -180..180 so the constructor's range check passes, e.g.
             // 181° becomes -179°.
+            lon = Math.IEEERemainder(lon, 360);
             while (lon > 180)
                 lon -= 360;
             while (lon < -180)
@@ -376,9 +377,6 @@ namespace Renvaren.Location
                         CultureInfo.InvariantCulture, out dblValue))
                         return 0;
 
-                    dblValue *= (long)iSign;
-                    // clear the sign.
-                    iSign = 1;
                     // Each number takes the next slot (degrees, minutes, seconds), so an unmarked
                     // "12 20 44" reads as 12° 20' 44". A fourth number throws
                     // IndexOutOfRangeException.
@@ -446,7 +444,7 @@ namespace Renvaren.Location
             // A single bare number keeps its own sign and is returned as typed, e.g. "-12.5" gives
             // -12.5.
             if (iCoords == 1 && chHemisphere == chSpace)
-                return dblValue;
+                return iSign * dblValue;
 
 
             // Example: 12, 20 and 44 give 12 + 0.3333 + 0.0122 = 12.3456 before the hemisphere
