@@ -25,10 +25,12 @@ namespace Renvaren.Location.Services.Internals.Google
             _Query = string.Format("origin={0}&destination={1}", src, dst);
             if (waypoints != null)
             {
+                string sep = "&waypoints=";
                 foreach (string wayp in waypoints)
                 {
-                    // Each waypoint adds its own "waypoints=" parameter, in the order given.
-                    _Query += "&waypoints=" + wayp;
+                    // All waypoints go in one "waypoints=" parameter, separated by "|", in the order given.
+                    _Query += sep + wayp;
+                    sep = "|";
                 }
             }
         }
@@ -67,9 +69,13 @@ namespace Renvaren.Location.Services.Internals.Google
             {
                 DirectionRequest.Result resp = (DirectionRequest.Result)data;
                 // On success the status comes from the response body. An error status there is
-                // passed on with no exception, and the route may be empty.
+                // passed on with no exception when a route is present, and the route may be empty.
+                // With no route, an error status becomes an exception that carries it.
                 status = resp.ServiceStatusCode;
-                result = resp.Route.Convert();
+                if (resp.Route != null)
+                    result = resp.Route.Convert();
+                else if (status != eServiceStatus.OK)
+                    excp = new ServiceRequestException(string.Empty, status);
             }
             else excp = new ServiceRequestException(string.Empty, eServiceStatus.UNKNOWN_ERROR);
 
