@@ -196,7 +196,7 @@ namespace Renvaren.Location.Services.Map
         public void ShowInBrowser()
         {
             WebBrowserTask task = new WebBrowserTask();
-            task.URL = HttpUtility.UrlEncode(URL);
+            task.URL = URL;
             task.Show();
         }
 
@@ -267,6 +267,7 @@ namespace Renvaren.Location.Services.Map
                             int read;
                             while ((read = s.Read(data, 0, data.Length)) > 0)
                                 image.Write(data, 0, read);
+                            image.Position = 0;
                         }
                 }
                 newargs = new DownloadMapCompletedEventArgs(image, null, request.UserState);
