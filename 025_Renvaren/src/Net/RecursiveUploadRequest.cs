@@ -56,6 +56,8 @@ namespace Renvaren.Net
                     var req = folder.MakeDirectory(folderName, (ar) =>
                     {
                         this.WebRequest = null;
+                        try
+                        {
                         if (ar.Succeeded && ar.File != null)
                         {
                             BeginUpload(ar.File, localPath);
@@ -67,6 +69,12 @@ namespace Renvaren.Net
                             // path.
                             var offfolder = folder.CreateFileOffline(folderName, true);
                             BeginUpload(offfolder, localPath);
+                        }
+                        }
+                        catch (System.Exception exc)
+                        {
+                            if (_AsyncCallback != null)
+                                _AsyncCallback(new NetAsyncResult(false, null, exc.Message, _AsyncState, null, null));
                         }
                     });
                     this.WebRequest = req.WebRequest;
