@@ -181,7 +181,7 @@ namespace Renvaren.Net
 			{
 				try
 				{
-					if (ar.Stream != null)
+					if (ar.Stream != null && ar.Request != null)
 					{
 						//copy stream content to the ar.Stream
 						byte[] buf = new byte[8192];
