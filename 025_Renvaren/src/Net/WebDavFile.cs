@@ -53,10 +53,12 @@ namespace Renvaren.Net
                 {
                     Size = 0;
                 }
-                // The date parsing is not guarded, so a missing or malformed date throws out of
-                // the constructor.
-                FileTime = DateTime.Parse(prop.getlastmodified);
-                CreationTime = DateTime.Parse(prop.creationdate);
+                // A missing or malformed date leaves the corresponding time unset.
+                DateTime time;
+                if (DateTime.TryParse(prop.getlastmodified, out time))
+                    FileTime = time;
+                if (DateTime.TryParse(prop.creationdate, out time))
+                    CreationTime = time;
 
                 IsExecutable = prop.executable;
                 ContentType = prop.getcontenttype;
