@@ -306,6 +306,7 @@ namespace Renvaren.Controls.DetailView
         /// <param name="e">An EventArgs that contains the event data.</param>
         protected override void OnGotFocus(EventArgs e)
         {
+            base.OnGotFocus(e);
             // Focus is forwarded to the inner text box, and its whole text is selected for
             // replacement.
             m_textBox.Focus();
