@@ -120,7 +120,7 @@ namespace CylaLia.Controls
                     Cell selectedCell = null;
                     Cell extraCell = null;
 
-                    // ColumnType must be 0 (text) or 1 (image); any other value leaves cell null.
+                    // ColumnType must be 0 (text) or 1 (image); any other column is left out.
                     if (_columns[i].ColumnType == 0)
                     {
                         TextCell textCell = new TextCell();
@@ -145,6 +145,8 @@ namespace CylaLia.Controls
                         cell = imageCell;
                     }
 
+                    if (cell == null)
+                        continue;
                     cell.CellSource.SourceType = CellSourceType.ColumnName;
                     cell.CellSource.ColumnName = _columns[i].Alias;
                     cell.Bounds = CylaLia.WebAPI.Model.RectangleTools.GetRectangle(_columns[i].Bounds, ctApp.WidthFactor, ctApp.HeightFactor);
