@@ -520,20 +520,21 @@ namespace AT570UHF_NET
 
 			bool IsNumber;
 			ArrayList Value = new ArrayList();
+			int Pos = 0;
 			foreach (char c in szValue)
 			{
 				// Each letter starts one key/value field, for example "p30q4" splits into "p30"
-				// and "q4". IndexOf(c) returns the first place that letter appears. If a letter
-				// appears twice, its second field is never split out as its own start.
+				// and "q4". The position reached in the loop is recorded, so a letter that
+				// appears twice starts a field at each place.
 				IsNumber = Char.IsLetter(c);
 				if(IsNumber)
-					Value.Add((int)szValue.IndexOf(c));
+					Value.Add(Pos);
+				Pos++;
 			}
 
 			ArrayList Temp = new ArrayList();
 			// Each field runs from its letter up to the next letter's index, and the last field
-			// runs to the end. The code assumes letters come in rising order. An out-of-order
-			// index would give Substring a negative length and throw.
+			// runs to the end. The indexes come in rising order.
 			for(int i=0; i<Value.Count;i++)
 			{
 				if(i == Value.Count-1)
