@@ -40,8 +40,7 @@ namespace CylaLia.Scales.Radwag
             return readData.EndsWith("\r\n");
         }
         /// <summary>
-        /// Blocks on a single Read of up to 1024 bytes, so a reply split across packets is parsed
-        /// from its first part only.
+        /// Reads until the reply ends with CR LF, so a reply split across packets is parsed whole.
         /// </summary>
         public sealed override double GetStableWeight()
         {
@@ -51,6 +50,11 @@ namespace CylaLia.Scales.Radwag
             var c = ns.Read(bytes, 0, bytes.Length);
 
             string readData = Encoding.UTF8.GetString(bytes, 0, c);
+            while (c > 0 && !CheckIfDataFinishDownloading(readData))
+            {
+                c = ns.Read(bytes, 0, bytes.Length);
+                readData += Encoding.UTF8.GetString(bytes, 0, c);
+            }
 
             WaitForCommandExecutionOrTimeout();
 
