@@ -95,19 +95,20 @@ namespace CylaLia.Tests
                         P("content", "2", "workflow:[{Parent}].object"),
                         P("jsonContent", "Copies", "3"),
                         P("jsonContent", "Note", "3"),
+                        P("jsonContent", "Weight", "40000"),
                     },
                 };
                 action.Parameters[4].OutputType = "string";
 
                 PresenterTools.ProcessActionParameters(this, action);
 
-                Assert.Equal(new[] { "printer", "Copies", "Note", "terefere" }, action.Parameters.Select(p => p.Name));
+                Assert.Equal(new[] { "printer", "Copies", "Note", "Weight", "terefere" }, action.Parameters.Select(p => p.Name));
                 Assert.Equal("P2", Value(action, "printer"));
                 var sent = JsonConvert.DeserializeObject<BusinessItemPlaceholder>(Value(action, "terefere"));
                 Assert.Equal(new[] { "pickorder", "picking", "" }, sent.BusinessItems.Select(b => b.WorkflowID));
                 Assert.Equal("A100", sent.BusinessItems[0].Header.GetValue<string>("ItemCode"));
                 // The type comes from the value (3 is a number) unless the parameter names one.
-                Assert.Equal(new[] { "Copies Int 3", "Note String 3" }, sent.BusinessItems[2].Header.Select(h => h.Name + " " + h.DataType + " " + h.Value));
+                Assert.Equal(new[] { "Copies Int 3", "Note String 3", "Weight Int 40000" }, sent.BusinessItems[2].Header.Select(h => h.Name + " " + h.DataType + " " + h.Value));
             });
         }
 

@@ -196,6 +196,12 @@ namespace CylaLia.Tests
             typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         }
 
+        /// <summary>Stops the server stand-in: requests then reach no server.</summary>
+        protected void StopServer()
+        {
+            _server.Stop();
+        }
+
         WmsServer.Server _restarted;
         string _restartedData;
 

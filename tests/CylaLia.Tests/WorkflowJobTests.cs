@@ -251,6 +251,30 @@ namespace CylaLia.Tests
         }
 
         [Fact]
+        public void APostThatReachesNoServerSaysWhyAndStaysOnItsStep()
+        {
+            OnMainMenu(main =>
+            {
+                ImageButtons(main).Single(b => b.Name == "btnReceipt").PerformClick();
+                Find<Control>("tbScan").Text = "B200";
+                Press("btnFind");
+                Press("btnNext");
+                Find<NumericUpDown>("numQty").Value = 1;
+                var bin = Find<CTComboPicker>("cpBin");
+                using (Answer<FormComboPickerList>(f => Tap(bin.CTList, 2)))
+                    AllControls(bin).OfType<ImageButton>().Single().PerformClick();
+                Press("btnNext");
+                Assert.Equal("receiptSign", Screen.Name);
+
+                StopServer();
+                Press("btnPost");
+                Assert.Equal("receiptSign", Screen.Name);
+            });
+
+            Assert.Single(_messages);
+        }
+
+        [Fact]
         public void APickListOpensFromThePickingListAndALineIsPickedFromTheChosenBin()
         {
             OnMainMenu(main =>
