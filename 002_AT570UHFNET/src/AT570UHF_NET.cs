@@ -518,7 +518,7 @@ namespace AT570UHF_NET
 			// length is valid.
 			string szValue = szCtrlValue.Substring(0, szCtrlValue.IndexOf('\0'));
 
-			bool IsNumber;
+			bool IsLetter;
 			ArrayList Value = new ArrayList();
 			int Pos = 0;
 			foreach (char c in szValue)
@@ -526,8 +526,8 @@ namespace AT570UHF_NET
 				// Each letter starts one key/value field, for example "p30q4" splits into "p30"
 				// and "q4". The position reached in the loop is recorded, so a letter that
 				// appears twice starts a field at each place.
-				IsNumber = Char.IsLetter(c);
-				if(IsNumber)
+				IsLetter = Char.IsLetter(c);
+				if(IsLetter)
 					Value.Add(Pos);
 				Pos++;
 			}
