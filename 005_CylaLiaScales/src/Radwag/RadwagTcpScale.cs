@@ -129,10 +129,10 @@ namespace CylaLia.Scales.Radwag
         /// </summary>
         public override void EnableContinuesReading()
         {
-            var n = false;
+            var started = false;
             // Shadows the field counter; the retry count is local to this call.
             var counter = 0;
-            while (!n && counter < 3)
+            while (!started && counter < 3)
             {
                 try
                 {
@@ -143,7 +143,7 @@ namespace CylaLia.Scales.Radwag
                     ns.Write(RadwagConstants.ContinouesReading, 0, RadwagConstants.ContinouesReading.Length);
 
                     ExecuteReadAsync();
-                    n = true;
+                    started = true;
                 }
                 catch (Exception e)
                 {
