@@ -55,13 +55,13 @@ namespace CylaLia.Scales.Radwag
                 byte[] bFrom = new byte[1024];
                 int q = Port.Read(bFrom, 0, bFrom.Length);
 
-                string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
                 StringBuilder stringBuilder = new StringBuilder(data);
                 while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
                 {
                     bFrom = new byte[1024];
                     q = Port.Read(bFrom, 0, bFrom.Length);
-                    data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                    data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
                     stringBuilder.Append(data);
                 }
                 data = stringBuilder.ToString();
@@ -116,14 +116,14 @@ namespace CylaLia.Scales.Radwag
             byte[] bFrom = new byte[1024];
             int q = Port.Read(bFrom, 0, bFrom.Length);
 
-            string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+            string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
             
             StringBuilder stringBuilder = new StringBuilder(data);
             while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
             {
                 bFrom = new byte[1024];
                 q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
                 stringBuilder.Append(data);
             }
             data = stringBuilder.ToString();
@@ -135,14 +135,14 @@ namespace CylaLia.Scales.Radwag
             {
                 bFrom = new byte[1024];
                 q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
 
                 stringBuilder = new StringBuilder(data);
                 while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
                 {
                     bFrom = new byte[1024];
                     q = Port.Read(bFrom, 0, bFrom.Length);
-                    data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                    data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
                     stringBuilder.Append(data);
                 }
                 data = stringBuilder.ToString();
@@ -169,13 +169,13 @@ namespace CylaLia.Scales.Radwag
             bFrom = new byte[1024];
             q = Port.Read(bFrom, 0, bFrom.Length);
 
-            data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+            data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
             stringBuilder = new StringBuilder(data);
             while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
             {
                 bFrom = new byte[1024];
                 q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
                 stringBuilder.Append(data);
             }
             data = stringBuilder.ToString();
@@ -207,13 +207,13 @@ namespace CylaLia.Scales.Radwag
             byte[] bFrom = new byte[1024];
             int q = Port.Read(bFrom, 0, bFrom.Length);
 
-            string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+            string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
             StringBuilder sb = new StringBuilder(data);
             while (!CheckIfDataFinishDownloading(sb.ToString()))
             {
                 bFrom = new byte[1024];
                 q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
                 sb.Append(data);
             }
             data = sb.ToString();
@@ -247,13 +247,13 @@ namespace CylaLia.Scales.Radwag
 
             byte[] bFrom = new byte[1024];
             int q = Port.Read(bFrom, 0, bFrom.Length);
-            string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+            string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
             StringBuilder stringBuilder = new StringBuilder(data);
             while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
             {
                 bFrom = new byte[1024];
                 q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
                 stringBuilder.Append(data);
             }
             data = stringBuilder.ToString();
@@ -264,14 +264,14 @@ namespace CylaLia.Scales.Radwag
             {
                 bFrom = new byte[1024];
                 q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
 
                 stringBuilder = new StringBuilder(data);
                 while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
                 {
                     bFrom = new byte[1024];
                     q = Port.Read(bFrom, 0, bFrom.Length);
-                    data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                    data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
                     stringBuilder.Append(data);
                 }
                 data = stringBuilder.ToString();
@@ -320,7 +320,7 @@ namespace CylaLia.Scales.Radwag
 
                     byte[] bFrom = new byte[1024];
                     int q = Port.Read(bFrom, 0, bFrom.Length);
-                    string response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                    string response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
 
                     StringBuilder stringBuilder = new StringBuilder();
                     stringBuilder.Append(response);
@@ -328,7 +328,7 @@ namespace CylaLia.Scales.Radwag
                     {
                         bFrom = new byte[1024];
                         q = Port.Read(bFrom, 0, bFrom.Length);
-                        response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                        response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
                         stringBuilder.Append(response);
                     }
                     response = stringBuilder.ToString();
@@ -377,7 +377,7 @@ namespace CylaLia.Scales.Radwag
                 if (q == 0)
                     return;
 
-                response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
 
                 StringBuilder stringBuilder = new StringBuilder();
                 stringBuilder.Append(response);
@@ -388,7 +388,7 @@ namespace CylaLia.Scales.Radwag
                     q = Port.Read(bFrom, 0, bFrom.Length);
                     if (q == 0)
                         continue;
-                    response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                    response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
                     stringBuilder.Append(response);
                 }
                 response = stringBuilder.ToString();
@@ -437,7 +437,7 @@ namespace CylaLia.Scales.Radwag
 
                 byte[] bFrom = new byte[1024];
                 int q = Port.Read(bFrom, 0, bFrom.Length);
-                string response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                string response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
 
                 StringBuilder stringBuilder = new StringBuilder();
                 stringBuilder.Append(response);
@@ -445,7 +445,7 @@ namespace CylaLia.Scales.Radwag
                 {
                     bFrom = new byte[1024];
                     q = Port.Read(bFrom, 0, bFrom.Length);
-                    response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q).ToString();
+                    response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
                     stringBuilder.Append(response);
                 }
                 response = stringBuilder.ToString();
