@@ -835,14 +835,14 @@ namespace AT_UHF_NET
 				switch(m.Msg)
 				{
 					case CUHFHost.WM_UHF_GET_MEMORY_DATA:
-						IntPtr extv=(IntPtr)m.WParam ;
+						IntPtr extv=m.WParam ;
 						// For memory-data messages, WParam 4 carries an access EPC and WParam 0
 						// carries bank data. Any other WParam is ignored.
 						if(extv.ToInt32()==4)
 						{
 							_uhf.ReadEPC() ;
 						}
-						else if(((IntPtr)m.WParam).ToInt32()==0)
+						else if(m.WParam.ToInt32()==0)
 						{
 							_uhf.ReadMemoryData() ;
 						}
