@@ -835,10 +835,9 @@ namespace AT_UHF_NET
 				switch(m.Msg)
 				{
 					case CUHFHost.WM_UHF_GET_MEMORY_DATA:
-						IntPtr extv=m.WParam ;
 						// For memory-data messages, WParam 4 carries an access EPC and WParam 0
 						// carries bank data. Any other WParam is ignored.
-						if(extv.ToInt32()==4)
+						if(m.WParam.ToInt32()==4)
 						{
 							_uhf.ReadEPC() ;
 						}
