@@ -471,7 +471,7 @@ namespace AT_UHF_NET
 			
 			// Code 0x61 asks the driver for the full settings reply. That reply is a run of
 			// letter-tagged fields.
-			AT_UHF_GET_ControlValue(0x61,szControlValue);
+			AT_UHF_GET_ControlValue((byte)CONTROL_CODE.CTL_ALL,szControlValue);
 			
 			string szGetControlValue = szControlValue.Substring(0,szControlValue.IndexOf('\0'));
 
