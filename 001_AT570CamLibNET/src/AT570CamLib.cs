@@ -178,7 +178,7 @@ namespace AT570CamLib_NET
 		{
 			get 
 			{
-				int err = (int)AT570_CAM_GetLastError();
+				int err = AT570_CAM_GetLastError();
 				return (ERROR)err;
 			}
 		}
