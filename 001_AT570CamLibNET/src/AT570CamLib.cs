@@ -178,8 +178,7 @@ namespace AT570CamLib_NET
 		{
 			get 
 			{
-				int err = AT570_CAM_GetLastError();
-				return (ERROR)err;
+				return (ERROR)AT570_CAM_GetLastError();
 			}
 		}
 
@@ -203,10 +202,9 @@ namespace AT570CamLib_NET
 		{
 			get
 			{
-				uint _status=AT570_CAM_GetStatus();
 				// The raw status is cast straight to the enum; a value outside 0..2 yields an
 				// unnamed CameraStatus.
-				return (CameraStatus)_status;
+				return (CameraStatus)AT570_CAM_GetStatus();
 			}
 		}
 
