@@ -30,8 +30,7 @@ namespace CylaLia.WebAPI.Model
             int height = int.Parse(values[3]);
             if (height > 0)
                 height = (int)(height * heightFactor);
-            Rectangle result = new Rectangle(x, y, width, height);
-            return result;
+            return new Rectangle(x, y, width, height);
         }
     }
 }

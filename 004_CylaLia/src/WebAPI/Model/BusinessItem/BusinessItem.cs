@@ -77,8 +77,7 @@ namespace CylaLia.WebAPI.Model.BusinessItem
 
 		public bool ValidateHeader()
 		{
-			bool Validated = true;
-            return Validated;
+			return true;
 		}
 
         /// <summary>

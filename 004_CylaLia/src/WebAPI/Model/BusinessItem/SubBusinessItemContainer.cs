@@ -49,8 +49,7 @@ namespace CylaLia.WebAPI.Model.BusinessItem
             if (t.Equals(typeof(Int32)))
             {
                 // Throws if the key's value is null or not an integer string, e.g. "12.5".
-                Int32 result = Int32.Parse(Properties[key].ToString());
-                return (T)(object)result;
+                return (T)(object)Int32.Parse(Properties[key].ToString());
             }
             else if (t.Equals(typeof(Double)))
             {
