@@ -179,8 +179,7 @@ namespace CylaLia.Scales.Radwag
                 stringBuilder.Append(data);
             }
             data = stringBuilder.ToString();
-            string s = parseTareValue(data);
-            OnTareReading(new ScaleReadingEventArgs { ScaleReadingAsString = s }); 
+            OnTareReading(new ScaleReadingEventArgs { ScaleReadingAsString = parseTareValue(data) }); 
             
             }
             finally
@@ -219,8 +218,7 @@ namespace CylaLia.Scales.Radwag
             data = sb.ToString();
             Log.Info("Tare value response: {0}", data);
 
-            string s = parseTareValue(data);
-            OnTareReading(new ScaleReadingEventArgs { ScaleReadingAsString = s });
+            OnTareReading(new ScaleReadingEventArgs { ScaleReadingAsString = parseTareValue(data) });
 
             if (currentContStatus)
                 EnableContinuesReading();
@@ -507,9 +505,7 @@ namespace CylaLia.Scales.Radwag
                 {
                     var buffer = scaleResponse.Substring(index, 19);
 
-                    var stabOrUnstab = buffer.Substring(3, 12);
-
-                    return stabOrUnstab;
+                    return buffer.Substring(3, 12);
                 }
             }
             catch (Exception e)

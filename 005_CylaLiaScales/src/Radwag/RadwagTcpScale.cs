@@ -273,8 +273,7 @@ namespace CylaLia.Scales.Radwag
         {
             try
             {
-                var tareValueString = scaleResponse.Substring(3, 12); // number
-                return tareValueString;
+                return scaleResponse.Substring(3, 12); // number
             }
             catch (Exception e)
             {
