@@ -85,16 +85,14 @@ namespace CylaLia.Omnii
             {
                 // A new empty dictionary is returned on every get, so callers always receive an
                 // empty list.
-                Dictionary<string, string> d = new Dictionary<string, string>();
-                return d;
+                return new Dictionary<string, string>();
             }
         }
         public override Dictionary<string, bool> SupportedDecoders
         {
             get
             {
-                Dictionary<string, bool> d = new Dictionary<string, bool>();
-                return d;
+                return new Dictionary<string, bool>();
             }
         }
         #endregion
