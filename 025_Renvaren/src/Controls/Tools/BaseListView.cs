@@ -394,7 +394,7 @@ namespace Renvaren.Controls.Tools
 						}
 						else if(ScrollEnabled && ListState == TouchState.Scroll)
 						{
-							_velocityTracker.CylaLiaurrentVelocity(PixelsPerSecond, _maximumVelocity);
+							_velocityTracker.ComputeCurrentVelocity(PixelsPerSecond, _maximumVelocity);
 							velocity = _velocityTracker.GetYVelocity(_activePointerId);
 						}
 						EndTouch(velocity);
@@ -1917,12 +1917,12 @@ namespace Renvaren.Controls.Tools
                 }
 			}
 
-			public void CylaLiaurrentVelocity(int units)
+			public void ComputeCurrentVelocity(int units)
 			{
-				CylaLiaurrentVelocity(units, float.MaxValue);
+				ComputeCurrentVelocity(units, float.MaxValue);
 			}
 
-			public void CylaLiaurrentVelocity(int units, float maxVelocity)
+			public void ComputeCurrentVelocity(int units, float maxVelocity)
 			{
 				for (int i = 0; i < BASE_AVAIL_POINTERS; i++)
                 {
