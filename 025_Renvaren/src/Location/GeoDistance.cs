@@ -45,7 +45,7 @@ namespace Renvaren.Location
         /// </summary>
         public double Kilometers
         {
-            get { return (double)_Meters * KilometersPerMeter; }
+            get { return _Meters * KilometersPerMeter; }
             // This setter truncates to whole metres, so 1.2345 km stores 1234 m.
             set { _Meters = (long)(value / KilometersPerMeter); }
         }
@@ -55,7 +55,7 @@ namespace Renvaren.Location
         /// </summary>
         public double Feet
         {
-            get { return (double)_Meters * FeetPerMeter; }
+            get { return _Meters * FeetPerMeter; }
             set { _Meters = value / FeetPerMeter; }
         }
 
@@ -64,7 +64,7 @@ namespace Renvaren.Location
         /// </summary>
         public double Yards
         {
-            get { return (double)_Meters * YardsPerMeter; }
+            get { return _Meters * YardsPerMeter; }
             set { _Meters = value / YardsPerMeter; }
         }
 
@@ -73,7 +73,7 @@ namespace Renvaren.Location
         /// </summary>
         public double Miles
         {
-            get { return (double)_Meters * MilesPerMeter; }
+            get { return _Meters * MilesPerMeter; }
             set { _Meters = value / MilesPerMeter; }
         }
 
@@ -82,7 +82,7 @@ namespace Renvaren.Location
         /// </summary>
         public double NauticalMiles
         {
-            get { return (double)_Meters *NauticalMilesPerMeter; }
+            get { return _Meters *NauticalMilesPerMeter; }
             set { _Meters = value / NauticalMilesPerMeter; }
         }
 

@@ -449,7 +449,7 @@ namespace Renvaren.Location
 
             // Example: 12, 20 and 44 give 12 + 0.3333 + 0.0122 = 12.3456 before the hemisphere
             // sign is applied.
-            dbl = (double)(((double)dblCoords[0]) + (((double)dblCoords[1]) / 60) + (((double)dblCoords[2]) / 3600));
+            dbl = dblCoords[0] + (dblCoords[1] / 60) + (dblCoords[2] / 3600);
             dbl = iSign * dbl;
             return dbl;
         }
