@@ -102,7 +102,7 @@ namespace Renvaren.Controls
 
 			set
 			{
-				string str = (string)value;
+				string str = value;
 
 				// Only one-character strings are accepted; "" or "ab" throw.
 				if (str.Length != 1)

@@ -79,7 +79,7 @@ namespace Renvaren.Controls
 
     public object Text
     {
-      get { return (object)GetValue(TextProperty); }
+      get { return GetValue(TextProperty); }
       set { SetValue(TextProperty, value); }
     }
 
