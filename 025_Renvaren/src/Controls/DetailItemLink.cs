@@ -33,9 +33,7 @@ namespace Renvaren.Controls
 
 				// Returns null until the editor exists, so callers must check before using the
 				// text control.
-				var l = (PhoneTextControl)GetChild(m_editor, "ValueText");
-
-				return l;
+				return (PhoneTextControl)GetChild(m_editor, "ValueText");
 			}
 		}
 

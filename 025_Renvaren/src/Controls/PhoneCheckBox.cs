@@ -240,8 +240,7 @@ namespace Renvaren.Controls
 			this.SetBinding(EvalProperty,b); 
 			// Read straight after SetBinding, so the result comes from the given Source and needs
 			// no DataContext.
-			object o = GetValue(EvalProperty);
-			return o;
+			return GetValue(EvalProperty);
 		}
 	 
 		/// <summary>

@@ -139,9 +139,7 @@ namespace Renvaren.Controls.AdvancedList
 
 		protected internal override DetailItem StartEditing(System.Drawing.Point position, DataSourceItem data, bool selected)
 		{
-			DetailItem item = base.StartEditing(position, data, selected);
-
-			return item;
+			return base.StartEditing(position, data, selected);
 		}
     }
 
@@ -355,9 +353,7 @@ namespace Renvaren.Controls.AdvancedList
 				}
 			}
 
-			DetailItem item = base.StartEditing(position, data, selected);
-
-			return item;
+			return base.StartEditing(position, data, selected);
 		}
 
 		private Rectangle GetButtonRect(Rectangle frame, bool increment)
@@ -472,9 +468,7 @@ namespace Renvaren.Controls.AdvancedList
 
 		protected internal override DetailItem StartEditing(System.Drawing.Point position, DataSourceItem data, bool selected)
 		{
-			DetailItem item = base.StartEditing(position, data, selected);
-
-			return item;
+			return base.StartEditing(position, data, selected);
 		}
 	}
 
@@ -513,9 +507,7 @@ namespace Renvaren.Controls.AdvancedList
 
 		protected internal override DetailItem StartEditing(System.Drawing.Point position, DataSourceItem data, bool selected)
 		{
-			DetailItem item = base.StartEditing(position, data, selected);
-
-			return item;
+			return base.StartEditing(position, data, selected);
 		}
 	}
 
@@ -642,9 +634,7 @@ namespace Renvaren.Controls.AdvancedList
 
 		protected internal override DetailItem StartEditing(System.Drawing.Point position, DataSourceItem data, bool selected)
 		{
-			DetailItem item = base.StartEditing(position, data, selected);
-
-			return item;
+			return base.StartEditing(position, data, selected);
 		}
 	}
 

@@ -205,8 +205,7 @@ namespace Renvaren.Controls.AdvancedList
 			// The outer colour shows as a padding-wide frame around the rounded inner fill.
 			InsetDrawable inner = new InsetDrawable(paint, padding);
 
-			LayerDrawable layer = new LayerDrawable(new Drawable[] { new ColorDrawable(outerColor), inner });
-			return layer;
+			return new LayerDrawable(new Drawable[] { new ColorDrawable(outerColor), inner });
 		}
 
 		private Drawable CreateFilterButtonDrawable(int size, int color)
@@ -228,8 +227,7 @@ namespace Renvaren.Controls.AdvancedList
 			InsetDrawable inner = new InsetDrawable(paint, 3);
 			layers.Add(inner);
 
-			LayerDrawable layer = new LayerDrawable(layers.ToArray());
-			return layer;
+			return new LayerDrawable(layers.ToArray());
 		}
 
 		public void SetFilterButtonDrawables(Drawable normalState, Drawable pressedState)
