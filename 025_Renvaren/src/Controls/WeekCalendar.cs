@@ -355,7 +355,7 @@ namespace Renvaren.Controls
                     Line line = new Line { StrokeThickness = 1, Stroke = brush, Y1 = 0, Y2 = HoursInPlane * RowHeight, X1 = col * width, X2 = col * width, Opacity = 0.1 };
                     grid.Children.Add(line);
                 }
-                Grid.SetRowSpan(grid, 24);
+                Grid.SetRowSpan(grid, HoursInPlane);
                 Grid.SetColumn(grid, 1);
                 m_dayGrid = grid;
             }
@@ -489,7 +489,7 @@ namespace Renvaren.Controls
             double height = m_plane.ActualHeight;
             if (height == 0)
                 return;
-            double rowHeight = height / 24;
+            double rowHeight = height / HoursInPlane;
             double colWidth = (WidthPerPlane - HeaderWidth) / Calendar.DaysPerPlane; // 1 day unit
             foreach(WeekCalendarItem item in items)
             {
