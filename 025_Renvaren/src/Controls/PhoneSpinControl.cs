@@ -753,7 +753,7 @@ namespace Renvaren.Controls
                 buttonUp = t;
             }
 
-            bool horizontalSplit = false;
+            bool horizontalLayout = false;
             Action<FrameworkElement, int, GridLength> layoutAction = SetGridRowPosition;
 
             // Right, Left and HorizontalSplit lay the slots out in columns; every other align,
@@ -761,7 +761,7 @@ namespace Renvaren.Controls
             if ((UpDownAlign & (PhoneSpinControlUpDownAlign.Right | PhoneSpinControlUpDownAlign.Left | PhoneSpinControlUpDownAlign.HorizontalSplit)) != 0)
             {
                 // horizontal layout
-                horizontalSplit = true;
+                horizontalLayout = true;
                 layoutAction = SetGridColumnPosition;
             }
             else if (UpDownAlign == PhoneSpinControlUpDownAlign.None)
@@ -776,7 +776,7 @@ namespace Renvaren.Controls
             m_btnDown.Visibility = upDownVisibility;
             m_btnUp.Visibility = upDownVisibility;
 
-            ResizeButtons(horizontalSplit);
+            ResizeButtons(horizontalLayout);
         }
 
         internal void SetButtonsOrder()
