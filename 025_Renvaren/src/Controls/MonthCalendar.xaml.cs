@@ -125,7 +125,7 @@ namespace Renvaren.Controls
 			m_grid.Width = this.ActualWidth;
 
 			GridLength columnWidthLength = new GridLength(1, GridUnitType.Star);
-			GridLength rowWidthLength = new GridLength(CellHeight, GridUnitType.Pixel);
+			GridLength rowHeightLength = new GridLength(CellHeight, GridUnitType.Pixel);
 			for (Int32 i = 0; i < 7; i++)
 			{
 				m_grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = columnWidthLength });
@@ -159,7 +159,7 @@ namespace Renvaren.Controls
 			}
 			for (Int32 i = 0; i < 6; i++)
 			{
-				m_table.RowDefinitions.Add(new RowDefinition() { Height = rowWidthLength });
+				m_table.RowDefinitions.Add(new RowDefinition() { Height = rowHeightLength });
 			}
 
 			for (Int32 i = 0; i < 6; i++)
