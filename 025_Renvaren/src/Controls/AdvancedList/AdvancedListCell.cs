@@ -416,8 +416,8 @@ namespace Renvaren.Controls.AdvancedList
 							orgBounds = cell.Bounds;
 							cell.AdjustBounds(customRowHeight, true);
 						}
-						bool flag = cell.Bounds.Contains(x, y);
-						if (flag)
+						bool hit = cell.Bounds.Contains(x, y);
+						if (hit)
 						{
 							cellAtPos = cell;
 							cellBounds = cellAtPos.Bounds;
@@ -426,7 +426,7 @@ namespace Renvaren.Controls.AdvancedList
 						{
 							cell.Bounds = orgBounds;
 						}
-						if (flag)
+						if (hit)
 						{
 							break;	// we found it, end the loop
 						}
