@@ -26,7 +26,7 @@ namespace NewWebAPIClients.Actions
         /// description's ScannerActions run through ActionsService, each with the barcode added as
         /// the uri parameter "ScanCode". Errors are shown, as for a tap.
         /// </summary>
-        private void HandleScan2(object sender, BarcodeScannerEventArgs e)
+        private void HandleScan(object sender, BarcodeScannerEventArgs e)
         {
             try
             {

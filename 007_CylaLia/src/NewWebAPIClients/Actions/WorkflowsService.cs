@@ -165,12 +165,12 @@ namespace NewWebAPIClients.Actions
             //If these threads are different, it returns true.
             if (this.Workspace.InvokeRequired)
             {
-                HandleScanDelegate d = new HandleScanDelegate(HandleScan2);
+                HandleScanDelegate d = new HandleScanDelegate(HandleScan);
                 this.Workspace.Invoke(d, new object[] { sender, e });
             }
             else
             {
-                HandleScan2(sender, e);
+                HandleScan(sender, e);
             }
         }
 
