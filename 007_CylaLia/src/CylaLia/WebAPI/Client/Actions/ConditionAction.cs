@@ -23,45 +23,45 @@ namespace CylaLia.WebAPI.Client.Actions
                 int num;
                 if (action.Condition.CompareValue)
                 {
-                    string[] strArray = action.Condition.Field.Split(new char[] { ',' });
-                    string[] strArray2 = action.Condition.Value.Split(new char[] { ',' });
-                    List<string> list = new List<string>();
-                    foreach (string str in strArray)
+                    string[] fields = action.Condition.Field.Split(new char[] { ',' });
+                    string[] values = action.Condition.Value.Split(new char[] { ',' });
+                    List<string> fieldValues = new List<string>();
+                    foreach (string field in fields)
                     {
-                        if (str.StartsWith("UserFields"))
+                        if (field.StartsWith("UserFields"))
                         {
                             // Skips the prefix plus one separator character, so "UserFields.Lot"
                             // looks up "Lot".
-                            string itmv = str.Substring("UserFields".Length + 1);
-                            if ((value.UserFields != null) && value.UserFields.Exists(prp => prp.Name.Equals(itmv, StringComparison.InvariantCultureIgnoreCase)))
+                            string userField = field.Substring("UserFields".Length + 1);
+                            if ((value.UserFields != null) && value.UserFields.Exists(prp => prp.Name.Equals(userField, StringComparison.InvariantCultureIgnoreCase)))
                             {
-                                list.Add(value.UserFields.FirstOrDefault(prp => prp.Name.Equals(itmv, StringComparison.InvariantCultureIgnoreCase)).Value.ToString());
+                                fieldValues.Add(value.UserFields.FirstOrDefault(prp => prp.Name.Equals(userField, StringComparison.InvariantCultureIgnoreCase)).Value.ToString());
                                 continue;
                             }
                             // A missing user field compares as the literal text "null", so a
                             // configured value "null" matches it.
-                            list.Add("null");
+                            fieldValues.Add("null");
                             continue;
                         }
-                        if (value.Header.Exists(prp => prp.Name.Equals(str, StringComparison.InvariantCultureIgnoreCase)))
+                        if (value.Header.Exists(prp => prp.Name.Equals(field, StringComparison.InvariantCultureIgnoreCase)))
                         {
-                            list.Add(value.Header.FirstOrDefault<BusinessProperty>(prp => prp.Name.Equals(str, StringComparison.InvariantCultureIgnoreCase)).Value.ToString());
+                            fieldValues.Add(value.Header.FirstOrDefault<BusinessProperty>(prp => prp.Name.Equals(field, StringComparison.InvariantCultureIgnoreCase)).Value.ToString());
                             continue;
                         }
                         // Fields not in the header are resolved as parameter paths split on '.'.
                         ActionParameter parameter = new ActionParameter();
-                        PresenterTools.GetParameterValue(null, parameter, str.Split(new char[] { '.' }));
-                        list.Add(parameter.Value.ToString());
+                        PresenterTools.GetParameterValue(null, parameter, field.Split(new char[] { '.' }));
+                        fieldValues.Add(parameter.Value.ToString());
                     }
                     // Values are matched positionally and case-insensitively; extra fields beyond
                     // the value count are ignored, but fewer resolved fields than values fails.
-                    for (num = 0; num < strArray2.Count<string>(); num++)
+                    for (num = 0; num < values.Count<string>(); num++)
                     {
-                        if ((list.Count - 1) < num)
+                        if ((fieldValues.Count - 1) < num)
                         {
                             return false;
                         }
-                        if (!strArray2[num].Equals(list[num], StringComparison.InvariantCultureIgnoreCase))
+                        if (!values[num].Equals(fieldValues[num], StringComparison.InvariantCultureIgnoreCase))
                         {
                             return false;
                         }
@@ -69,34 +69,34 @@ namespace CylaLia.WebAPI.Client.Actions
                 }
                 else if (action.Condition.Empty)
                 {
-                    List<bool> list2 = new List<bool>();
-                    List<bool> list3 = new List<bool>();
-                    foreach (string str2 in action.Condition.Value.Split(new char[] { ',' }))
+                    List<bool> filled = new List<bool>();
+                    List<bool> expectedFilled = new List<bool>();
+                    foreach (string flag in action.Condition.Value.Split(new char[] { ',' }))
                     {
                         // Unparseable flags count as false, meaning "expected empty".
                         bool result = false;
                         try
                         {
-                            result = bool.Parse(str2);
+                            result = bool.Parse(flag);
                         }
                         catch
                         {
                         }
-                        list3.Add(result);
+                        expectedFilled.Add(result);
                     }
-                    foreach (string str3 in action.Condition.Field.Split(new char[] { ',' }))
+                    foreach (string field in action.Condition.Field.Split(new char[] { ',' }))
                     {
                         // A field missing from the header gives a null property here, so every
                         // listed field must exist.
-                        list2.Add(value.Header.FirstOrDefault(prp => prp.Name.Equals(str3, StringComparison.InvariantCultureIgnoreCase)).IsValue());
+                        filled.Add(value.Header.FirstOrDefault(prp => prp.Name.Equals(field, StringComparison.InvariantCultureIgnoreCase)).IsValue());
                     }
                     // Loops run over the flag count, so more flags than fields will index past the
                     // field list.
                     if (string.IsNullOrEmpty(action.Condition.CompareType) || action.Condition.CompareType.Equals("AND", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        for (num = 0; num < list3.Count; num++)
+                        for (num = 0; num < expectedFilled.Count; num++)
                         {
-                            if (list2[num] != list3[num])
+                            if (filled[num] != expectedFilled[num])
                             {
                                 return false;
                             }
@@ -105,9 +105,9 @@ namespace CylaLia.WebAPI.Client.Actions
                     else if (action.Condition.CompareType.Equals("OR", StringComparison.InvariantCultureIgnoreCase))
                     {
                         // One field as expected is enough.
-                        for (num = 0; num < list3.Count; num++)
+                        for (num = 0; num < expectedFilled.Count; num++)
                         {
-                            if (list2[num] == list3[num])
+                            if (filled[num] == expectedFilled[num])
                             {
                                 return true;
                             }
