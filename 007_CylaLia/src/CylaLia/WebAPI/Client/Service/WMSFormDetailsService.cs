@@ -22,14 +22,14 @@ namespace CylaLia.WebAPI.Client.Service
             int currentStep = workflow.CurrentStep;
             // CurrentStep is used directly as an index into Steps.
             data.WorkflowStepName = workflow.Steps[currentStep].Name;
-            BusinessItem object2 = workflow.DataBinding.Object;
-            if (object2 != null)
+            BusinessItem businessItem = workflow.DataBinding.Object;
+            if (businessItem != null)
             {
                 // The name check here is case-sensitive, unlike the condition lookups, and the
                 // stored value must unbox to int.
-                if (object2.Header.Exists(pr => pr.Name.Equals("TransactionWMS")))
+                if (businessItem.Header.Exists(pr => pr.Name.Equals("TransactionWMS")))
                 {
-                    data.WMSTransaction = (int)object2["TransactionWMS"];
+                    data.WMSTransaction = (int)businessItem["TransactionWMS"];
                 }
             }
             return data;
