@@ -60,14 +60,14 @@ namespace CylaLia.Controls.Datasources
                 {
                     // ElementAt re-runs the DS filter from the start, so each row read walks the
                     // filtered rows again.
-                    var ddd = DS.ElementAt(_currentIdx);
+                    var row = DS.ElementAt(_currentIdx);
                     for (int i = 0; i < Mapping.FieldCount; i++)
                     {
                         // Names match case-insensitively. A column the row lacks stays null. An
                         // exception is logged and the partly filled array is still returned.
-                        if (ddd.Properties.Any(prp => prp.Name.Equals(_mapping.Names[i], StringComparison.InvariantCultureIgnoreCase)))
+                        if (row.Properties.Any(prp => prp.Name.Equals(_mapping.Names[i], StringComparison.InvariantCultureIgnoreCase)))
                         {
-                            values[i] = ddd[Mapping.Names[i]];
+                            values[i] = row[Mapping.Names[i]];
                         } 
                     }
                 }
