@@ -405,12 +405,12 @@ namespace CylaLia.WebAPI.Client.Presenters
 						if (dataListChild != null && dataListChild.SelectedRows.Length > 0)
 						{
 							int fieldIndex = 0;
-							bool aa = false;
+							bool found = false;
 							do
 							{
-								aa = dataListChild.SelectedRows[0].FieldNames[fieldIndex++].Equals(tmp[2], StringComparison.OrdinalIgnoreCase);
-							} while (!aa && fieldIndex < dataListChild.SelectedRows[0].FieldCount);
-							if (aa)
+								found = dataListChild.SelectedRows[0].FieldNames[fieldIndex++].Equals(tmp[2], StringComparison.OrdinalIgnoreCase);
+							} while (!found && fieldIndex < dataListChild.SelectedRows[0].FieldCount);
+							if (found)
 							{
 								// The do/while leaves fieldIndex one past the match, so it is
 								// stepped back here.
