@@ -400,14 +400,14 @@ namespace NewWebAPIClients.Actions
             nvc.Add("id","TTR");
             nvc.Add("btn-submit-photo","Upload");
             String fileName="";
-            bool LastType=true;
+            bool useFilePicker=true;
             // The camera is only tried on PocketPC and Smartphone devices that report a camera.
-            // Everywhere else LastType stays true, and a file picker is shown instead.
+            // Everywhere else useFilePicker stays true, and a file picker is shown instead.
             if (SystemSettings.Platform == WinCEPlatform.PocketPC || SystemSettings.Platform == WinCEPlatform.Smartphone)
             {
                 if (SystemState.CameraPresent)
                 {
-                    LastType= false;
+                    useFilePicker= false;
                     CameraCaptureDialog cameraCapture = new CameraCaptureDialog();
                     cameraCapture.Mode = CameraCaptureMode.Still;
                     cameraCapture.Owner = null;
@@ -424,7 +424,7 @@ namespace NewWebAPIClients.Actions
                     
                 }
             }
-            if (LastType)
+            if (useFilePicker)
             {
                 OpenFileDialog dialog = new OpenFileDialog();
                 if (dialog.ShowDialog() == DialogResult.OK)
