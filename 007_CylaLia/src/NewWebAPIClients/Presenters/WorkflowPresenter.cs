@@ -1114,18 +1114,18 @@ namespace NewWebAPIClients.Presenters
                                         lForm.FormType = LoginFormType.OnlyPassword;
                                         lForm.UserName = question.ResponsiblePerson;
 
-                                        var actService = RootWorkItem.Services.Get<WorkflowsService>();
-                                        if (actService != null)
+                                        var workflowsService = RootWorkItem.Services.Get<WorkflowsService>();
+                                        if (workflowsService != null)
                                         {
                                             // Global barcode handling is paused while the login
                                             // dialog is open, so scans do not reach the workflow
                                             // underneath it.
-                                            actService.RemoveBarcode_ScannerEvent();
+                                            workflowsService.RemoveBarcode_ScannerEvent();
                                         }
                                         result = lForm.ShowDialog();
-                                        if (actService != null)
+                                        if (workflowsService != null)
                                         {
-                                            actService.AddBarcode_ScannerEvent();
+                                            workflowsService.AddBarcode_ScannerEvent();
                                         }
                                     }
                                 }
