@@ -1745,10 +1745,10 @@ namespace QuavoRa.Forms
             }
             try
             {
-                var callback = con.Get("api/Printer/getallprintername");
-                if ((int)callback.StatusCode == 200)
+                var response = con.Get("api/Printer/getallprintername");
+                if ((int)response.StatusCode == 200)
                 {
-                    printers = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(callback.ResponseContent);
+                    printers = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(response.ResponseContent);
 
                     foreach (var prt in printers)
                     {
