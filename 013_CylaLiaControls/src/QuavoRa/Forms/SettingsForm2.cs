@@ -1746,7 +1746,7 @@ namespace QuavoRa.Forms
             try
             {
                 var response = con.Get("api/Printer/getallprintername");
-                if ((int)response.StatusCode == 200)
+                if (response.StatusCode == CylaLia.Connection.ConnectionResultCode.Ok)
                 {
                     printers = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(response.ResponseContent);
 
