@@ -52,7 +52,7 @@ namespace CylaLia.Controls
         private static Stopwatch _timer { get; set; }
         #endregion Static Properties
 
-        public CTWeightScale(double width, double height)
+        public CTWeightScale(double widthFactor, double heightFactor)
             : base()
         {
             // This call is required by the Windows.Forms Designer.
@@ -65,8 +65,8 @@ namespace CylaLia.Controls
             // instance.
             _timer = new Stopwatch();
 
-            _widthFactor = width;
-            _heightFactor = height;
+            _widthFactor = widthFactor;
+            _heightFactor = heightFactor;
             // Scaling must run after InitializeComponent so the designer sizes and positions exist
             // to multiply.
             CTResize();
