@@ -69,24 +69,24 @@ namespace CylaLia.Controls.Datasources
                 // returned as filled so far.
                 try
                 {
-                    var i = _buffer[_currentIdx];
+                    var row = _buffer[_currentIdx];
 
                     for (Int32 idx = 0; idx < _mapping.FieldCount; idx++)
                     {
-                        if (i.Header.Any(prp => prp.Name.Equals(_mapping.Names[idx], StringComparison.OrdinalIgnoreCase)))
+                        if (row.Header.Any(prp => prp.Name.Equals(_mapping.Names[idx], StringComparison.OrdinalIgnoreCase)))
                         {
                             // DateTime values become short date strings in the app's format. The
                             // bind field is the exception and keeps its DateTime.
-                            if ((i.Header[_mapping.Names[idx]] is DateTime) && !_mapping.Names[idx].ToString().Equals(_bindField, StringComparison.OrdinalIgnoreCase))
+                            if ((row.Header[_mapping.Names[idx]] is DateTime) && !_mapping.Names[idx].ToString().Equals(_bindField, StringComparison.OrdinalIgnoreCase))
                             {
 
-                                var value = i.Header[_mapping.Names[idx]];
+                                var value = row.Header[_mapping.Names[idx]];
                                 results[idx] = DateTimeParser.CTToShortDateString((DateTime)value, ctApp.DateFormat, ctApp.DateSeparator);
 
                             }
                             else
                             {
-                                results[idx] = i.Header[_mapping.Names[idx]];
+                                results[idx] = row.Header[_mapping.Names[idx]];
                             }
 
                         }
