@@ -188,7 +188,7 @@ namespace CylaLia.Controls
             this.buttonCancel.BackColor = System.Drawing.Color.Transparent;
             this.buttonCancel.Font = new System.Drawing.Font("Tahoma", 9.0F, System.Drawing.FontStyle.Regular);
             this.buttonCancel.Location = new System.Drawing.Point(0, 231);
-            // Despite the "ibtnSave" name and handler, this button closes the picker with Cancel.
+            // Despite the "ibtnSave" name, this button closes the picker with Cancel.
             this.buttonCancel.Name = "ibtnSave";
             this.buttonCancel.PressedBackColor = System.Drawing.Color.PowderBlue;
             this.buttonCancel.PressedBorderColor = System.Drawing.Color.SteelBlue;
@@ -196,7 +196,7 @@ namespace CylaLia.Controls
             this.buttonCancel.TabIndex = 17;
             this.buttonCancel.Text = CylaLia.Tools.CF.Translator.CurrentTranslator.Translate("Cancel");
             this.buttonCancel.VistaButtonInflate = new System.Drawing.Size(-4, -4);
-            this.buttonCancel.Click += new System.EventHandler(this.ibtnSave_Click);
+            this.buttonCancel.Click += new System.EventHandler(this.buttonCancel_Click);
 
             this.buttonCancel.ButtonStyle = Renvaren.Controls.OutlookControls.ImageButton.ButtonType.Gradient;
             this.buttonCancel.GradientColors.EndColor = System.Drawing.Color.LightGray;
@@ -294,7 +294,7 @@ namespace CylaLia.Controls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void ibtnSave_Click(object sender, EventArgs e)
+        private void buttonCancel_Click(object sender, EventArgs e)
         {
             // Setting DialogResult ends the modal ShowDialog call.
             this.formComboPickerList.DialogResult = DialogResult.Cancel;
