@@ -62,10 +62,10 @@ namespace CylaLia.Controls.Forms
             _al = new AdvancedList();
             _al.TouchScrolling = true;
 
-            ImageList isChecked = new ImageList();
-            isChecked.ImageSize = new Size(16, 16);
-            isChecked.Images.Add(Properties.Resources.Check);
-            _al.ImageLists.Add(isChecked);
+            ImageList checkImages = new ImageList();
+            checkImages.ImageSize = new Size(16, 16);
+            checkImages.Images.Add(Properties.Resources.Check);
+            _al.ImageLists.Add(checkImages);
 
             RowTemplate rtEmpty = new RowTemplate();
             rtEmpty.Height = 32;
@@ -96,20 +96,20 @@ namespace CylaLia.Controls.Forms
             _al.SelectionMode = Renvaren.Controls.AdvancedList.SelectionMode.MultiSimple;
             rtEmpty.CellTemplates.Add(cellTextEmpty);
 
-            RowTemplate rtIsHidden = new RowTemplate();
-            rtIsHidden.Height = 32;
+            RowTemplate rtChecked = new RowTemplate();
+            rtChecked.Height = 32;
 
 
             // This is a new TextCell built from the first one, so each template holds its own cell
             // object.
             cellTextEmpty = new TextCell(cellTextEmpty);
-            rtIsHidden.CellTemplates.Add(cellImgEmpty);
-            rtIsHidden.CellTemplates.Add(cellTextEmpty);
+            rtChecked.CellTemplates.Add(cellImgEmpty);
+            rtChecked.CellTemplates.Add(cellTextEmpty);
 
             // TemplateIndex draws normal rows and SelectedTemplateIndex draws selected rows.
             // Swapping them would invert the check marks.
             _al.TemplateIndex = _al.Templates.Add(rtEmpty);
-            _al.SelectedTemplateIndex = _al.Templates.Add(rtIsHidden);
+            _al.SelectedTemplateIndex = _al.Templates.Add(rtChecked);
 
             _al.ValidateData += new ValidateDataEventHandler(_al_ValidateData);
             this.Controls.Add(_al);
