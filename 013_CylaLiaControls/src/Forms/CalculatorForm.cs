@@ -376,8 +376,8 @@ namespace CylaLia.Controls.Forms
                 (un => un.Header.GetValue<string>("UomCode").Equals(toUnitCode, StringComparison.OrdinalIgnoreCase));
             var inputQty = CylaLia.WebAPI.Model.NumberParser.ParseToDouble(this.tbxUomConverterQty.Text);
             // Quantity in base units. For example, BaseQty 12, AltQty 1 and 2 entered give 24.
-            var query = (fromUn.Header.GetValue<Double>("BaseQty") / fromUn.Header.GetValue<Double>("AltQty"));
-            var translatedInBaseQut = query * inputQty;
+            var fromRatio = (fromUn.Header.GetValue<Double>("BaseQty") / fromUn.Header.GetValue<Double>("AltQty"));
+            var translatedInBaseQut = fromRatio * inputQty;
             var toDenominator = (toUn.Header.GetValue<Double>("BaseQty") / toUn.Header.GetValue<Double>("AltQty"));
             var result = translatedInBaseQut * toDenominator;
             this.lblUomConverterResult.Text = result.ToString();
