@@ -77,7 +77,7 @@ namespace CylaLia.Controls.Datasources
                         {
                             // DateTime values become short date strings in the app's format. The
                             // bind field is the exception and keeps its DateTime.
-                            if ((row.Header[_mapping.Names[idx]] is DateTime) && !_mapping.Names[idx].ToString().Equals(_bindField, StringComparison.OrdinalIgnoreCase))
+                            if ((row.Header[_mapping.Names[idx]] is DateTime) && !_mapping.Names[idx].Equals(_bindField, StringComparison.OrdinalIgnoreCase))
                             {
 
                                 var value = row.Header[_mapping.Names[idx]];

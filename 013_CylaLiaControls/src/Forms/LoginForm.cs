@@ -543,7 +543,7 @@ namespace CylaLia.Controls.Forms
             }
 
             // With no server address the button does nothing.
-            if (serverConnection == null || string.IsNullOrEmpty(serverConnection.ServerAddress.ToString()))
+            if (serverConnection == null || string.IsNullOrEmpty(serverConnection.ServerAddress))
             { return; }
 
             CylaLia.Controls.Tools.CompanyTools ct = new Tools.CompanyTools();

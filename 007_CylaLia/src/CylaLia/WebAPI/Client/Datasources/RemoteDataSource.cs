@@ -101,7 +101,7 @@ namespace CylaLia.WebAPI.Client.Datasources
               type = value.GetType();
               // The bind field keeps its raw DateTime and every other date becomes a short string,
               // so the bound value can still be compared as a date.
-              if (type == typeof(DateTime) && (!((_mapping.Names[i]).ToString().Equals(_bindField,StringComparison.OrdinalIgnoreCase))))
+              if (type == typeof(DateTime) && (!_mapping.Names[i].Equals(_bindField,StringComparison.OrdinalIgnoreCase)))
               {
                 date = o.Header[_mapping.Names[i]];
                 result[i] = DateTimeParser.CTToShortDateString((DateTime)date, ctApp.DateFormat, ctApp.DateSeparator);
@@ -113,7 +113,7 @@ namespace CylaLia.WebAPI.Client.Datasources
 
                 // Only columns whose names start with "Field" get the quantity format. Any other
                 // decimal is passed through unformatted.
-                if (_mapping.Names[i].StartsWith("Field", StringComparison.OrdinalIgnoreCase) && !((_mapping.Names[i]).ToString().Equals(_bindField, StringComparison.OrdinalIgnoreCase)))
+                if (_mapping.Names[i].StartsWith("Field", StringComparison.OrdinalIgnoreCase) && !_mapping.Names[i].Equals(_bindField, StringComparison.OrdinalIgnoreCase))
                 {
 
                   if (type == typeof(decimal) || type == typeof(float) || type == typeof(double))
