@@ -540,10 +540,10 @@ namespace CylaLia.Controls
                         {
                             cellStandard = new Renvaren.Controls.AdvancedList.ImageCell();
                             ((Renvaren.Controls.AdvancedList.ImageCell)cellStandard).ImageListIndex = 0;
-                            ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cellStandard).AutoResize = false;
+                            ((Renvaren.Controls.AdvancedList.ImageCell)cellStandard).AutoResize = false;
                             ((Renvaren.Controls.AdvancedList.ImageCell)cellStandard).AutoHeight = false;
-                            ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cellStandard).AutoTransparent = false;
-                            ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cellStandard).Alignment = Renvaren.Controls.AdvancedList.Alignment.Left;
+                            ((Renvaren.Controls.AdvancedList.ImageCell)cellStandard).AutoTransparent = false;
+                            ((Renvaren.Controls.AdvancedList.ImageCell)cellStandard).Alignment = Renvaren.Controls.AdvancedList.Alignment.Left;
                         }
                         if (cellStandard == null)
                             continue;
@@ -695,10 +695,10 @@ namespace CylaLia.Controls
                             {
                                 cell = new Renvaren.Controls.AdvancedList.ImageCell();
                                 ((Renvaren.Controls.AdvancedList.ImageCell)cell).ImageListIndex = 0;
-                                ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cell).AutoResize = false;
+                                ((Renvaren.Controls.AdvancedList.ImageCell)cell).AutoResize = false;
                                 ((Renvaren.Controls.AdvancedList.ImageCell)cell).AutoHeight = false;
-                                ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cell).AutoTransparent = false;
-                                ((Renvaren.Controls.AdvancedList.IconCell)(Renvaren.Controls.AdvancedList.ImageCell)cell).Alignment = Renvaren.Controls.AdvancedList.Alignment.Left;
+                                ((Renvaren.Controls.AdvancedList.ImageCell)cell).AutoTransparent = false;
+                                ((Renvaren.Controls.AdvancedList.ImageCell)cell).Alignment = Renvaren.Controls.AdvancedList.Alignment.Left;
                             }
                             else if (t.DisplayColumns[i].ColumnType == CylaLia.WebAPI.Model.UI.AppDescription.ColumnType.Button)
                             {
