@@ -840,26 +840,26 @@ namespace QuavoRa.Forms
 
             Renvaren.Controls.AdvancedComboBox.TextCell textCell1 = new Renvaren.Controls.AdvancedComboBox.TextCell();
             textCell1.Alignment = Renvaren.Controls.AdvancedComboBox.Alignment.Center;
-            ((Renvaren.Controls.AdvancedComboBox.Cell)(textCell1)).AutoHeight = true;
-            ((Renvaren.Controls.AdvancedComboBox.Cell)(textCell1)).CellSource.DisplayMember = true;
-            ((Renvaren.Controls.AdvancedComboBox.Cell)(textCell1)).DesignName = "cell1";
-            ((Renvaren.Controls.AdvancedComboBox.Cell)(textCell1)).Location = new System.Drawing.Point(0, 0);
-            ((Renvaren.Controls.AdvancedComboBox.Cell)(textCell1)).Size = new System.Drawing.Size(-1, 20);
+            textCell1.AutoHeight = true;
+            textCell1.CellSource.DisplayMember = true;
+            textCell1.DesignName = "cell1";
+            textCell1.Location = new System.Drawing.Point(0, 0);
+            textCell1.Size = new System.Drawing.Size(-1, 20);
             Renvaren.Controls.AdvancedComboBox.ItemTemplate itemTemplate1 = new Renvaren.Controls.AdvancedComboBox.ItemTemplate();
-            itemTemplate1.CellTemplates.Add((Renvaren.Controls.AdvancedComboBox.Cell)(textCell1));
+            itemTemplate1.CellTemplates.Add(textCell1);
             itemTemplate1.Height = 25;
             itemTemplate1.Name = "tmplate1";
 
             Renvaren.Controls.AdvancedComboBox.TextCell textCell2 = new Renvaren.Controls.AdvancedComboBox.TextCell();
             textCell2.Alignment = Renvaren.Controls.AdvancedComboBox.Alignment.Center;
-            ((Renvaren.Controls.AdvancedComboBox.Cell)(textCell2)).AutoHeight = true;
-            ((Renvaren.Controls.AdvancedComboBox.Cell)(textCell2)).CellSource.DisplayMember = true;
-            ((Renvaren.Controls.AdvancedComboBox.Cell)(textCell2)).DesignName = "cell2";
-            ((Renvaren.Controls.AdvancedComboBox.Cell)(textCell2)).Location = new System.Drawing.Point(0, 0);
-            ((Renvaren.Controls.AdvancedComboBox.Cell)(textCell2)).Size = new System.Drawing.Size(-1, 25);
+            textCell2.AutoHeight = true;
+            textCell2.CellSource.DisplayMember = true;
+            textCell2.DesignName = "cell2";
+            textCell2.Location = new System.Drawing.Point(0, 0);
+            textCell2.Size = new System.Drawing.Size(-1, 25);
             Renvaren.Controls.AdvancedComboBox.ItemTemplate itemTemplate2 = new Renvaren.Controls.AdvancedComboBox.ItemTemplate();
             itemTemplate2.BackColor = System.Drawing.SystemColors.Highlight;
-            itemTemplate2.CellTemplates.Add((Renvaren.Controls.AdvancedComboBox.Cell)(textCell2));
+            itemTemplate2.CellTemplates.Add(textCell2);
             itemTemplate2.ForeColor = System.Drawing.SystemColors.HighlightText;
             itemTemplate2.Height = 25;
             itemTemplate2.Name = "template2";
