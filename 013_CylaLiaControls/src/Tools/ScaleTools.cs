@@ -47,7 +47,7 @@ namespace CylaLia.Controls.Tools
 
                         (c as Renvaren.Controls.OutlookControls.ImageButton).ImageDefault = Properties.Resources.accept_big;
                         (c as Renvaren.Controls.OutlookControls.ImageButton).ImagePressed = Properties.Resources.accept_big_grey;
-                        c.Size = new System.Drawing.Size((int)((double)(c.Size.Width * ratio)), (int)((double)(c.Size.Height * ratio)));
+                        c.Size = new System.Drawing.Size((int)(c.Size.Width * ratio), (int)(c.Size.Height * ratio));
                     }
                     else if (c.Name.Equals("btnCancel"))
                     {
@@ -56,7 +56,7 @@ namespace CylaLia.Controls.Tools
 
                         (c as Renvaren.Controls.OutlookControls.ImageButton).ImageDefault = Properties.Resources.cancel_big;
                         (c as Renvaren.Controls.OutlookControls.ImageButton).ImagePressed = Properties.Resources.cancel_big_grey;
-                        c.Size = new System.Drawing.Size((int)((double)(c.Size.Width * ratio)), (int)((double)(c.Size.Height * ratio)));
+                        c.Size = new System.Drawing.Size((int)(c.Size.Width * ratio), (int)(c.Size.Height * ratio));
                     }
                     else if (c.Name.Equals("btnCompanySelect"))
                     {
@@ -65,7 +65,7 @@ namespace CylaLia.Controls.Tools
 
                         (c as Renvaren.Controls.OutlookControls.ImageButton).ImageDefault = Properties.Resources.choiseDb_big;
                         (c as Renvaren.Controls.OutlookControls.ImageButton).ImagePressed = Properties.Resources.choiseDb_big_grey;
-                        c.Size = new System.Drawing.Size((int)((double)(c.Size.Width * ratio)), (int)((double)(c.Size.Height * ratio)));
+                        c.Size = new System.Drawing.Size((int)(c.Size.Width * ratio), (int)(c.Size.Height * ratio));
                     }
                     else if (c.Name.Equals("btnSettings"))
                     {
@@ -74,7 +74,7 @@ namespace CylaLia.Controls.Tools
 
                         (c as Renvaren.Controls.OutlookControls.ImageButton).ImageDefault = Properties.Resources.option_big;
                         (c as Renvaren.Controls.OutlookControls.ImageButton).ImagePressed = Properties.Resources.option_big_grey;
-                        c.Size = new System.Drawing.Size((int)((double)(c.Size.Width * ratio)), (int)((double)(c.Size.Height * ratio)));
+                        c.Size = new System.Drawing.Size((int)(c.Size.Width * ratio), (int)(c.Size.Height * ratio));
                     }
                     else
                     {
@@ -113,9 +113,9 @@ namespace CylaLia.Controls.Tools
                     // by a third, and never goes below 8.25 pt. At 9 pt with a height factor of 3
                     // this gives 13.5 or 9.
                     if (widthScaleFactor > heightScaleFactor)
-                        f = (float)c.Font.Size * (float)(heightScaleFactor / 2);
+                        f = c.Font.Size * (float)(heightScaleFactor / 2);
                     else
-                        f = (float)c.Font.Size * (float)(heightScaleFactor / 3);
+                        f = c.Font.Size * (float)(heightScaleFactor / 3);
                     if (f < 8.25f)
                         f = 8.25f;
 
@@ -162,8 +162,8 @@ namespace CylaLia.Controls.Tools
                 else
                     return new ScaleFactor()
                     {
-                        heightScaleFactor = (double)((double)((double)System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height / (double)Height)),
-                        widthScaleFactor = (double)((double)((double)System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width / (double)Width))
+                        heightScaleFactor = (double)System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height / (double)Height,
+                        widthScaleFactor = (double)System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width / (double)Width
                     };
                 
             }
