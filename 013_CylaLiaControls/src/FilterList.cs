@@ -414,7 +414,7 @@ namespace CylaLia.Controls
             if (_displayFields != null)
             {
                 int cellWidth = _list.Width;
-                int cellHeight = (int)20;
+                int cellHeight = 20;
 
                 for (int i = 0; i < _displayFields.Length; i++)
                 {
