@@ -324,7 +324,7 @@ namespace NewWebAPIClients.Factory
                 if (!string.IsNullOrEmpty(itm.Specyfic.DefaultImage))
                 {
                     var imageFile = Path.Combine(imgsDirectory, itm.Specyfic.DefaultImage);
-                    pictureBox.Image = (Image)new Bitmap(imageFile);
+                    pictureBox.Image = new Bitmap(imageFile);
                 }
 
                 c = pictureBox;
