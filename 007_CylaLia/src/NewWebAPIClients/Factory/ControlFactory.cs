@@ -513,8 +513,7 @@ namespace NewWebAPIClients.Factory
                     if (props[1].Trim().Contains(" "))
                     {
                         var val = Compute(props[1], bi);
-                        var value2 = val.ToString();
-                        props[1] = value2;
+                        props[1] = val.ToString();
                     }
                     // A value containing "!" is read as the negation of a boolean header field.
                     // The header value must parse as "True" or "False".
