@@ -323,8 +323,7 @@ namespace CylaLia.WebAPI.Client.Presenters
 						}
 						// Codes are comma-joined in visit order. Duplicates are kept if the same
 						// plate appears through several workflows.
-						string sCodes = string.Join(",", _tmpList.ToArray());
-						p.Value = sCodes;
+						p.Value = string.Join(",", _tmpList.ToArray());
 					}
 					else
 					{
@@ -437,8 +436,7 @@ namespace CylaLia.WebAPI.Client.Presenters
 					{
 						// This branch reads the Code field of only the top-level plates, unlike
 						// workflow.storageunits, which uses SUCode and nested plates.
-						string ca = string.Join(",", c.LicensePlates.Select(su => { return su["Code"].ToString(); }).ToArray());
-						p.Value = ca;
+						p.Value = string.Join(",", c.LicensePlates.Select(su => { return su["Code"].ToString(); }).ToArray());
 					}
 					else
 						p.Value = "";
