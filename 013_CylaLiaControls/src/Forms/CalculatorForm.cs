@@ -201,8 +201,7 @@ namespace CylaLia.Controls.Forms
                 {
                     try
                     {
-                        var parsedToDouble=WebAPI.Model.NumberParser.ParseToDouble(tbxDigits.Text);
-                        return parsedToDouble;
+                        return WebAPI.Model.NumberParser.ParseToDouble(tbxDigits.Text);
 
                     }
                     catch
