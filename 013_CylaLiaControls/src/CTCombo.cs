@@ -121,7 +121,7 @@ namespace CylaLia.Controls
                     Cell extraCell = null;
 
                     // ColumnType must be 0 (text) or 1 (image); any other column is left out.
-                    if (_columns[i].ColumnType == 0)
+                    if (_columns[i].ColumnType == ColumnType.Text)
                     {
                         TextCell textCell = new TextCell();
                         // Text is right-aligned unless ContentAlignment is 1, which centers it.
@@ -133,7 +133,7 @@ namespace CylaLia.Controls
                         }
                         cell = textCell;
                     }
-                    else if (_columns[i].ColumnType == 1)
+                    else if (_columns[i].ColumnType == ColumnType.Image)
                     {
                         ImageCell imageCell = new ImageCell();
                         // Image cells start on index 0, the grey accept icon.
@@ -152,14 +152,14 @@ namespace CylaLia.Controls
                     cell.Bounds = CylaLia.WebAPI.Model.RectangleTools.GetRectangle(_columns[i].Bounds, ctApp.WidthFactor, ctApp.HeightFactor);
                     defaultTemplate.CellTemplates.Add(cell);
 
-                    if (_columns[i].ColumnType == 0)
+                    if (_columns[i].ColumnType == ColumnType.Text)
                     {
                         // Each template gets its own cell, constructed from the default one,
                         // rather than sharing one instance.
                         selectedCell = new TextCell(cell as TextCell);
                         extraCell = new TextCell(cell as TextCell);
                     }
-                    else if (_columns[i].ColumnType == 1)
+                    else if (_columns[i].ColumnType == ColumnType.Image)
                     {
                         selectedCell = new ImageCell(cell as ImageCell);
                         extraCell = new ImageCell(cell as ImageCell);
