@@ -299,7 +299,7 @@ namespace NewWebAPIClients.Actions
             comboPicker.CTList.Columns = new CylaLia.WebAPI.Model.UI.AppDescription.DisplayColumn[] {new CylaLia.WebAPI.Model.UI.AppDescription.DisplayColumn()
                 {
                  Alias="DocType",
-                 ColumnType=0,
+                 ColumnType=ColumnType.Text,
                  Visible=true,
                  FontSize=9,
                  Bounds="0,0,115,15"
@@ -308,7 +308,7 @@ namespace NewWebAPIClients.Actions
                 new CylaLia.WebAPI.Model.UI.AppDescription.DisplayColumn()
                 {
                  Alias="Status",
-                 ColumnType=0,
+                 ColumnType=ColumnType.Text,
                  Visible=true,
                  FontSize=9,
                  Bounds="0,13,240,15"
@@ -317,7 +317,7 @@ namespace NewWebAPIClients.Actions
                 ,new CylaLia.WebAPI.Model.UI.AppDescription.DisplayColumn()
                 {
                  Alias="StartDate",
-                 ColumnType=0,
+                 ColumnType=ColumnType.Text,
                  Visible=true,
                  Bounds="125,0,-1,15",
                  ContentAlignment=1
@@ -325,7 +325,7 @@ namespace NewWebAPIClients.Actions
                 ,new CylaLia.WebAPI.Model.UI.AppDescription.DisplayColumn()
                 {
                  Alias="FinishDate",
-                 ColumnType=0,
+                 ColumnType=ColumnType.Text,
                  Visible=true,
                  Bounds="125,13,-1,15",
                  ContentAlignment=1
@@ -334,7 +334,7 @@ namespace NewWebAPIClients.Actions
                  new CylaLia.WebAPI.Model.UI.AppDescription.DisplayColumn()
                 {
                  Alias="Message",
-                 ColumnType=0,
+                 ColumnType=ColumnType.Text,
                  Visible=true,
                  Bounds="0,30,240,15"
                 }
