@@ -71,7 +71,7 @@ namespace NewWebAPIClients.Presenters
         /// <summary>
         /// Handler for PropertyChanged event
         /// </summary>
-        private PropertyChangedEventHandler ch;
+        private PropertyChangedEventHandler propertyChangedHandler;
 
         /// <summary>
         /// Gets the workflow service.
@@ -123,13 +123,13 @@ namespace NewWebAPIClients.Presenters
         public event PropertyChangedEventHandler PropertyChanged
         {
             // The add and remove accessors are synchronized on this instance, so subscribing and
-            // unsubscribing from other threads cannot corrupt the delegate chain in ch.
+            // unsubscribing from other threads cannot corrupt the delegate chain in propertyChangedHandler.
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 
-            add { ch += value; }
+            add { propertyChangedHandler += value; }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 
-            remove { ch -= value; }
+            remove { propertyChangedHandler -= value; }
         }
         /// <summary>
         /// When true, LoadToView does not move focus to the step's FocusedElement control, so
@@ -1400,8 +1400,8 @@ namespace NewWebAPIClients.Presenters
             {
                 m_forwardAllowed = value;
 
-                if (ch != null)
-                    ch(this, new PropertyChangedEventArgs("ForwardAllowed"));
+                if (propertyChangedHandler != null)
+                    propertyChangedHandler(this, new PropertyChangedEventArgs("ForwardAllowed"));
             }
         }
 
@@ -1412,8 +1412,8 @@ namespace NewWebAPIClients.Presenters
             {
                 m_backwardAllowed = value;
 
-                if (ch != null)
-                    ch(this, new PropertyChangedEventArgs("BackwardAllowed"));
+                if (propertyChangedHandler != null)
+                    propertyChangedHandler(this, new PropertyChangedEventArgs("BackwardAllowed"));
             }
         }
         public bool ReloadNextView { get; set; }
