@@ -97,8 +97,8 @@ namespace CylaLia.Controls
         {
             var dmy = new Control();
             Graphics g = dmy.CreateGraphics();
-            var txtLength = g.MeasureString(text, lbl.Font);
-            var textLength = txtLength.Width;
+            var textSize = g.MeasureString(text, lbl.Font);
+            var textLength = textSize.Width;
             // Leaves a 10-pixel margin, and a label narrower than that gets zero.
             var fullWidth = (lbl.Width - 10) > 0 ? (lbl.Width - 10) : 0;
             // Multiline labels are never shortened.
