@@ -802,7 +802,7 @@ namespace Renvaren.Controls.CommonControls
 			// the count falls back to zero.
 			if (m_suspendLayout == 0 && m_panel != null && m_hScrollBar != null && m_vScrollBar != null && m_dummyPanel != null)
 			{
-				TouchPanelHelper.CylaLiaontentSize(this, m_panel, this.DisplayRectangle, AutoScrollMinSize, AutoScrollMargin, ref m_contentSize, null);
+				TouchPanelHelper.ComputeContentSize(this, m_panel, this.DisplayRectangle, AutoScrollMinSize, AutoScrollMargin, ref m_contentSize, null);
 				// LayoutControls moves the panel and scroll bars, which can fire child Resize and
 				// scroll bar Changed events that call UpdateLayout again; raising the suspend
 				// count here turns those calls into a deferred refresh instead of recursion.

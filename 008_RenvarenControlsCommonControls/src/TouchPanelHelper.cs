@@ -20,7 +20,7 @@ namespace Renvaren.Controls.CommonControls
 		/// Computes the scrollable content size from the children's far edges plus the margin.
 		/// Without a true AutoScroll property the content is just the display rectangle.
 		/// </summary>
-		public static void CylaLiaontentSize(Control control, Control panel, Rectangle displayRectangle, Size autoScrollMinSize, Size autoScrollMargin, ref Size contentSize, object host)
+		public static void ComputeContentSize(Control control, Control panel, Rectangle displayRectangle, Size autoScrollMinSize, Size autoScrollMargin, ref Size contentSize, object host)
 		{
 			System.ComponentModel.PropertyDescriptor pdAutoScroll = System.ComponentModel.TypeDescriptor.GetProperties(control)["AutoScroll"];
 

@@ -768,7 +768,7 @@ namespace Renvaren.Controls.CommonControls.Design
 
 			if (m_suspendLayout == 0 && m_panel != null && m_hScrollBar != null && m_vScrollBar != null && m_dummyPanel != null)
 			{
-				TouchPanelHelper.CylaLiaontentSize(Control, m_panel, DisplayRectangle, AutoScrollMinSize, AutoScrollMargin, ref m_contentSize, m_host);
+				TouchPanelHelper.ComputeContentSize(Control, m_panel, DisplayRectangle, AutoScrollMinSize, AutoScrollMargin, ref m_contentSize, m_host);
 
 				// Suspending here makes any UpdateLayout triggered by the resizes inside
 				// LayoutControls only set m_refreshLayout. PanelResumeLayout then runs one
