@@ -739,9 +739,9 @@ namespace Renvaren.Drawing.Imaging
             double cX = rx + rwidth / 2.0F;
             double cY = ry + rheight / 2.0F;
             // First points on the angles
-            int startDegrees = (int)quadrant * DrawHelper.LOGPIXELSY;
+            int startDegrees = (int)quadrant * 90;
             double startRadians = (double)startDegrees * System.Math.PI / 180.0;
-            double endRadians = (double)(startDegrees + DrawHelper.LOGPIXELSY) * System.Math.PI / 180.0;
+            double endRadians = (double)(startDegrees + 90) * System.Math.PI / 180.0;
             double startPointX = Rx * System.Math.Cos(startRadians);
             double startPointY = Ry * System.Math.Sin(startRadians);
             // Declare the size of the array filled by the points
