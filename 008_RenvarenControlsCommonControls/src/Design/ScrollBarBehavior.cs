@@ -77,7 +77,7 @@ namespace Renvaren.Controls.CommonControls.Design
 				message.HWnd = m_control.Handle;
 				message.Msg = ScrollBarBehavior.WM_LBUTTONDOWN;
 				// WParam 1 is MK_LBUTTON, telling the control the left button is held.
-				message.WParam = (IntPtr)1;
+				message.WParam = (IntPtr)ScrollBarBehavior.MK_LBUTTON;
 				// Packs client coordinates into LParam as low word X and high word Y; e.g. mouse
 				// (130, 45) with the control at (100, 20) gives 30 | (25 << 16). Masking X keeps a
 				// negative X from filling the high word.
@@ -101,7 +101,7 @@ namespace Renvaren.Controls.CommonControls.Design
 
 				message.HWnd = m_control.Handle;
 				message.Msg = ScrollBarBehavior.WM_LBUTTONUP;
-				message.WParam = (IntPtr)1;
+				message.WParam = (IntPtr)ScrollBarBehavior.MK_LBUTTON;
 				// Button-up carries no location, so the last position seen by down or move is
 				// reused.
 				message.LParam = (IntPtr)((m_lastMouseLoc.X - point.X) & 0xFFFF | (m_lastMouseLoc.Y - point.Y) << 16);
@@ -125,7 +125,7 @@ namespace Renvaren.Controls.CommonControls.Design
 
 				message.HWnd = m_control.Handle;
 				message.Msg = ScrollBarBehavior.WM_MOUSEMOVE;
-				message.WParam = (IntPtr)1;
+				message.WParam = (IntPtr)ScrollBarBehavior.MK_LBUTTON;
 				message.LParam = (IntPtr)((mouseLoc.X - point.X) & 0xFFFF | (mouseLoc.Y - point.Y) << 16);
 
 				WindowTarget.OnMessage(ref message);
