@@ -585,15 +585,15 @@ namespace Renvaren.Drawing
 				rgb565G = (uint)color.G;
 				rgb565B = (uint)color.B;
 
-				uint invA, aa, rgb565Ra, rgb565Ga, rgb565Ba;
-				// Despite the name, invA is the fill colour's own alpha and aa is the weight kept
+				uint a, invA, rgb565Ra, rgb565Ga, rgb565Ba;
+				// a is the fill colour's own alpha and invA is the weight kept
 				// from the existing pixel. For example, A = 128, red 255 over red 0 gives 255 *
 				// 128 / 255 = 128. The largest sum, 255 * 255 = 65025, fits in uint.
-				invA = (uint)color.A;
-				aa = 255 - invA;
-				rgb565Ra = rgb565R * invA;
-				rgb565Ga = rgb565G * invA;
-				rgb565Ba = rgb565B * invA;
+				a = (uint)color.A;
+				invA = 255 - a;
+				rgb565Ra = rgb565R * a;
+				rgb565Ga = rgb565G * a;
+				rgb565Ba = rgb565B * a;
 
 				if (rgb565)
 				{
@@ -610,9 +610,9 @@ namespace Renvaren.Drawing
 							// Each blended channel is shifted back and masked to its 5 or 6 bits.
 							// The low bits are dropped.
 							pUsed[x] = (ushort)(
-								((ushort)((((rgb565Ra + r * aa) / 255) << 8) & 0xF800)) |
-								((ushort)((((rgb565Ga + g * aa) / 255) << 3) & 0x07E0)) |
-								((ushort)((((rgb565Ba + b * aa) / 255) >> 3) & 0x001F))
+								((ushort)((((rgb565Ra + r * invA) / 255) << 8) & 0xF800)) |
+								((ushort)((((rgb565Ga + g * invA) / 255) << 3) & 0x07E0)) |
+								((ushort)((((rgb565Ba + b * invA) / 255) >> 3) & 0x001F))
 								);
 						}
 						pUsed += addSizePerRow;
@@ -630,9 +630,9 @@ namespace Renvaren.Drawing
 							uint b = (uint)(val & 0x000000FF);
                             // The mask keeps the unused top byte at zero.
                             pDest[x] = (
-								(((rgb565Ra + r * aa) / 255) << 16) |
-								(((rgb565Ga + g * aa) / 255) << 8) |
-								((rgb565Ba + b * aa) / 255)
+								(((rgb565Ra + r * invA) / 255) << 16) |
+								(((rgb565Ga + g * invA) / 255) << 8) |
+								((rgb565Ba + b * invA) / 255)
                                 ) & 0x00FFFFFF;
 						}
                         pDest += addSizePerRow;
@@ -769,8 +769,8 @@ namespace Renvaren.Drawing
 						// alpha) / 255, the premultiplied over form. For example, alpha 128 with
 						// source red 100 over destination red 200 gives 100 + 200 * 127 / 255 =
 						// 199.
-						uint invA = s >> 24 & 0xFF;
-						uint a = 255 - invA;
+						uint a = s >> 24 & 0xFF;
+						uint invA = 255 - a;
 						uint sr = s >> 16 & 0xFF;
 						uint sg = s >> 8 & 0xFF;
 						uint sb = s & 0xFF;
@@ -779,9 +779,9 @@ namespace Renvaren.Drawing
 						uint dr = d >> 8 & 0xF8;
 						uint dg = d >> 3 & 0xFC;
 						uint db = d << 3 & 0xF8;
-						pDst[x] = (ushort)(((sr + dr * a / 255) << 8 & 0xF800) | 
-							((sg + dg * a / 255) << 3 & 0x07E0) | 
-							((sb + db * a / 255) >> 3 & 0x001F));
+						pDst[x] = (ushort)(((sr + dr * invA / 255) << 8 & 0xF800) | 
+							((sg + dg * invA / 255) << 3 & 0x07E0) | 
+							((sb + db * invA / 255) >> 3 & 0x001F));
 					}
 					// srcAdd is negative when mirroring vertically, so this steps up through the
 					// source.
@@ -866,8 +866,8 @@ namespace Renvaren.Drawing
                     {
                         uint s = pSrc[xAcc];
                         uint d = pDst[x];
-                        uint invA = s >> 24 & 0xFF;
-                        uint a = 255 - invA;
+                        uint a = s >> 24 & 0xFF;
+                        uint invA = 255 - a;
                         uint sr = s >> 16 & 0xFF;
                         uint sg = s >> 8 & 0xFF;
                         uint sb = s & 0xFF;
@@ -877,9 +877,9 @@ namespace Renvaren.Drawing
                         uint dg = d >> 8 & 0x00FF;
                         uint db = d & 0x00FF;
                         pDst[x] = (
-                            ((sr + dr * a / 255) << 16 & 0x00FF0000) |
-                            ((sg + dg * a / 255) << 8 & 0x0000FF00) |
-                            ((sb + db * a / 255) & 0x000000FF));
+                            ((sr + dr * invA / 255) << 16 & 0x00FF0000) |
+                            ((sg + dg * invA / 255) << 8 & 0x0000FF00) |
+                            ((sb + db * invA / 255) & 0x000000FF));
                     }
                     pSrc += srcAdd; pDst += dstAdd;
                 }
