@@ -93,9 +93,8 @@ namespace Renvaren.Controls.OutlookControls
             decimal finalWidth = imageRatio * imageWidth;
             decimal finalHeight = imageRatio * imageHeight;
 
-            // The height and width are passed in swapped order on purpose. GetThumbnailImage swaps
-            // them back when building the bitmap, so the result is finalWidth wide and finalHeight
-            // high. Both sides must change together.
+            // GetThumbnailImage takes the height before the width, so the result is finalWidth
+            // wide and finalHeight high.
             return GetThumbnailImage(fullSizeImage, (int)finalHeight, (int)finalWidth);
         }
 
@@ -105,18 +104,18 @@ namespace Renvaren.Controls.OutlookControls
 
         /// <summary>
         /// Gets thumbnail image from original image by Graphics.DrawImage method.
-        /// The new bitmap is aHeight wide and aWidth high.
+        /// The new bitmap is aWidth wide and aHeight high.
         /// </summary>
         /// <param name="aBitmap"></param>
-        /// <param name="aWidth"></param>
         /// <param name="aHeight"></param>
+        /// <param name="aWidth"></param>
         /// <returns></returns>
-        private static Bitmap GetThumbnailImage(Bitmap aBitmap, int aWidth, int aHeight)
+        private static Bitmap GetThumbnailImage(Bitmap aBitmap, int aHeight, int aWidth)
         {
-            Bitmap pwResizedBitmap = new Bitmap(aHeight, aWidth);
+            Bitmap pwResizedBitmap = new Bitmap(aWidth, aHeight);
             Graphics pwGraphic = Graphics.FromImage(pwResizedBitmap);
 
-            pwGraphic.DrawImage(aBitmap, new Rectangle(0, 0, aHeight, aWidth),
+            pwGraphic.DrawImage(aBitmap, new Rectangle(0, 0, aWidth, aHeight),
                 new Rectangle(0, 0, aBitmap.Width, aBitmap.Height), GraphicsUnit.Pixel);
 
             // The Graphics is disposed before returning, because only the bitmap is handed to the
