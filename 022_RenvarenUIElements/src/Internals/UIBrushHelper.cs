@@ -470,9 +470,9 @@ namespace Renvaren.UIElements.Internals
 				int top = m_rect.Top;
 				int bottom = m_rect.Bottom;
 
-                int inRight = left + m_borderThickness;
+                int inLeft = left + m_borderThickness;
 				int inUp = top + m_borderThickness;
-                int inLeft = right - m_borderThickness;
+                int inRight = right - m_borderThickness;
                 int inBottom = bottom - m_borderThickness;
 
                 if (m_clip.Top < inUp)
@@ -492,7 +492,7 @@ namespace Renvaren.UIElements.Internals
 						m_graphics.FillRectangle(brush, r);
 				}
 
-                if (m_clip.Left < inRight)
+                if (m_clip.Left < inLeft)
 				{
                     int innerUp = (cornerStyle & RoundedCornerStyles.Top_Left) == RoundedCornerStyles.Top_Left ? top + cornerRadius : top + m_borderThickness;
                     int innerBottom = (cornerStyle & RoundedCornerStyles.Bottom_Left) == RoundedCornerStyles.Bottom_Left ? bottom - cornerRadius : bottom - m_borderThickness;
@@ -502,12 +502,12 @@ namespace Renvaren.UIElements.Internals
 					m_graphics.FillRectangle(brush, r);
 				}
 
-                if (m_clip.Right > inLeft)
+                if (m_clip.Right > inRight)
 				{
                     int innerUp = (cornerStyle & RoundedCornerStyles.Top_Right) == RoundedCornerStyles.Top_Right ? top + cornerRadius : top + m_borderThickness;
                     int innerBottom = (cornerStyle & RoundedCornerStyles.Bottom_Right) == RoundedCornerStyles.Bottom_Right ? bottom - cornerRadius : bottom - m_borderThickness;
 
-                    Rectangle r = Rectangle.Intersect(new Rectangle(inLeft, innerUp, m_borderThickness, innerBottom - innerUp), m_clip);
+                    Rectangle r = Rectangle.Intersect(new Rectangle(inRight, innerUp, m_borderThickness, innerBottom - innerUp), m_clip);
 					                    
 					m_graphics.FillRectangle(brush, r);
 				}
@@ -525,9 +525,9 @@ namespace Renvaren.UIElements.Internals
 			int top = m_rect.Top;
 			int bottom = m_rect.Bottom;
 
-            int inRight = left + m_borderThickness;
+            int inLeft = left + m_borderThickness;
             int inUp = top + m_borderThickness;
-            int inLeft = right - m_borderThickness;
+            int inRight = right - m_borderThickness;
             int inBottom = bottom - m_borderThickness;
             
 			if (m_clip.Top < inUp)
@@ -549,7 +549,7 @@ namespace Renvaren.UIElements.Internals
 				m_virtualBuffer.BlendRect(r, m_borderColor);
 			}
 
-			if (m_clip.Left < inRight)
+			if (m_clip.Left < inLeft)
 			{
                 int innerUp = (cornerStyle & RoundedCornerStyles.Top_Left) == RoundedCornerStyles.Top_Left ? top + cornerRadius : top + m_borderThickness;
                 int innerBottom = (cornerStyle & RoundedCornerStyles.Bottom_Left) == RoundedCornerStyles.Bottom_Left ? bottom - cornerRadius : bottom - m_borderThickness;
@@ -559,12 +559,12 @@ namespace Renvaren.UIElements.Internals
 				m_virtualBuffer.BlendRect(r, m_borderColor);
 			}
 
-			if (m_clip.Right > inLeft)
+			if (m_clip.Right > inRight)
 			{
                 int innerUp = (cornerStyle & RoundedCornerStyles.Top_Right) == RoundedCornerStyles.Top_Right ? top + cornerRadius : top + m_borderThickness;
                 int innerBottom = (cornerStyle & RoundedCornerStyles.Bottom_Right) == RoundedCornerStyles.Bottom_Right ? bottom - cornerRadius : bottom - m_borderThickness;
 
-                Rectangle r = Rectangle.Intersect(new Rectangle(inLeft, innerUp, m_borderThickness, innerBottom - innerUp), m_clip);
+                Rectangle r = Rectangle.Intersect(new Rectangle(inRight, innerUp, m_borderThickness, innerBottom - innerUp), m_clip);
 
 				m_virtualBuffer.BlendRect(r, m_borderColor);
 			}
