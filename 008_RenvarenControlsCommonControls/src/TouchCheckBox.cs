@@ -559,12 +559,12 @@ namespace Renvaren.Controls.CommonControls
 					// Checked is true for both Checked and Indeterminate, so CheckedChanged fires
 					// only when crossing to or from Unchecked. Moving from Checked to
 					// Indeterminate raises CheckStateChanged alone.
-					bool checkedChanged = Checked;
+					bool wasChecked = Checked;
 					m_CheckState = value;
 					// The control repaints synchronously before any handler runs, so handlers see
 					// the new state already drawn.
 					Refresh();
-					if (checkedChanged != Checked)
+					if (wasChecked != Checked)
 						OnCheckedChanged(EventArgs.Empty);
 					OnCheckStateChanged(EventArgs.Empty);
 				}
