@@ -75,7 +75,7 @@ namespace Renvaren.Controls.CommonControls
 		/// </summary>
 		public TouchCheckBox()
 		{
-			SizeF factor = GraphicsEx.CurrentDpi;
+			SizeF dpi = GraphicsEx.CurrentDpi;
 
 			// Set needed default values
 			m_parent = null;
@@ -83,7 +83,7 @@ namespace Renvaren.Controls.CommonControls
 			m_Box = new Rectangle(2, 2, 15, 15);
 			m_BoxPadding = 0;
 			m_BoxPen = new Pen(Color.Black);
-			m_TextBoxPen = new Pen(Color.Gray, factor.Width / 96);
+			m_TextBoxPen = new Pen(Color.Gray, dpi.Width / 96);
 			m_TextPosition = new Rectangle((m_Box.Width + 8), 0, (this.Size.Width - m_Box.Width - 5), Height);
 			m_TextFormat.LineAlignment = StringAlignment.Center;
 			m_TextFormat.FormatFlags = StringFormatFlags.NoWrap;
@@ -928,8 +928,8 @@ namespace Renvaren.Controls.CommonControls
 			{
 				// Two chevron strokes are drawn about 3.5 px apart at device scale, and the
 				// vertical lines at each end join them into the indeterminate mark.
-				float dpi = e.Graphics.DpiY / 96.0F;
-				m_BoxPen.Width = dpi;
+				float ratio = e.Graphics.DpiY / 96.0F;
+				m_BoxPen.Width = ratio;
 				int i = 0;
 				e.Graphics.DrawLine(m_BoxPen,
 					m_Box.X + (int)(m_Box.Width / 5.0), m_Box.Y + (int)(m_Box.Height / 2.7272 + i),
@@ -937,14 +937,14 @@ namespace Renvaren.Controls.CommonControls
 				e.Graphics.DrawLine(m_BoxPen,
 					m_Box.X + (int)(m_Box.Width / 2.307), m_Box.Y + (int)(m_Box.Height / 1.7640 + i),
 					m_Box.X + (int)(m_Box.Width / 1.3043), m_Box.Y + (int)(m_Box.Height / 4.285 + i));
-				i = ((int)(3.5 * dpi)) - 1;
+				i = ((int)(3.5 * ratio)) - 1;
 				e.Graphics.DrawLine(m_BoxPen,
 					m_Box.X + (int)(m_Box.Width / 5.0), m_Box.Y + (int)(m_Box.Height / 2.7272 + i),
 					m_Box.X + (int)(m_Box.Width / 2.5), m_Box.Y + (int)(m_Box.Height / 1.7640 + i));
 				e.Graphics.DrawLine(m_BoxPen,
 					m_Box.X + (int)(m_Box.Width / 2.307), m_Box.Y + (int)(m_Box.Height / 1.7640 + i),
 					m_Box.X + (int)(m_Box.Width / 1.3043), m_Box.Y + (int)(m_Box.Height / 4.285 + i));
-				int j = ((int)(dpi)) - 1;
+				int j = ((int)(ratio)) - 1;
 				e.Graphics.DrawLine(m_BoxPen,
 					m_Box.X + (int)(m_Box.Width / 5.0), m_Box.Y + (int)(m_Box.Height / 2.7272 + j),
 					m_Box.X + (int)(m_Box.Width / 5.0), m_Box.Y + (int)(m_Box.Height / 2.7272 + i + j));
@@ -980,8 +980,8 @@ namespace Renvaren.Controls.CommonControls
 			// The check mark is thickened by drawing the same two strokes at successive 1 px rows.
 			// There are about 3.5 rows per 96 DPI, so 3 at 96 DPI and 5 at 144 DPI.
 			m_BoxPen.Width = 1;
-			float dpi = e.Graphics.DpiY / 96.0F;
-			for (int i = 0; i < (int)(3.5 * dpi); i++)
+			float ratio = e.Graphics.DpiY / 96.0F;
+			for (int i = 0; i < (int)(3.5 * ratio); i++)
 			{
 				e.Graphics.DrawLine(m_BoxPen,
 					m_Box.X + (int)(m_Box.Width / 5.0), m_Box.Y + (int)(m_Box.Height / 2.7272 + i),
