@@ -402,7 +402,7 @@ namespace Renvaren.Drawing
             }
             // offset is the fraction of the segment length that lies before the portion start, and
             // it is used to interpolate the start color of the portion.
-            float offset = (float)((float)(destX - sox) / (float)sex);
+            float offset = (float)(destX - sox) / (float)sex;
             portionColor.StartColor = GetGradientColor(startColor, endColor, offset);
             //set end color
             startColor = gradientColor.StartColor;
@@ -435,7 +435,7 @@ namespace Renvaren.Drawing
             {
                 sex = srcWidth - sex;
             }
-            offset = (float)((float)(destX + destWidth - sox) / (float)sex);
+            offset = (float)(destX + destWidth - sox) / (float)sex;
             portionColor.EndColor = GetGradientColor(startColor, endColor, offset);
             return portionColor;
         }
@@ -522,7 +522,7 @@ namespace Renvaren.Drawing
         {
             // The default radius is scaled from 96 DPI; at 144 DPI, a radius of 6 becomes 9,
             // truncated toward zero.
-            int radius = (int)((float)gr.DpiX / 96 * GraphicsEx.DefaultRoundedCornerRadius);
+            int radius = (int)(gr.DpiX / 96 * GraphicsEx.DefaultRoundedCornerRadius);
             GraphicsEx.FillRoundedRectangle(gr, brush, x, y, width, height, radius, corners, inverted);
         }
 
@@ -697,7 +697,7 @@ namespace Renvaren.Drawing
         /// <param name="corners">Specifies corners for drawing.</param>
         public static void DrawRoundedRectangle(this Graphics gr, Pen pen, int x, int y, int width, int height, RoundedCornerStyles corners)
         {
-            int radius = (int)((float)gr.DpiX / 96 * GraphicsEx.DefaultRoundedCornerRadius);
+            int radius = (int)(gr.DpiX / 96 * GraphicsEx.DefaultRoundedCornerRadius);
             GraphicsEx.DrawRoundedRectangle(gr, pen, x, y, width, height, radius, corners);
         }
 
@@ -1453,9 +1453,9 @@ namespace Renvaren.Drawing
             // Pixels are treated as 16-bit values, so each stride from the bitmap (in bytes) is
             // halved above to count in UInt16 units; a 1280-byte stride becomes 640 pixels per
             // row.
-            UInt16* dst = (UInt16*)(void*)(IntPtr)dstImage.Scan0;
-            UInt16* src1 = (UInt16*)(void*)(IntPtr)srcImage1.Scan0;
-            UInt16* src2 = (UInt16*)(void*)(IntPtr)srcImage2.Scan0;
+            UInt16* dst = (UInt16*)(void*)dstImage.Scan0;
+            UInt16* src1 = (UInt16*)(void*)srcImage1.Scan0;
+            UInt16* src2 = (UInt16*)(void*)srcImage2.Scan0;
             // The pointers are moved to the first pixel of each portion: row offset times stride
             // plus column; for Y=2, X=3 and stride 640 that is 1283 pixels.
             dst += dstRect.Y * dstStride + dstRect.X;
