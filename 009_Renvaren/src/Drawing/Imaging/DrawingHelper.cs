@@ -569,8 +569,8 @@ namespace Renvaren.Drawing.Imaging
 			{
 				// This is the ellipse equation
 				startRadians += deltaRadians;
-				double rdndX = Rx * (double)System.Math.Cos(startRadians);
-				double rdndY = Ry * (double)System.Math.Sin(startRadians);
+				double rdndX = Rx * System.Math.Cos(startRadians);
+				double rdndY = Ry * System.Math.Sin(startRadians);
 				ptsArray[n++] = new Point(ArcPiePoint(cX, rdndX, !bDrawLine), ArcPiePoint(cY, rdndY, !bDrawLine));
 			}
 			// Always add the final point in order to precisely fit the ellipse
@@ -745,7 +745,7 @@ namespace Renvaren.Drawing.Imaging
             double startPointX = Rx * System.Math.Cos(startRadians);
             double startPointY = Ry * System.Math.Sin(startRadians);
             // Declare the size of the array filled by the points
-            int n = (int)System.Math.Ceiling(System.Math.Abs((double)(endRadians - startRadians) * System.Math.Max(Rx, Ry))) + 1;
+            int n = (int)System.Math.Ceiling(System.Math.Abs((endRadians - startRadians) * System.Math.Max(Rx, Ry))) + 1;
             Point prevPoint = new Point(RoundedRegionPoint(cX, startPointX), RoundedRegionPoint(cY, startPointY));
             switch (quadrant)
             {
