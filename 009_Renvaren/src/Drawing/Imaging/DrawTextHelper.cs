@@ -103,14 +103,14 @@ namespace Renvaren.Drawing.Imaging
 						// A disposed font is treated as hash code 0, and such stale entries are
 						// dropped while the list is walked backwards so RemoveAt does not skip
 						// items.
-						if (((WrapTextData)lst[i]).Font.GetHashCode() == 0)	// font was already disposed
+						if (lst[i].Font.GetHashCode() == 0)	// font was already disposed
 							lst.RemoveAt(i);
-						else if (((WrapTextData)lst[i]).TextLength == text.Length && 
-								((WrapTextData)lst[i]).MaxWidth == maxWidth && 
-								((WrapTextData)lst[i]).Font.Equals(mfont) && 
-								((WrapTextData)lst[i]).RightToLeft == rtl
+						else if (lst[i].TextLength == text.Length && 
+								lst[i].MaxWidth == maxWidth && 
+								lst[i].Font.Equals(mfont) && 
+								lst[i].RightToLeft == rtl
 							)
-							return (WrapTextData)lst[i];
+							return lst[i];
 					}
 
 				// There are no matches, so analize now
