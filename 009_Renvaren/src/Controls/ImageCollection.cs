@@ -434,12 +434,12 @@ namespace Renvaren.Controls
 			{
 				if (m_imageList is ImageList) 
 				{
-					((ImageList)m_imageList).Images[index] = (Image)value;
+					((ImageList)m_imageList).Images[index] = value;
 				}
 				
 				if (m_imageList is ImageListEx)
 				{
-					((ImageListEx)m_imageList).Images[index] = (Image)value;
+					((ImageListEx)m_imageList).Images[index] = value;
 				}
 			}
 		}
