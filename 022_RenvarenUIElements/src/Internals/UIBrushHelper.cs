@@ -736,7 +736,7 @@ namespace Renvaren.UIElements.Internals
 				}
 				if ((cornerStyle & RoundedCornerStyles.Top_Right) != 0)
 				{
-					cr = new Rectangle(m_rect.Right - (int)(cornerOffsetX), m_rect.Top, cornerOffsetX, cornerOffsetY);
+					cr = new Rectangle(m_rect.Right - cornerOffsetX, m_rect.Top, cornerOffsetX, cornerOffsetY);
 					
 					cr2 = Rectangle.Intersect(cr, m_clip);
 					if (!cr2.IsEmpty)
@@ -744,7 +744,7 @@ namespace Renvaren.UIElements.Internals
 				}
 				if ((cornerStyle & RoundedCornerStyles.Bottom_Left) != 0)
 				{
-					cr = new Rectangle(m_rect.Left, m_rect.Bottom - (int)(cornerOffsetY), cornerOffsetX, cornerOffsetY);
+					cr = new Rectangle(m_rect.Left, m_rect.Bottom - cornerOffsetY, cornerOffsetX, cornerOffsetY);
 					
 					cr2 = Rectangle.Intersect(cr, m_clip);
 					if (!cr2.IsEmpty)
@@ -752,7 +752,7 @@ namespace Renvaren.UIElements.Internals
 				}
 				if ((cornerStyle & RoundedCornerStyles.Bottom_Right) != 0)
 				{
-					cr = new Rectangle(m_rect.Right - (int)(cornerOffsetX), m_rect.Bottom - (int)(cornerOffsetY), cornerOffsetX, cornerOffsetY);
+					cr = new Rectangle(m_rect.Right - cornerOffsetX, m_rect.Bottom - cornerOffsetY, cornerOffsetX, cornerOffsetY);
 					
 					cr2 = Rectangle.Intersect(cr, m_clip);
 					if (!cr2.IsEmpty)
