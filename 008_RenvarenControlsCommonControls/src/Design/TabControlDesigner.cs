@@ -172,7 +172,7 @@ namespace Renvaren.Controls.CommonControls.Design
 		protected override void OnSetCursor()
 		{
 			Point pt=Control.PointToClient(System.Windows.Forms.Control.MousePosition);
-			System.Windows.Forms.Control p = this.Control as System.Windows.Forms.Control;
+			System.Windows.Forms.Control p = this.Control;
 			if (p != null)
 			{
 				// Over the client area the arrow cursor replaces the designer's move cursor so
@@ -195,7 +195,7 @@ namespace Renvaren.Controls.CommonControls.Design
 		protected override void OnMouseDragBegin(int x, int y)
 		{
 			Point pt = Control.PointToClient(new Point(x, y));
-			System.Windows.Forms.Control p = this.Control as System.Windows.Forms.Control;
+			System.Windows.Forms.Control p = this.Control;
 			if (p != null)
 			{
 				Rectangle r = (Rectangle)ReflectionHelper.InvokeMethod(p, "GetClientArea", null);
