@@ -533,8 +533,7 @@ namespace Renvaren.Controls.CommonControls
 				WrapTextData wtd = WrapText(gr, text, drawFont, (multiLine) ? layoutRectangle.Width : Int32.MaxValue, rtl, dsf);
 				if (wtd == null) return true;
 
-				int textHeight = wtd.LineHeight;
-				int lh = textHeight;
+				int lh = wtd.LineHeight;
 				int h = wtd.Height;
 				int lines = wtd.Lines.Length;
 				int cnt = 0;

@@ -25,8 +25,7 @@ namespace Renvaren.Controls.CommonControls.Design {
 		}
 
 		protected override object CreateInstance(Type itemType) {
-            object newItem = base.CreateInstance(itemType);
-            return newItem;
+            return base.CreateInstance(itemType);
 		}
 		protected override void DestroyInstance(object instance) {
             base.DestroyInstance(instance);
