@@ -1491,8 +1491,7 @@ namespace Renvaren.Drawing
             if (color_hdc == IntPtr.Zero)
                 return null;
 
-            Graphics color_graphics = Graphics.FromHdc(color_hdc);
-            return color_graphics;
+            return Graphics.FromHdc(color_hdc);
         }
 
         /// <summary>
