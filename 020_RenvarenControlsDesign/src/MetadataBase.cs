@@ -72,8 +72,7 @@ namespace Renvaren.Controls.Design
 
 		public bool ProcessAssemblyDocumentation(Assembly assembly, object userData)
 		{
-			bool ret = _ProcessAssemblyDocumentation(assembly, userData);
-			return ret;
+			return _ProcessAssemblyDocumentation(assembly, userData);
 		}
 
 		private bool _ProcessAssemblyDocumentation(Assembly assembly, object userData)
