@@ -119,11 +119,10 @@ namespace Renvaren.Controls.CommonControls.Design
 				// this hack is useful when PropertyDescriptor.GetValue return Error value and throw exception
                 if (o != null)
                 {
-                    bool a = p.ShouldSerializeValue(data);
                     // Name is written even when it is at its default because loading the file
                     // needs it to match pages; other properties are written only when they differ
                     // from their defaults.
-                    if (a || p.Name.Equals("Name")) // force to save the tabpage name (serialization is needed by deserialization)
+                    if (p.ShouldSerializeValue(data) || p.Name.Equals("Name")) // force to save the tabpage name (serialization is needed by deserialization)
                     {
                         if (o is Image)
                         {
