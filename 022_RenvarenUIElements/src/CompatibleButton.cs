@@ -73,10 +73,10 @@ namespace Renvaren.UIElements
 							IntPtr srcHdc = srcgr.GetHdc();
 
 							BlendFunction blendFunction = new BlendFunction();
-							blendFunction.BlendOp = 0;
+							blendFunction.BlendOp = (byte)BlendOperation.AC_SRC_OVER;
 							blendFunction.BlendFlags = 0;
 							blendFunction.SourceConstantAlpha = c.A;
-							blendFunction.AlphaFormat = 0;
+							blendFunction.AlphaFormat = (byte)AlphaFormat.AC_SRC_ALPHA_NO_ALPHA;
 
 							try
 							{
@@ -120,10 +120,10 @@ namespace Renvaren.UIElements
 						IntPtr srcHdc = srcgr.GetHdc();
 
 						BlendFunction blendFunction = new BlendFunction();
-						blendFunction.BlendOp = 0;
+						blendFunction.BlendOp = (byte)BlendOperation.AC_SRC_OVER;
 						blendFunction.BlendFlags = 0;
 						blendFunction.SourceConstantAlpha = srcAlpha;
-						blendFunction.AlphaFormat = 1;
+						blendFunction.AlphaFormat = (byte)AlphaFormat.AC_SRC_ALPHA;
 
 						try
 						{
