@@ -52,19 +52,7 @@ namespace CylaLia.Scales.Radwag
                 Port.DiscardOutBuffer();
                 Port.Write(RadwagConstants.GetStableWeightCommand, 0, RadwagConstants.GetStableWeightCommand.Length);
 
-                byte[] bFrom = new byte[1024];
-                int q = Port.Read(bFrom, 0, bFrom.Length);
-
-                string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-                StringBuilder stringBuilder = new StringBuilder(data);
-                while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
-                {
-                    bFrom = new byte[1024];
-                    q = Port.Read(bFrom, 0, bFrom.Length);
-                    data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-                    stringBuilder.Append(data);
-                }
-                data = stringBuilder.ToString();
+                string data = ReadReply();
                 // This calls the empty method in this class, which hides the base method, so it
                 // returns immediately.
                 WaitForCommandExecutionOrTimeout();
@@ -94,6 +82,23 @@ namespace CylaLia.Scales.Radwag
         }
 
         /// <summary>
+        /// Reads from the port until all read so far ends in CRLF, so a reply that comes in several
+        /// reads is returned whole.
+        /// </summary>
+        string ReadReply()
+        {
+            byte[] bFrom = new byte[1024];
+            StringBuilder stringBuilder = new StringBuilder();
+            do
+            {
+                int q = Port.Read(bFrom, 0, bFrom.Length);
+                stringBuilder.Append(System.Text.Encoding.UTF8.GetString(bFrom, 0, q));
+            }
+            while (!CheckIfDataFinishDownloading(stringBuilder.ToString()));
+            return stringBuilder.ToString();
+        }
+
+        /// <summary>
         /// Sends the TareCommand and waits for result.
         /// </summary>
         /// <exception cref="TareScaleException">
@@ -113,39 +118,14 @@ namespace CylaLia.Scales.Radwag
             Port.DiscardOutBuffer ();
             Port.Write(RadwagConstants.TareCommand, 0, RadwagConstants.TareCommand.Length);
 
-            byte[] bFrom = new byte[1024];
-            int q = Port.Read(bFrom, 0, bFrom.Length);
-
-            string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-            
-            StringBuilder stringBuilder = new StringBuilder(data);
-            while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
-            {
-                bFrom = new byte[1024];
-                q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-                stringBuilder.Append(data);
-            }
-            data = stringBuilder.ToString();
+            string data = ReadReply();
 
             Log.Info("Tare response1: {0}", data);
             // The first line only acknowledges the command. The result of the tare comes on a
             // second line. For example, "T A" followed by "T v" means the tare range was exceeded.
             if (data.StartsWith(@"T A"))
             {
-                bFrom = new byte[1024];
-                q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-
-                stringBuilder = new StringBuilder(data);
-                while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
-                {
-                    bFrom = new byte[1024];
-                    q = Port.Read(bFrom, 0, bFrom.Length);
-                    data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-                    stringBuilder.Append(data);
-                }
-                data = stringBuilder.ToString();
+                data = ReadReply();
 
                 if (data.StartsWith(@"T v"))
                 {
@@ -166,19 +146,7 @@ namespace CylaLia.Scales.Radwag
             // string is raised when no OT frame is found.
             Port.Write(RadwagConstants.TareValueCommand, 0, RadwagConstants.TareValueCommand.Length);
 
-            bFrom = new byte[1024];
-            q = Port.Read(bFrom, 0, bFrom.Length);
-
-            data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-            stringBuilder = new StringBuilder(data);
-            while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
-            {
-                bFrom = new byte[1024];
-                q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-                stringBuilder.Append(data);
-            }
-            data = stringBuilder.ToString();
+            data = ReadReply();
             OnTareReading(new ScaleReadingEventArgs { ScaleReadingAsString = parseTareValue(data) }); 
             
             }
@@ -203,19 +171,7 @@ namespace CylaLia.Scales.Radwag
             Port.DiscardOutBuffer();
             Port.Write(RadwagConstants.TareValueCommand, 0, RadwagConstants.TareValueCommand.Length);
 
-            byte[] bFrom = new byte[1024];
-            int q = Port.Read(bFrom, 0, bFrom.Length);
-
-            string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-            StringBuilder sb = new StringBuilder(data);
-            while (!CheckIfDataFinishDownloading(sb.ToString()))
-            {
-                bFrom = new byte[1024];
-                q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-                sb.Append(data);
-            }
-            data = sb.ToString();
+            string data = ReadReply();
             Log.Info("Tare value response: {0}", data);
 
             OnTareReading(new ScaleReadingEventArgs { ScaleReadingAsString = parseTareValue(data) });
@@ -243,36 +199,13 @@ namespace CylaLia.Scales.Radwag
 
             Port.Write(RadwagConstants.ZeroingCommand, 0, RadwagConstants.ZeroingCommand.Length);
 
-            byte[] bFrom = new byte[1024];
-            int q = Port.Read(bFrom, 0, bFrom.Length);
-            string data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-            StringBuilder stringBuilder = new StringBuilder(data);
-            while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
-            {
-                bFrom = new byte[1024];
-                q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-                stringBuilder.Append(data);
-            }
-            data = stringBuilder.ToString();
+            string data = ReadReply();
             Log.Info("Zeroing response1: {0}", data);
             // This uses the same two-line reply scheme as Tare, with "Z" prefixes. "Z ^" means the
             // zeroing range was exceeded, and "Z E" means a timeout.
             if (data.StartsWith(@"Z A"))
             {
-                bFrom = new byte[1024];
-                q = Port.Read(bFrom, 0, bFrom.Length);
-                data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-
-                stringBuilder = new StringBuilder(data);
-                while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
-                {
-                    bFrom = new byte[1024];
-                    q = Port.Read(bFrom, 0, bFrom.Length);
-                    data = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-                    stringBuilder.Append(data);
-                }
-                data = stringBuilder.ToString();
+                data = ReadReply();
 
                 if (data.StartsWith(@"Z ^"))
                 {
@@ -316,20 +249,7 @@ namespace CylaLia.Scales.Radwag
                     Port.DiscardOutBuffer();
                     Port.Write(RadwagConstants.ContinouesReading, 0, RadwagConstants.ContinouesReading.Length);
 
-                    byte[] bFrom = new byte[1024];
-                    int q = Port.Read(bFrom, 0, bFrom.Length);
-                    string response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-
-                    StringBuilder stringBuilder = new StringBuilder();
-                    stringBuilder.Append(response);
-                    while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
-                    {
-                        bFrom = new byte[1024];
-                        q = Port.Read(bFrom, 0, bFrom.Length);
-                        response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-                        stringBuilder.Append(response);
-                    }
-                    response = stringBuilder.ToString();
+                    string response = ReadReply();
 
                     Log.Info("Enable continues reading response: {0}", response);
                     _cintinuesReading = true;
@@ -433,20 +353,7 @@ namespace CylaLia.Scales.Radwag
                 Port.DiscardOutBuffer();
                 Port.Write(RadwagConstants.DisableContinouesReading, 0, RadwagConstants.DisableContinouesReading.Length);
 
-                byte[] bFrom = new byte[1024];
-                int q = Port.Read(bFrom, 0, bFrom.Length);
-                string response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-
-                StringBuilder stringBuilder = new StringBuilder();
-                stringBuilder.Append(response);
-                while (!CheckIfDataFinishDownloading(stringBuilder.ToString()))
-                {
-                    bFrom = new byte[1024];
-                    q = Port.Read(bFrom, 0, bFrom.Length);
-                    response = System.Text.Encoding.UTF8.GetString(bFrom, 0, q);
-                    stringBuilder.Append(response);
-                }
-                response = stringBuilder.ToString();
+                string response = ReadReply();
                 Log.Info("Disable continues reading response: {0}", response);
             }
             catch (Exception exc)
