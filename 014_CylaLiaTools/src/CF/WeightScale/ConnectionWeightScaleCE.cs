@@ -121,7 +121,7 @@ namespace CylaLia.Tools.CF.WeightScale
             ReadResponse(request);
         }
 
-        private T Get<T>(string url)
+        private T Get<T>(string url, bool reconnected = false)
         {
             var result = default(T);
             // A URL not starting with "http" (e.g. unset ServiceAdressIP) returns the default
@@ -138,17 +138,12 @@ namespace CylaLia.Tools.CF.WeightScale
             // and the request repeated once, returning the default if the new session is also refused.
             if (responce.Equals(HttpStatusCode.Unauthorized.ToString()))
             {
+                if (reconnected)
+                    return result;
                 Connect();
                 if (!Connected)
                     return result;
-                request = (HttpWebRequest)HttpWebRequest.Create(url);
-                request.Method = "GET";
-                request.UserAgent = "CylaliaWMS";
-                request.Timeout = 5000;
-                request.ReadWriteTimeout = 5000;
-                responce = ReadResponse(request);
-                if (responce.Equals(HttpStatusCode.Unauthorized.ToString()))
-                    return result;
+                return Get<T>(url, true);
             }
             // On other failures responce is "", which deserializes to default(T).
             return JsonConvert.DeserializeObject<T>(responce);
