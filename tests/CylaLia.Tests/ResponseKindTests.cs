@@ -21,17 +21,6 @@ namespace CylaLia.Tests
             ImageButtons(form).OrderByDescending(b => b.Left).ThenByDescending(b => b.Top).First().PerformClick();
         }
 
-        /// <summary>From the scan step with A100 found, to the sign step with 11 BOX into bin 01-A-02.</summary>
-        static void ToTheSignStep(int boxes)
-        {
-            Press("btnNext");
-            Find<NumericUpDown>("numQty").Value = boxes;
-            var bin = Find<CTComboPicker>("cpBin");
-            using (Answer<FormComboPickerList>(f => Tap(bin.CTList, 1)))
-                AllControls(bin).OfType<Renvaren.Controls.OutlookControls.ImageButton>().Single().PerformClick();
-            Press("btnNext");
-        }
-
         static CylaLia.WebAPI.Model.UI.Workflows.Workflow Workflow
         {
             get { return RootWorkItem.Services.Get<WorkflowsService>().Workflow; }

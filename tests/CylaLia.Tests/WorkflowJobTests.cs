@@ -151,6 +151,17 @@ namespace CylaLia.Tests
             return timer;
         }
 
+        /// <summary>From the receipt's scan step with an item found, to the sign step with that many boxes into bin 01-A-02.</summary>
+        protected static void ToTheSignStep(int boxes)
+        {
+            Press("btnNext");
+            Find<NumericUpDown>("numQty").Value = boxes;
+            var bin = Find<CTComboPicker>("cpBin");
+            using (Answer<FormComboPickerList>(f => Tap(bin.CTList, 1)))
+                AllControls(bin).OfType<ImageButton>().Single().PerformClick();
+            Press("btnNext");
+        }
+
         /// <summary>The values of a field in the list's rows, as shown.</summary>
         protected static List<string> Column(CTList list, string field)
         {
@@ -258,12 +269,7 @@ namespace CylaLia.Tests
                 ImageButtons(main).Single(b => b.Name == "btnReceipt").PerformClick();
                 Find<Control>("tbScan").Text = "B200";
                 Press("btnFind");
-                Press("btnNext");
-                Find<NumericUpDown>("numQty").Value = 1;
-                var bin = Find<CTComboPicker>("cpBin");
-                using (Answer<FormComboPickerList>(f => Tap(bin.CTList, 2)))
-                    AllControls(bin).OfType<ImageButton>().Single().PerformClick();
-                Press("btnNext");
+                ToTheSignStep(1);
                 Assert.Equal("receiptSign", Screen.Name);
 
                 StopServer();
