@@ -67,8 +67,34 @@ namespace CylaLia.Tests
         }
 
         [Fact]
+        public void TcpStableWeightFailsOnAReplyWithoutAWeight()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.BeginAcceptTcpClient(r =>
+            {
+                var stream = listener.EndAcceptTcpClient(r).GetStream();
+                stream.Read(new byte[16], 0, 16);
+                var reply = System.Text.Encoding.ASCII.GetBytes("SI ?\r\n");
+                stream.Write(reply, 0, reply.Length);
+            }, null);
+            using (BaseScale scale = ScaleFactory.GetScale(SupportedScales.Radwag, ConnectionInterface.Tcp, new Dictionary<string, string>
+            {
+                { "scaleIPAddress", "127.0.0.1" },
+                { "scaleIPPort", port.ToString() }
+            }))
+            {
+                Assert.ThrowsAny<Exception>(() => scale.GetStableWeight());
+            }
+            listener.Stop();
+        }
+
+        [Fact]
         public void TcpTareReportsTheTareAndResumesTheNetReading()
         {
+            var log = new System.IO.StringWriter();
+            _peer.Log = log;
             using (BaseScale scale = ConnectTcp(2.5))
             {
                 var tare = WaitFor<ScaleReadingEventArgs>(h => scale.TareReading += h, scale.Tare);
@@ -76,6 +102,10 @@ namespace CylaLia.Tests
 
                 var reading = WaitFor<ScaleReadingEventArgs>(h => scale.ScaleContinuesReading += h, () => { });
                 Assert.Equal(0.0, reading.ScaleReading, 3);
+            }
+            lock (log)
+            {
+                Assert.Single(log.ToString().Split('\n'), line => line.Trim() == "> OT");
             }
         }
 

@@ -368,8 +368,8 @@ namespace CylaLia.Scales.Radwag
 
         /// <summary>
         /// Reads a 21-character record that starts at "SI". The sign is at offset 5, and the digits
-        /// are at offsets 6 to 14 and are trimmed before parsing. It returns 0 when the record is
-        /// missing or cannot be parsed, so a failed parse looks like a zero reading.
+        /// are at offsets 6 to 14 and are trimmed before parsing. It throws when the record is
+        /// missing or cannot be parsed.
         /// </summary>
         private double  parseWeight(string scaleResponse)
         {
@@ -394,9 +394,10 @@ namespace CylaLia.Scales.Radwag
             catch (Exception e)
             {
                 Log.Error("parseWeight error", e);
+                throw;
             }
 
-            return 0;
+            throw new FormatException("No weight record in: " + scaleResponse);
         }
 
         /// <summary>

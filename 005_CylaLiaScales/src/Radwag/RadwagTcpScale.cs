@@ -23,6 +23,9 @@ namespace CylaLia.Scales.Radwag
         List<string> _messages = new List<string>();
 
         private CurrentAction _currentAction;
+        // Guards _currentAction and the command written with it against the read callback.
+        private readonly object _actionLock = new object();
+        private NetworkStream _readingStream;
         private bool _cintinuesReading;
         private int counter;
         private NetworkStream ns;
@@ -58,8 +61,7 @@ namespace CylaLia.Scales.Radwag
 
             WaitForCommandExecutionOrTimeout();
 
-            // Returns 0.0 when the reply is too short or cannot be parsed, so a failed read looks
-            // like an empty scale.
+            // Throws when the reply is too short or cannot be parsed.
             return parseWeight(readData);
 
         }
@@ -80,17 +82,23 @@ namespace CylaLia.Scales.Radwag
             }
             // The action must be set before writing, because the callback may fire as soon as the
             // reply arrives.
+            lock (_actionLock)
+            {
             _currentAction = CurrentAction.Tare;
             ns.Write(RadwagConstants.TareCommand, 0, RadwagConstants.TareCommand.Length);
             ExecuteReadAsync();
+            }
         }
 
         /// <summary>
-        /// Each call starts a new read chain, and ReadCallback re-arms itself with the same buffer,
-        /// so repeated commands stack up parallel chains on one stream.
+        /// Starts the read chain once per stream; ReadCallback re-arms itself with the same buffer,
+        /// so later commands reuse that chain.
         /// </summary>
         private void ExecuteReadAsync()
         {
+            if (_readingStream == ns)
+                return;
+            _readingStream = ns;
             var bytes = new byte[Connection.ReceiveBufferSize];
             ns.BeginRead(bytes, 0, bytes.Length, ReadCallback, bytes);
         }
@@ -102,11 +110,14 @@ namespace CylaLia.Scales.Radwag
                 DisableContinuesReading();
             }
 
+            lock (_actionLock)
+            {
             _currentAction = CurrentAction.TareValue;
 
             ns.Write(RadwagConstants.TareValueCommand, 0, RadwagConstants.TareValueCommand.Length);
 
             ExecuteReadAsync();
+            }
         }
 
         public override void Zeroing()
@@ -116,11 +127,14 @@ namespace CylaLia.Scales.Radwag
                 DisableContinuesReading();
             }
 
+            lock (_actionLock)
+            {
             _currentAction = CurrentAction.Zeroing;
 
             ns.Write(RadwagConstants.ZeroingCommand, 0, RadwagConstants.ZeroingCommand.Length);
 
             ExecuteReadAsync();
+            }
         }
 
         /// <summary>
@@ -136,6 +150,8 @@ namespace CylaLia.Scales.Radwag
             {
                 try
                 {
+                    lock (_actionLock)
+                    {
                     _cintinuesReading = true;
 
                     _currentAction = CurrentAction.EnableContinuesReading;
@@ -144,6 +160,7 @@ namespace CylaLia.Scales.Radwag
 
                     ExecuteReadAsync();
                     started = true;
+                    }
                 }
                 catch (Exception e)
                 {
@@ -193,11 +210,14 @@ namespace CylaLia.Scales.Radwag
         {
             try
             {
+                lock (_actionLock)
+                {
                 _cintinuesReading = false;
 
                 _currentAction = CurrentAction.DisableContinuesReading;
 
                 ns.Write(RadwagConstants.DisableContinouesReading, 0, RadwagConstants.DisableContinouesReading.Length);
+                }
             }
             catch (Exception e)
             {
@@ -259,9 +279,8 @@ namespace CylaLia.Scales.Radwag
             catch (Exception e)
             {
                 Log.Error("parseWeight error", e);
+                throw;
             }
-
-            return 0.0;
         }
         
         /// <summary>
@@ -298,6 +317,8 @@ namespace CylaLia.Scales.Radwag
         /// </summary>
         private void RadwagTcpScale_ScaleMessageReceived(object sender, ScaleMessageEventArgs e)
         {
+            lock (_actionLock)
+            {
             if (_currentAction == CurrentAction.Tare)
             {
                 var validMessages = e.Messages.Where(el => el.StartsWith("T"));
@@ -347,11 +368,22 @@ namespace CylaLia.Scales.Radwag
                 HandleZeroing(new List<string>(validMessages));
                 return;
             }
+            }
         }
 
         private void HandleContinuous(string message)
         {
-            var weight = parseWeight(message);
+            double weight;
+            try
+            {
+                weight = parseWeight(message);
+            }
+            catch (Exception e)
+            {
+                // A frame that cannot be read is reported as an error, not as a weight.
+                OnScaleError(this, new ScaleErrorEventArgs(e.Message));
+                return;
+            }
             Log.Debug("Parsed: {0}", weight);
             OnScaleContinuesReading(new ScaleReadingEventArgs() { ScaleReading = weight });
         }
@@ -410,7 +442,6 @@ namespace CylaLia.Scales.Radwag
             {
                 // Waits briefly after a finished tare before asking for the stored tare value.
                 Thread.Sleep(100);
-                TareValue();
                 TareValue();
             }
         }
