@@ -95,7 +95,7 @@ namespace CylaLia.Controls.Forms
                     if (string.IsNullOrEmpty(tbxDigits.Text))
                     {
                         tbxDigits.Text += "0.";
-                    } else
+                    } else if (!tbxDigits.Text.Contains("."))
                     {
 
                         tbxDigits.Text += ".";
@@ -298,7 +298,7 @@ namespace CylaLia.Controls.Forms
                                 {
                                     foreach (var un in res)
                                     {
-                                        this.cmbUnitTo.Items.Add(un.Header["UomCode"]);
+                                        this.cmbUnitFrom.Items.Add(un.Header["UomCode"]);
                                     }
 
 
@@ -378,7 +378,7 @@ namespace CylaLia.Controls.Forms
             var fromRatio = (fromUn.Header.GetValue<Double>("BaseQty") / fromUn.Header.GetValue<Double>("AltQty"));
             var translatedInBaseQut = fromRatio * inputQty;
             var toDenominator = (toUn.Header.GetValue<Double>("BaseQty") / toUn.Header.GetValue<Double>("AltQty"));
-            var result = translatedInBaseQut * toDenominator;
+            var result = translatedInBaseQut / toDenominator;
             this.lblUomConverterResult.Text = result.ToString();
             // Storing the converted figure makes Result and Copy return it.
             _result = result;
