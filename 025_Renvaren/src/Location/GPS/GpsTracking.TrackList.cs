@@ -61,16 +61,17 @@ namespace Renvaren.Location.GPS
                         // the current one. Only its ratio to dAndP0 is used.
                         double dAndStoP = SquareDistance(current.Latitude - prev.Latitude, current.Longitude - prev.Longitude);
 
-                        // Using squared distance to avoid square root and bigger floats
-                        // error too small
-                        double dAndP0 = SquareDistance(_LastPoint.Latitude - prev.Latitude, _LastPoint.Longitude - prev.Longitude)
-                                            + SquareDistance(_LastPoint.Latitude - current.Latitude, _LastPoint.Longitude - current.Longitude);
+                        // Square of the path through the last recorded point, compared with the
+                        // squared tolerance
+                        double dAndP0 = Math.Pow(Math.Sqrt(SquareDistance(_LastPoint.Latitude - prev.Latitude, _LastPoint.Longitude - prev.Longitude))
+                                            + Math.Sqrt(SquareDistance(_LastPoint.Latitude - current.Latitude, _LastPoint.Longitude - current.Longitude)), 2.0);
 
-                        // By the law of cosines, the ratio is 1 when the last recorded point forms
-                        // a right angle and grows as that angle narrows. The current point is
+                        // The ratio is 1 when the three points lie on a straight line and grows as
+                        // the turn at the last recorded point sharpens. The current point is
                         // dropped when the ratio lies in [1, tolerance). E.g. prev (0,0), last
-                        // (0,1), current (1,1) give 2 / 2 = 1, which is dropped under the default
-                        // 1.1025. The zero check avoids dividing when current equals prev.
+                        // (0,1), current (0,2) give 4 / 4 = 1, which is dropped under the default
+                        // 1.1025, while current (1,1) gives 4 / 2 = 2 and is kept. The zero check
+                        // avoids dividing when current equals prev.
                         if (dAndStoP != 0 && dAndP0 >= dAndStoP && dAndP0 / dAndStoP < _SquareTolerance)
                         {
                             ThrownPoints++;
@@ -78,9 +79,9 @@ namespace Renvaren.Location.GPS
                         }
                     }
                 }
-            }
 
-            _Points.Add(current);
+                _Points.Add(current);
+            }
 
             OnTrackListChanged();
         }
