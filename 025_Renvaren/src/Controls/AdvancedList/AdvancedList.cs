@@ -1044,12 +1044,12 @@ namespace Renvaren.Controls.AdvancedList
 						_staticHeaderView = new AdvancedListCell(Context) { Data = new DataSourceItem(null) };
 						_staticHeaderView.SetWillNotCacheDrawing(true);
 						_staticHeaderView.SetWillNotDraw(false);
+						AddView(_staticHeaderView);
+						StaticViews.Add(_staticHeaderView);
 					}
 					RowTemplate template = RowTemplates[_staticHeaderIndex];
 					((AdvancedListCell)_staticHeaderView).Template = template;
 					_staticHeaderView.SetBackgroundColor(template.BackColor);
-					AddView(_staticHeaderView);
-					StaticViews.Add(_staticHeaderView);
 				}
 			}
 		}
