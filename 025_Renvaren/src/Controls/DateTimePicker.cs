@@ -195,7 +195,7 @@ namespace Renvaren.Controls
       set
       {
         // For null, the view shows the current time, but the getter keeps returning null until a
-        // non-null value is assigned.
+        // non-null value is assigned or Today or Done is pressed.
         _noneSelected = !value.HasValue;
         if (value.HasValue)
           _dateTimeView.Date = value.Value;
@@ -242,6 +242,9 @@ namespace Renvaren.Controls
       // reads the pickers.
       _dateTimeView.ClearFocus();
       _dateTimeView.Synchronize();
+      // Done itself means the picked date is taken, also after an earlier None.
+      if (sender == _doneButton)
+        _noneSelected = false;
 
       // Raised before Dismiss, so handlers can still read Date and the views.
       if (Done != null)
@@ -254,6 +257,7 @@ namespace Renvaren.Controls
     {
       // Uses the current time with seconds removed and skips the increment snapping, because the
       // value is set from code.
+      _noneSelected = false;
       _dateTimeView.Date = GetStrippedNow(false);
 
       OnDone(this, e);
