@@ -235,10 +235,9 @@ namespace Renvaren.Controls.Internal
 
 						if (valueCount == 4)
 						{
-							// The size is taken as the third value minus the first and the fourth
-							// minus the second. For example "10 20 110 70" gives 100 by 50. A
-							// non-positive result yields null.
-							PointF newViewport = new PointF(viewboxValues[2] - viewboxValues[0], viewboxValues[3] - viewboxValues[1]);
+							// The size is the third and fourth value, after the origin. For example
+							// "10 20 110 70" gives 110 by 70. A non-positive size yields null.
+							PointF newViewport = new PointF(viewboxValues[2], viewboxValues[3]);
 
 							if (newViewport.X > 0.0f && newViewport.Y > 0.0f)
 							{
