@@ -102,6 +102,7 @@ namespace CylaLia.Tests
                     foreach (Message key in new[] { Message.Create(printerCombo.ComboBox.Handle, 0x100, (IntPtr)Keys.Enter, IntPtr.Zero),
                         Message.Create(printerCombo.ComboBox.Handle, 0x102, (IntPtr)'\r', IntPtr.Zero) })
                         WndProc.Invoke(printerCombo.ComboBox, new object[] { key });
+                    AllControls(form).Single(c => c.Name == "tbxDefaultWhsForProductionReceipt").Text = "WH9";
                     ImageButtons(form).Single(b => b.Name == "ibtnSave").PerformClick();
                     return true;
                 }))
@@ -110,6 +111,7 @@ namespace CylaLia.Tests
 
             Assert.Equal(new[] { "P1 Zebra ZT410 - goods in", "P2 Zebra ZT410 - dispatch", "P3 Office laser" }, printers);
             Assert.Equal("P2", new ConfigReader().ReadValue("PrinterName"));
+            Assert.Equal("WH9", new ConfigReader().ReadValue("DefaultWhsForProductionReceipt"));
             Assert.Empty(_messages);
         }
 

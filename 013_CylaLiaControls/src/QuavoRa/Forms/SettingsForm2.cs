@@ -1538,6 +1538,7 @@ namespace QuavoRa.Forms
             manager.SetAppSettings("ShowWarehousesForGoodsIssue", chbShowWhsForGoodsIssue.Checked.ToString(), tbHardwareKey.Text);
 
             manager.SetAppSettings("ShowWarehousesForProductionReceipt", chbShowWhsForProductionReceipt.Checked.ToString(), tbHardwareKey.Text);
+            manager.SetAppSettings("DefaultWhsForProductionReceipt", tbxDefaultWhsForProductionReceipt.Text, tbHardwareKey.Text);
             manager.SetAppSettings("ShowWarehousesForSUPickAndPack", chbShowWhsForSUPickAndPack.Checked.ToString(), tbHardwareKey.Text);
 
             manager.SetAppSettings("DefaultWhsForPickAndPack", tbxDefaultWhsForPickAndPack.Text, tbHardwareKey.Text);
@@ -1693,6 +1694,7 @@ namespace QuavoRa.Forms
             {
                 chbShowWhsForProductionReceipt.Checked = Boolean.Parse(locDefaultWhs);
             }
+            tbxDefaultWhsForProductionReceipt.Text = manager.GetAppSetting("DefaultWhsForProductionReceipt");
 
             string strLocScale = manager.GetAppSetting("scale");
             if (!string.IsNullOrEmpty(strLocScale))
