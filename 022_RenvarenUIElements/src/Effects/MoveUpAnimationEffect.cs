@@ -6,15 +6,14 @@ namespace Renvaren.UIElements.Effects
 {
 	internal class MoveUpAnimationEffect : MoveLeftAnimationEffect
 	{
-		protected override bool OnPrepareScene(int diff)
+		protected override void OnPrepareScene(int diff)
 		{
 			int widthPart = m_animationArea.Width;
 			int heightPart = m_animationArea.Height;
 			m_curPos = (heightPart * m_perc) / 100;
 			int step = m_curPos - m_oldPos;
-			// With no row change since the last frame, nothing is scrolled or drawn and false is
-			// returned.
-			if (step == 0) return false;
+			// With no row change since the last frame, nothing is scrolled or drawn.
+			if (step == 0) return;
 
 			Rectangle r = m_animationArea;
 			// The negative offset scrolls up; the exposed strip is filled from incoming rows
@@ -23,7 +22,6 @@ namespace Renvaren.UIElements.Effects
 				m_graphics.DrawImageEx(m_dst, r, new Rectangle(0, m_oldPos, widthPart, r.Height));
 
 			m_oldPos = m_curPos;
-			return true;
 		}
 	}
 }
