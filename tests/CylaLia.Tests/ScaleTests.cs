@@ -32,10 +32,15 @@ namespace CylaLia.Tests
         BaseScale ConnectTcp(double load)
         {
             _device.Load = load;
+            return ConnectTcpAt(_peer.Port);
+        }
+
+        static BaseScale ConnectTcpAt(int port)
+        {
             return ScaleFactory.GetScale(SupportedScales.Radwag, ConnectionInterface.Tcp, new Dictionary<string, string>
             {
                 { "scaleIPAddress", "127.0.0.1" },
-                { "scaleIPPort", _peer.Port.ToString() }
+                { "scaleIPPort", port.ToString() }
             });
         }
 
@@ -79,11 +84,7 @@ namespace CylaLia.Tests
                 var reply = System.Text.Encoding.ASCII.GetBytes("SI ?\r\n");
                 stream.Write(reply, 0, reply.Length);
             }, null);
-            using (BaseScale scale = ScaleFactory.GetScale(SupportedScales.Radwag, ConnectionInterface.Tcp, new Dictionary<string, string>
-            {
-                { "scaleIPAddress", "127.0.0.1" },
-                { "scaleIPPort", port.ToString() }
-            }))
+            using (BaseScale scale = ConnectTcpAt(port))
             {
                 Assert.ThrowsAny<Exception>(() => scale.GetStableWeight());
             }
